@@ -8,7 +8,7 @@ using System.Linq;
 
 public class UIMissions : SimplePanel
 {
-    public UISquadGarage uIsquadGarage;
+    public UIWorkshop uIsquadGarage;
     public RectTransform missionsListContainer;
     public ToggleGroup toggleGroup;
     public RectTransform missionPasItemPrefab;

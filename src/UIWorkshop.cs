@@ -401,7 +401,7 @@ public class UIWorkshop : SimplePanel
 		// Clearing from index 0 removes every child before the list is rebuilt.
 		ClearContainer(locosContainer, 0);
 		RailVehicleObject so = null;
-		GarageVehicleItem prevVehicle = null;
+		UIWorkshopVehicleItem prevVehicle = null;
 		RectTransform ramka = null;
 		int count = 1;
 		

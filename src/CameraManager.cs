@@ -1,0 +1,31 @@
+using UnityEngine;
+
+public class CameraManager : MonoBehaviour {
+    public static CameraManager Instance { get; private set; }
+    public Camera mainCamera;
+
+    void Awake() {
+        Instance = this;
+    }
+
+    void OnDestroy() {
+        if (Instance == this) {
+            Instance = null;
+        }
+    }
+
+    void OnEnable() {
+        TrainEvents.OnPlayerTrainSpawn += AttachToTrain;
+    }
+
+    void OnDisable() {
+        TrainEvents.OnPlayerTrainSpawn -= AttachToTrain;
+    }
+
+    // The camera follows the train by riding on its main loco, keeping its world placement.
+    void AttachToTrain(TrainSquad trainSquad) {
+        if (mainCamera != null && trainSquad.GetMainLoco != null) {
+            mainCamera.transform.SetParent(trainSquad.GetMainLoco.Body.transform);
+        }
+    }
+}

@@ -1,0 +1,5 @@
+public class DieselLocoObject : LocoObject
+{
+    // Gallons.
+    public float fuelCapacity;
+}

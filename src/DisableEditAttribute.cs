@@ -1,0 +1,5 @@
+using UnityEngine;
+
+// Read-only in the inspector; the drawer is editor code, not part of the game.
+public class DisableEditAttribute : PropertyAttribute {
+}

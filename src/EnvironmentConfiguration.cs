@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class EnvironmentConfiguration : ScriptableObject {
+    public int startCoinsValue;
+    public int startGemsValue;
+}

@@ -1,0 +1,130 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Jalnovio;
+
+public class GameController : Singleton<GameController> {
+    public enum GameState { NotSet, Missions, Game, Pause, Garage }
+
+    public EnvironmentConfiguration environmentConfiguration;
+    public List<RailVehicleObject> firstSquad = new List<RailVehicleObject>();
+    public List<DieselLocoObject> locoList = new List<DieselLocoObject>();
+    public List<WagonObject> wagonList = new List<WagonObject>();
+    public List<MissionPointObject> missionPointList = new List<MissionPointObject>();
+    public List<PasMissionPointObject> pasMissionPointList = new List<PasMissionPointObject>();
+    public Color activeMissionPointColor = Color.green;
+    public Color inactiveMissionPointColor = new Color(0.5f, 0.5f, 0.5f, 1f);
+    public Color intermediateMissionPointColor = Color.blue;
+    public bool cheatsEnabled;
+    public List<UIMissionPoint> uiMissionPoints = new List<UIMissionPoint>();
+
+    public Profile currentProfile { get; set; }
+    public TrainPseudoPhysic CurrentTrainPP { get; private set; }
+    public TrainSquad CurrentTrainSquad { get; private set; }
+
+    void Awake() {
+        DontDestroyOnLoad(gameObject);
+    }
+
+    public void SetProfile(Profile p) {
+        currentProfile = p;
+    }
+
+    // restorePosition: the profile keeps no train position, so the train is placed at spawnPoint,
+    // else where the train it replaces stands (respawn from the garage), else at the origin.
+    public void SpawnTrain(PlayerSquad squad, Transform spawnPoint = null, bool restorePosition = false, MissionSlot mission = null) {
+        GameObject train = new GameObject("Train");
+        // Built inactive so every component gets its fields before Awake/OnEnable.
+        train.SetActive(false);
+        train.layer = 18;
+        Transform at = spawnPoint != null ? spawnPoint : (CurrentTrainSquad != null ? CurrentTrainSquad.transform : null);
+        if (at != null) {
+            train.transform.position = at.position;
+            train.transform.rotation = at.rotation;
+        }
+        TrainSquad trainSquad = train.AddComponent<TrainSquad>();
+        trainSquad.playerSquad = squad;
+        TrainPseudoPhysic pseudoPhysic = train.AddComponent<TrainPseudoPhysic>();
+        train.AddComponent<TrainEngine>();
+        train.AddComponent<Collider>();
+        for (int i = 0; i < squad.playerRailVehicles.Count; i++) {
+            PlayerRailVehicle vehicle = squad.playerRailVehicles[i];
+            GameObject go = AddChild(train, vehicle.railVehicleSO.name);
+            go.transform.localPosition = new Vector3(0, 0, -15f * i);
+            if (vehicle.IsLoco()) {
+                RailVehicle loco = go.AddComponent<RailVehicle>();
+                if (trainSquad.mainLoco == null) {
+                    trainSquad.mainLoco = loco;
+                }
+                continue;
+            }
+            PlayerWagon wagon = (PlayerWagon)vehicle;
+            go.AddComponent<TrainWagonPseudoPhysic>().data = (WagonObject)vehicle.railVehicleSO;
+            TrainWagonMissionSlot slot = go.AddComponent<TrainWagonMissionSlot>();
+            slot.playerVehicle = vehicle;
+            slot.missionSlot = wagon.mission != null ? wagon.mission : mission;
+            if (vehicle.IsFreightWagon()) {
+                WagonCargos cargos = go.AddComponent<WagonCargos>();
+                cargos.emptyWagonMeshesOff = new GameObject[0];
+                cargos.emptyWagonMeshesOn = new GameObject[0];
+                cargos.cargoParentGO = AddChild(go, "Cargo");
+                if (wagon.mission != null && wagon.mission.missionState == MissionSlot.MissionState.TrainLoaded) {
+                    cargos.LoadCargo(wagon.mission.product);
+                }
+            } else if (vehicle.IsPasWagon()) {
+                go.AddComponent<Animator>();
+                go.AddComponent<WagonDoor>().sonda = AddChild(go, "Sonda");
+            }
+        }
+        train.SetActive(true);
+        CurrentTrainSquad = trainSquad;
+        CurrentTrainPP = pseudoPhysic;
+        Singleton<TrainEvents>.Instance.PlayerTrainSpawn(trainSquad);
+    }
+
+    GameObject AddChild(GameObject parent, string name) {
+        GameObject child = new GameObject(name);
+        child.transform.SetParent(parent.transform);
+        child.transform.localPosition = Vector3.zero;
+        child.transform.localRotation = Quaternion.identity;
+        return child;
+    }
+
+    // The selected mission is kept as profile.selectedFreightMissionID (set by
+    // GameEvents.DisplayFreightMission); an unknown id falls back to the first current mission.
+    public MissionSlot GetSelectedFreightMission() {
+        if (currentProfile == null || currentProfile.CurrentMissions.Count == 0) {
+            return null;
+        }
+        foreach (MissionSlot slot in currentProfile.CurrentMissions) {
+            if (slot.id == currentProfile.selectedFreightMissionID) {
+                return slot;
+            }
+        }
+        return currentProfile.CurrentMissions[0];
+    }
+
+    // A model stays locked until the player owns a vehicle of it.
+    public void CheckWagonsForLock() {
+        Profile p = currentProfile;
+        if (p == null) {
+            return;
+        }
+        p.locoLockTable = locoList.Select(so => !p.playerLocos.Any(v => v != null && v.railVehicleSO == so)).ToArray();
+        p.wagonLockTable = wagonList.Select(so => !p.playerWagons.Any(v => v != null && v.railVehicleSO == so)).ToArray();
+    }
+
+    public void LogMissionPoint(UIMissionPoint point) {
+        if (!uiMissionPoints.Contains(point)) {
+            uiMissionPoints.Add(point);
+        }
+    }
+
+    public void LogOutMissionPoint(UIMissionPoint point) {
+        uiMissionPoints.Remove(point);
+    }
+
+    public void UnpauseGame() {
+        Time.timeScale = 1f;
+    }
+}

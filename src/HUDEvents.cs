@@ -1,0 +1,9 @@
+using Jalnovio;
+
+public class HUDEvents : Singleton<HUDEvents> {
+    public delegate void BrakeAction(float value);
+
+    public static event BrakeAction OnBrakeServiceValueChange;
+
+    public void BrakeServiceValueChange(float value) { OnBrakeServiceValueChange?.Invoke(value); }
+}

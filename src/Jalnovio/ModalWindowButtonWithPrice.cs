@@ -1,0 +1,7 @@
+using UnityEngine.UI;
+
+namespace Jalnovio {
+    public class ModalWindowButtonWithPrice : ModalWindowButton {
+        public Text price;
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PasMapMissionPoint : MonoBehaviour
+{
+    public PasMissionPointObject pasMissionPoint;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class PasMissionPointObject : ScriptableObject, IMissionPointObject
+{
+    public string stationName;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class RailVehicle : MonoBehaviour
+{
+    public GameObject Body { get { return gameObject; } }
+}

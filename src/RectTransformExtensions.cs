@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public static class RectTransformExtensions {
+    public static void SetHeight(this RectTransform rt, float height) {
+        rt.sizeDelta = new Vector2(rt.sizeDelta.x, height);
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class SingleCargo : MonoBehaviour
+{
+    public bool capOff;
+    public float lowAmountCargoPosition;
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class TrainEngine : MonoBehaviour
+{
+    public float currentSpeed;
+    public float damageBrakesEfficiency = 1f;
+    public float DamageBrakesEfficiency { get { return damageBrakesEfficiency; } }
+}

@@ -1,0 +1,1 @@
+public class UIText : UnityEngine.UI.Text {}

@@ -1,0 +1,97 @@
+// Stand-in for Easy Save 2 and the MG file layer over it: JSON files under Application.persistentDataPath; the cloud is the local folder <persistentDataPath>/cloud/.
+using System;
+using System.IO;
+using Newtonsoft.Json;
+using UnityEngine;
+
+public class ES2InvalidDataException : Exception {
+    public ES2InvalidDataException() : base("Easy Save 2 Error: The file provided does not contain data that is readable by Easy Save.") {
+    }
+}
+
+public static class MGFile {
+    // One file holds one value, so the "?tag=..." part of a key is dropped.
+    static string FilePath(string key, string folder = null) {
+        key = key ?? "";
+        int q = key.IndexOf('?');
+        string root = Path.GetFullPath(folder == null ? Application.persistentDataPath : Path.Combine(Application.persistentDataPath, folder));
+        string path = Path.GetFullPath(Path.Combine(root, q < 0 ? key : key.Substring(0, q)));
+        if (!path.StartsWith(root.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar)) {
+            throw new ArgumentException("MGFile: key outside the data folder: '" + key + "'");
+        }
+        return path;
+    }
+
+    static void Write(object obj, string path) {
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        File.WriteAllText(path, JsonConvert.SerializeObject(obj, UnitySerializer.Settings()));
+    }
+
+    static T Read<T>(string path) {
+        try {
+            return JsonConvert.DeserializeObject<T>(File.ReadAllText(path), UnitySerializer.Settings());
+        } catch (JsonException) {
+            throw new ES2InvalidDataException();
+        }
+    }
+
+    public static void EasySave<T>(T obj, string key, bool flag) {
+        string path = FilePath(key);
+        if (File.Exists(path)) {
+            try {
+                using (JsonTextReader r = new JsonTextReader(new StreamReader(path))) {
+                    if (!r.Read()) {
+                        throw new ES2InvalidDataException();
+                    }
+                    while (r.Read()) {
+                    }
+                }
+            } catch (JsonException) {
+                throw new ES2InvalidDataException();
+            }
+        }
+        Write(obj, path);
+    }
+
+    public static T EasyLoad<T>(string key, bool flag) {
+        return Read<T>(FilePath(key));
+    }
+
+    public static void EasyCopy(string from, string to) {
+        string dest = FilePath(to);
+        Directory.CreateDirectory(Path.GetDirectoryName(dest));
+        File.Copy(FilePath(from), dest, true);
+    }
+
+    public static void EasyDelete(string path) {
+        string full;
+        try {
+            full = FilePath(path);
+        } catch (ArgumentException e) {
+            Debug.LogError(e.Message);
+            return;
+        }
+        if (Directory.Exists(full)) {
+            Directory.Delete(full, true);
+        } else if (File.Exists(full)) {
+            File.Delete(full);
+        }
+    }
+
+    public static void EasySaveCloud<T>(T obj, string key) {
+        Write(obj, FilePath(key, "cloud"));
+    }
+
+    public static T EasyLoadCloud<T>(string key) {
+        string path = FilePath(key, "cloud");
+        if (!File.Exists(path)) {
+            return default(T);
+        }
+        try {
+            return Read<T>(path);
+        } catch (ES2InvalidDataException e) {
+            Debug.LogError(e.Message);
+            return default(T);
+        }
+    }
+}

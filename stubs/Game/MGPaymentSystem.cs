@@ -1,0 +1,47 @@
+// Stand-in for MG's payment system: coin purchases are real arithmetic on the balance passed by ref; the app store (BuyProductID) is not rebuilt and answers unpaid.
+using System;
+using UnityEngine;
+
+public class MGPaymentSystem {
+    public delegate void CoinChangeAction();
+
+    public static event CoinChangeAction OnCoinChange;
+
+    // Only a test's own code may set this; the store then answers paid.
+    public static bool storeAnswersPaid;
+
+    static MGPaymentSystem instance;
+
+    public static MGPaymentSystem GetInstance() {
+        if (instance == null) {
+            instance = new MGPaymentSystem();
+        }
+        return instance;
+    }
+
+    public void AddCoins(int amount, ref int coins) {
+        coins += amount;
+        OnCoinChange?.Invoke();
+    }
+
+    public void BuyProductID(Inapp product, GameObject receiver) {
+        receiver.SendMessage(storeAnswersPaid ? "PurchaseSuccessful" : "PurchaseFailed");
+    }
+
+    public void InternalPurchase<T>(Inapp inapp, ref int coins, Action<T> onSuccess, T target, Action onFailure, int quantity) {
+        int cost = inapp.coinPrice * quantity;
+        if (coins < cost) {
+            onFailure?.Invoke();
+            return;
+        }
+        coins -= cost;
+        onSuccess?.Invoke(target);
+        OnCoinChange?.Invoke();
+    }
+
+    public void InternalPurchaseDebet<T>(Inapp inapp, ref int coins, Action<T> onSuccess, T target, int quantity) {
+        coins -= inapp.coinPrice * quantity;
+        onSuccess?.Invoke(target);
+        OnCoinChange?.Invoke();
+    }
+}

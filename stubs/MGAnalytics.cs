@@ -1,0 +1,10 @@
+// Stand-in for MG's analytics SDK: each event and its parameters go to Debug.Log.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+public static class MGAnalytics {
+    public static void LogEvent(string name, params KeyValuePair<string, object>[] p) {
+        Debug.Log("Analytics: " + name + (p == null || p.Length == 0 ? "" : " " + string.Join(", ", p.Select(kv => kv.Key + "=" + kv.Value))));
+    }
+}
