@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine: the frame driver (Engine is not Unity: Step, Advance, Reset), Time,
-// and the message dispatch behind the object life cycle.
+// Stand-in for the Unity engine: the frame driver Engine (not Unity), Time, and the message dispatch of the object life cycle.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -30,11 +29,8 @@ namespace UnityEngine {
             }
             if (Time.timeScale > 0f) {
                 Time.inFixed = true;
-                try {
-                    foreach (Component c in Components()) if (c.onEnabled && c.started && !c.dead) Send(c, FixedUpdate);
-                } finally {
-                    Time.inFixed = false;
-                }
+                foreach (Component c in Components()) if (c.onEnabled && c.started && !c.dead) Send(c, FixedUpdate);
+                Time.inFixed = false;
             }
             foreach (Component c in Components()) if (c.onEnabled && c.started && !c.dead) Send(c, Update);
             Coroutine.Pass();

@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine: GameObject, and Prefab (not Unity) that turns a hierarchy built in
-// code into a prefab asset.
+// Stand-in for the Unity engine: GameObject, and Prefab (not Unity) that turns a hierarchy built in code into a prefab asset.
 using System;
 using System.Collections.Generic;
 using System.Linq;

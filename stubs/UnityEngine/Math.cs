@@ -154,14 +154,16 @@ namespace UnityEngine {
         // In 0..360, read back in Unity's z-x-y order.
         public Vector3 eulerAngles {
             get {
-                double m12 = 2.0 * (y * z - w * x);
-                double ax = Math.Asin(Math.Clamp(-m12, -1.0, 1.0)), ay, az;
-                if (Math.Abs(m12) < 0.9999999) {
-                    ay = Math.Atan2(2.0 * (x * z + w * y), 1.0 - 2.0 * (x * x + y * y));
-                    az = Math.Atan2(2.0 * (x * y + w * z), 1.0 - 2.0 * (x * x + z * z));
+                double n = Math.Sqrt((double)x * x + (double)y * y + (double)z * z + (double)w * w);
+                if (n == 0.0) return Vector3.zero;
+                double qx = x / n, qy = y / n, qz = z / n, qw = w / n, m12 = 2.0 * (qy * qz - qw * qx), ax, ay, az = 0.0;
+                if (Math.Abs(m12) < 0.999999) {
+                    ax = Math.Asin(-m12);
+                    ay = Math.Atan2(2.0 * (qx * qz + qw * qy), 1.0 - 2.0 * (qx * qx + qy * qy));
+                    az = Math.Atan2(2.0 * (qx * qy + qw * qz), 1.0 - 2.0 * (qx * qx + qz * qz));
                 } else {
-                    ay = Math.Atan2(-2.0 * (x * z - w * y), 1.0 - 2.0 * (y * y + z * z));
-                    az = 0.0;
+                    ax = m12 < 0 ? Math.PI / 2 : -Math.PI / 2;
+                    ay = Math.Atan2(-2.0 * (qx * qz - qw * qy), 1.0 - 2.0 * (qy * qy + qz * qz));
                 }
                 return new Vector3(Degrees(ax), Degrees(ay), Degrees(az));
             }

@@ -80,7 +80,7 @@ namespace UnityEngine {
             }
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             GameObject clone = CloneTree(src, map);
-            foreach (KeyValuePair<Object, Object> kv in map.ToList()) {
+            foreach (KeyValuePair<Object, Object> kv in map) {
                 if (kv.Key is Component c && !(c is Transform)) {
                     CopyFields(c, kv.Value, map, 0);
                     if (c is Behaviour b) ((Behaviour)kv.Value).on = b.on;

@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine: UnityEngine.SceneManagement, with each scene built by code registered
-// under its name (RegisterScene and GetRootObjects are not Unity).
+// Stand-in for the Unity engine: UnityEngine.SceneManagement, each scene built by code registered under its name.
 using System;
 using System.Collections.Generic;
 using System.Linq;
