@@ -13,14 +13,11 @@ public static class Scenes {
     public static void Register() {
         SceneManager.RegisterScene("Menu", Menu);
         SceneManager.RegisterScene("Game", Game);
-    }
-
-    // Loads a scene; for the Game scene, GameEvents.GameSceneLoaded follows once it is awake.
-    public static void Load(string scene) {
-        SceneManager.LoadScene(scene);
-        if (scene == "Game") {
-            GameEvents.Instance.GameSceneLoaded();
-        }
+        SceneManager.sceneLoaded += (scene, mode) => {
+            if (scene.name == "Game") {
+                GameEvents.Instance.GameSceneLoaded();
+            }
+        };
     }
 
     static void Menu() {
@@ -39,7 +36,7 @@ public static class Scenes {
         // What the menu's missing script does: a usable or new profile plays, a broken one asks for a restore point.
         Btn(menu.transform, "Play", () => {
             if (lp.Load()) {
-                Load("Game");
+                SceneManager.LoadScene("Game");
             } else {
                 pm.Open(rp);
             }

@@ -159,6 +159,10 @@ public class PasMission
         Profile profile = Singleton<GameController>.Instance.currentProfile;
         profile.profileData.coins += GetProfit();
         Singleton<GameEvents>.Instance.PasMissionCompleted(this);
+        // The first mission done, the next Missions list is built from every route.
+        if (PlayerPrefs.GetInt("FirstPasMission") == 2) {
+            PlayerPrefs.SetInt("FirstPasMission", 3);
+        }
         if (PanelsManager.Instance != null) {
             PanelsManager.Instance.Open(PanelsManager.Instance.GetPanelById("PasMissionCompleted"), new Dictionary<string, object> { { "misja", this } });
         }

@@ -217,7 +217,7 @@ public class Profiles {
     /// </summary>
     public static void  DeleteProfile() {
         string profileId = PlayerPrefs.GetString("SlotId");
-        if (profileId != null) {
+        if (!string.IsNullOrEmpty(profileId)) {
             PlayerPrefs.DeleteKey("SlotId");
             if (PlayerPrefs.HasKey("profilesIDs") && PlayerPrefs.GetString("profilesIDs").Length > 0) {
                 List<string> pIDs = PlayerPrefs.GetString("profilesIDs").Split(delimiter).ToList();

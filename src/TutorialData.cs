@@ -79,7 +79,7 @@ public class TutorialData : ScriptableObject
         {
             if (String.IsNullOrEmpty(finishedPPKey))
             {
-                finishedPPKey = "tutorial_step_" + id + "_displayed";
+                finishedPPKey = "tutorial_step_" + id + "_finished";
             }
 
 
@@ -89,7 +89,7 @@ public class TutorialData : ScriptableObject
         {
             if (String.IsNullOrEmpty(finishedPPKey))
             {
-                finishedPPKey = "tutorial_step_" + id + "_displayed";
+                finishedPPKey = "tutorial_step_" + id + "_finished";
             }
 
             PlayerPrefs.SetInt(finishedPPKey, value ? 1 : 0);

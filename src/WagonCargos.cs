@@ -58,7 +58,7 @@ public class WagonCargos: MonoBehaviour
         {
             float lowAmountCargoPosition = singleCargo.lowAmountCargoPosition; 
 
-            cargoParentGO.transform.GetChild(0).localPosition = new Vector3(0, MathUtils.Ramp(10, 100, lowAmountCargoPosition, 0, percent), 0); 
+            cargo.transform.localPosition = new Vector3(0, MathUtils.Ramp(10, 100, lowAmountCargoPosition, 0, percent), 0); 
 
         }
        

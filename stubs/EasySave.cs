@@ -11,15 +11,9 @@ public class ES2InvalidDataException : Exception {
 
 public static class MGFile {
     // One file holds one value, so the "?tag=..." part of a key is dropped.
-    static string FilePath(string key, string folder = null) {
-        key = key ?? "";
+    static string FilePath(string key, string folder = "") {
         int q = key.IndexOf('?');
-        string root = Path.GetFullPath(folder == null ? Application.persistentDataPath : Path.Combine(Application.persistentDataPath, folder));
-        string path = Path.GetFullPath(Path.Combine(root, q < 0 ? key : key.Substring(0, q)));
-        if (!path.StartsWith(root.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar)) {
-            throw new ArgumentException("MGFile: key outside the data folder: '" + key + "'");
-        }
-        return path;
+        return Path.Combine(Application.persistentDataPath, folder, q < 0 ? key : key.Substring(0, q));
     }
 
     static void Write(object obj, string path) {
@@ -64,13 +58,7 @@ public static class MGFile {
     }
 
     public static void EasyDelete(string path) {
-        string full;
-        try {
-            full = FilePath(path);
-        } catch (ArgumentException e) {
-            Debug.LogError(e.Message);
-            return;
-        }
+        string full = FilePath(path);
         if (Directory.Exists(full)) {
             Directory.Delete(full, true);
         } else if (File.Exists(full)) {
@@ -84,14 +72,6 @@ public static class MGFile {
 
     public static T EasyLoadCloud<T>(string key) {
         string path = FilePath(key, "cloud");
-        if (!File.Exists(path)) {
-            return default(T);
-        }
-        try {
-            return Read<T>(path);
-        } catch (ES2InvalidDataException e) {
-            Debug.LogError(e.Message);
-            return default(T);
-        }
+        return File.Exists(path) ? Read<T>(path) : default(T);
     }
 }

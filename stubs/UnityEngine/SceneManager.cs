@@ -3,7 +3,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+using UnityEngine.Events;
+
 namespace UnityEngine.SceneManagement {
+    public enum LoadSceneMode { Single, Additive }
+
     public struct Scene {
         public string name { get; internal set; }
     }
@@ -12,19 +16,22 @@ namespace UnityEngine.SceneManagement {
         static readonly Dictionary<string, Action> builders = new Dictionary<string, Action>();
         static string active = "";
 
+        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
+
         public static void RegisterScene(string name, Action build) { builders[name] = build; }
 
-        // Destroys every root not kept by DontDestroyOnLoad (now), then builds the scene; Awake and
+        // Destroys every root not kept by DontDestroyOnLoad (now, the newest first), then builds the scene; Awake and
         // OnEnable run on what the builder made once it returns.
         public static void LoadScene(string sceneName) {
             if (!builders.TryGetValue(sceneName, out Action build)) {
                 Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been registered");
                 return;
             }
-            foreach (GameObject g in GetRootObjects()) if (!g.ddol) Engine.DestroyNow(g);
+            foreach (GameObject g in GetRootObjects().Reverse()) if (!g.ddol) Engine.DestroyNow(g);
             Engine.live.RemoveAll(o => o.dead);
             active = sceneName;
             Engine.Build(build);
+            if (sceneLoaded != null) sceneLoaded(GetActiveScene(), LoadSceneMode.Single);
         }
 
         public static Scene GetActiveScene() { return new Scene { name = active }; }
