@@ -98,6 +98,7 @@ public static class Scenes {
         npc.femalePrefabs = new List<GameObject> { Passenger("Woman") };
         npc.maleTextures = new List<Texture> { new Texture2D(1, 1) };
         npc.femaleTextures = new List<Texture> { new Texture2D(1, 1) };
+        npc.maleShirtMaxRandomX = npc.malePantsMaxRandomZ = npc.femaleShirtMaxRandomX = npc.femalePantsMaxRandomZ = 3;
         Transform map = Go("Map").transform;
         foreach (MissionPointObject p in gc.missionPointList) {
             Marker(map, p.pointName, p.position).freightMissionPointSO = p;
@@ -149,6 +150,13 @@ public static class Scenes {
         pause.modalButtonWithPricePrefab = priced;
         pause.modalCancelButtonPrefab = gray;
         Fill(pause);
+        // Each kind's widgets sit in its container, so the one hidden hides them too.
+        foreach (Component c in new Component[] { pause.contentPasMissionSchedule, pause.missionSchedule, pause.scrollRectSchedule, pause.pasDistanceProgressPercent, pause.pasDistanceProgressSlider }) {
+            c.transform.SetParent(pause.pasMissionContainer, false);
+        }
+        foreach (Component c in new Component[] { pause.dropdownContent, pause.destinationUI, pause.cargoUI, pause.distanceUI, pause.freightDistanceProgressPercent, pause.freightDistanceProgressSlider, pause.timeLeftUI, pause.freightDropdownLabelUI }) {
+            c.transform.SetParent(pause.freightMissionsContainer, false);
+        }
         Btn(pause.transform, "Resume", pause.ResumeGame);
         Btn(pause.transform, "Cancel", pause.ClickCancel);
         Btn(pause.transform, "Menu", pause.GoToMenu);
@@ -217,22 +225,31 @@ public static class Scenes {
         w.squadButtScrollRect = Go("SquadArrows", w.transform).AddComponent<HorizontalButtScrollRect>();
         Fill(w);
         w.squadButtScrollRect.scrollRect = w.squadScrollRect;
-        w.locosFixAllEnginesButton.onClick.AddListener(w.LocosFixAllEnginesClick);
-        w.locosFixAllBrakesButton.onClick.AddListener(w.LocosFixAllBrakesClick);
-        w.locosRefuelAllButton.onClick.AddListener(w.LocosRefuelAllClick);
-        w.wagonsFixAllBrakesButton.onClick.AddListener(w.WagonsFixAllBrakesClick);
-        w.onMapFixAllEnginesButton.onClick.AddListener(w.OnMapFixAllEnginesClick);
-        w.onMapFixAllBrakesButton.onClick.AddListener(w.OnMapFixAllBrakesClick);
-        w.onMapRefuelAllButton.onClick.AddListener(w.OnMapRefuelAllClick);
-        Btn(w.transform, "Edit", w.EditClick);
-        Btn(w.transform, "Back", w.CancelOrBackClick);
-        Btn(w.transform, "Save", w.SaveClick);
+        // Each price sits on its button and hides with it; fixing and refuelling are the garage's (view
+        // mode), not the editor's. Only the editor's Back may cancel: the garage keeps no snapshot.
+        bool view = id == "SquadGarage";
+        var fixAll = new (Button b, Text price, UnityAction click)[] {
+            (w.locosFixAllEnginesButton, w.locosFixAllEnginesPrice, w.LocosFixAllEnginesClick),
+            (w.locosFixAllBrakesButton, w.locosFixAllBrakesPrice, w.LocosFixAllBrakesClick),
+            (w.locosRefuelAllButton, w.locosRefuelAllPrice, w.LocosRefuelAllClick),
+            (w.wagonsFixAllBrakesButton, w.wagonsFixAllBrakesPrice, w.WagonsFixAllBrakesClick),
+            (w.onMapFixAllEnginesButton, w.onMapFixAllEnginesPrice, w.OnMapFixAllEnginesClick),
+            (w.onMapFixAllBrakesButton, w.onMapFixAllBrakesPrice, w.OnMapFixAllBrakesClick),
+            (w.onMapRefuelAllButton, w.onMapRefuelAllPrice, w.OnMapRefuelAllClick) };
+        foreach (var f in fixAll) {
+            f.b.onClick.AddListener(f.click);
+            f.price.transform.SetParent(f.b.transform, false);
+            f.b.gameObject.SetActive(view);
+        }
+        Btn(w.transform, view ? "Edit" : "Save", view ? w.EditClick : w.SaveClick);
+        Btn(w.transform, "Back", view ? pm.Back : w.CancelOrBackClick);
         Btn(w.transform, "Ride", w.Ride);
         return w;
     }
 
     // The platform placed at the current stop (PasMission.SelectPlatform), with the passengers' walkways:
-    // coming Spawner -> Walk -> Wait (loops until the doors open, then leads to Doors) -> Door1/Door2 (End);
+    // coming Spawner -> Paths (WalkA or WalkB) -> Gate (one at a time) -> Wait (loops until the doors open,
+    // then leads to Doors) -> the nearest of Door1/Door2 (End);
     // leaving: Doors is also where they appear, then the nearest Leave -> Exit (End).
     static GameObject Platform() {
         GameObject go = new GameObject("Platform");
@@ -242,7 +259,8 @@ public static class Scenes {
         HumanWayPoint wait = Way(t, "Wait", WP.Regular, 7, -10);
         wait.register = HumanWayPoint.Register.AsFirstComingWaypoint;
         wait.nextWayPoints.Add(wait.gameObject);
-        Way(t, "Spawner", WP.Spawner, 20, -10, Way(t, "Walk", WP.Regular, 12, -10, wait));
+        HumanWayPoint gate = Way(t, "Gate", WP.Sequencer, 9, -10, wait);
+        Way(t, "Spawner", WP.Spawner, 20, -10, Way(t, "Paths", WP.RandomContainer, 20, -10, Way(t, "WalkA", WP.Regular, 14, -9, gate), Way(t, "WalkB", WP.Regular, 14, -11, gate)));
         Way(t, "Leave", WP.Regular, 7, -25, Way(t, "Exit", WP.End, 20, -25)).register = HumanWayPoint.Register.AsFirstLevingWaypoint;
         Prefab.Mark(go);
         return go;

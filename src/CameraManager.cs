@@ -8,12 +8,6 @@ public class CameraManager : MonoBehaviour {
         Instance = this;
     }
 
-    void OnDestroy() {
-        if (Instance == this) {
-            Instance = null;
-        }
-    }
-
     void OnEnable() {
         TrainEvents.OnPlayerTrainSpawn += AttachToTrain;
     }
@@ -24,8 +18,6 @@ public class CameraManager : MonoBehaviour {
 
     // The camera follows the train by riding on its main loco, keeping its world placement.
     void AttachToTrain(TrainSquad trainSquad) {
-        if (mainCamera != null && trainSquad.GetMainLoco != null) {
-            mainCamera.transform.SetParent(trainSquad.GetMainLoco.Body.transform);
-        }
+        mainCamera.transform.SetParent(trainSquad.GetMainLoco.Body.transform);
     }
 }

@@ -2,12 +2,9 @@ using UnityEngine;
 
 // Values live in PlayerPrefs, so they persist and are read fresh on every call.
 public class GameSettings {
-    static GameSettings instance;
+    static readonly GameSettings instance = new GameSettings();
 
     public static GameSettings GetInstance() {
-        if (instance == null) {
-            instance = new GameSettings();
-        }
         return instance;
     }
 
@@ -29,8 +26,8 @@ public class GameSettings {
         PlayerPrefs.Save();
     }
 
-    // "km" or "miles"; there is no units control in this code, the value is read as stored.
+    // "km" or "miles"; no control in this code sets it, so it is read as stored.
     public string GetUnits() {
-        return PlayerPrefs.HasKey("Units") ? PlayerPrefs.GetString("Units") : "km";
+        return PlayerPrefs.GetString("Units", "km");
     }
 }

@@ -2,25 +2,15 @@ using Jalnovio;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
-// A place before (begin) or after the train in edit mode; it takes the picked vehicle.
-public class GarageSlot : MonoBehaviour, IDropHandler, IPointerClickHandler
+// A place before (begin) or after the train in edit mode; a click puts the picked vehicle there.
+public class GarageSlot : MonoBehaviour, IPointerClickHandler
 {
     public bool begin;
 
-    public void OnDrop(PointerEventData eventData)
-    {
-        Connect();
-    }
-
     public void OnPointerClick(PointerEventData eventData)
     {
-        Connect();
-    }
-
-    public void Connect()
-    {
         UIWorkshop garage = GetComponentInParent<UIWorkshop>();
-        if (garage == null || garage.draggedItem == null)
+        if (garage.draggedItem == null)
         {
             return;
         }
@@ -33,14 +23,7 @@ public class GarageSlot : MonoBehaviour, IDropHandler, IPointerClickHandler
         {
             squad.playerRailVehicles.Remove(vehicle);
         }
-        if (begin)
-        {
-            profile.playerSquad.playerRailVehicles.Insert(0, vehicle);
-        }
-        else
-        {
-            profile.playerSquad.playerRailVehicles.Add(vehicle);
-        }
+        profile.playerSquad.playerRailVehicles.Insert(begin ? 0 : profile.playerSquad.playerRailVehicles.Count, vehicle);
         profile.playerSquad.squadChanged = true;
         garage.OnlyRefresh();
         Profiles.GetInstance().SaveProfile(profile, Profiles.SaveType.AUTOSAVE);

@@ -6,5 +6,4 @@ public class Inapp : ScriptableObject
     public string packName;
     public int coinPrice;
     public string formatedPrice;
-    public string productId;
 }

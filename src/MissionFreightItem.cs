@@ -14,18 +14,11 @@ public class MissionFreightItem : MonoBehaviour
 
     public void Build()
     {
-        SetText(productUI, freightMission.product.productName);
-        SetText(sourceUI, freightMission.GetSourceStationName());
-        SetText(destinationUI, freightMission.GetDestinationStationName());
-        SetText(profitUI, freightMission.GetProfit().ToString());
-        SetText(distanceUI, freightMission.GetFormattedDistanceToFreightStationInKM());
+        productUI.text = freightMission.product.productName;
+        sourceUI.text = freightMission.GetSourceStationName();
+        destinationUI.text = freightMission.GetDestinationStationName();
+        profitUI.text = freightMission.GetProfit().ToString();
+        distanceUI.text = freightMission.GetFormattedDistanceToFreightStationInKM();
         toggle.onValueChanged.AddListener(isOn => panel.FreigtMissionClick(isOn ? freightMission : null));
-    }
-
-    static void SetText(Text text, string value)
-    {
-        if (text != null) {
-            text.text = value;
-        }
     }
 }

@@ -11,28 +11,24 @@ public class MissionPointObject : ScriptableObject, IMissionPointObject
     [NonSerialized]
     public List<MissionSlot> slots = new List<MissionSlot>();
 
-    // One offer per other freight point and product of the freight wagon models; offers already
-    // listed stay, picked ones (no longer Offered) are dropped.
+    // One offer per other freight point and product of the freight wagon models, except those the
+    // player is running from here; offers already listed stay.
     public void CheckJobs()
     {
-        if (slots == null) {
-            slots = new List<MissionSlot>();
-        }
         GameController gc = Singleton<GameController>.Instance;
-        List<MissionSlot> current = gc.currentProfile != null ? gc.currentProfile.CurrentMissions : new List<MissionSlot>();
-        slots.RemoveAll(s => s.missionState != MissionSlot.MissionState.Offered || current.Exists(c => c == s || c.id == s.id));
+        List<MissionSlot> current = gc.currentProfile.CurrentMissions;
         foreach (MissionPointObject target in gc.missionPointList) {
-            if (target == null || target == this) {
+            if (target == this) {
                 continue;
             }
             float km = Vector3.Distance(position, target.position) / 1000f;
-            foreach (RailVehicleObject model in gc.wagonList) {
-                WagonObject wagon = model as WagonObject;
-                if (wagon == null || wagon.products == null) {
+            foreach (WagonObject wagon in gc.wagonList) {
+                if (wagon.products == null) {
                     continue;
                 }
                 foreach (ProductObject product in wagon.products) {
-                    if (product == null || slots.Exists(s => s.destination == target && s.product == product)) {
+                    Predicate<MissionSlot> same = s => s.missionPoint == this && s.destination == target && s.product == product;
+                    if (slots.Exists(same) || current.Exists(same)) {
                         continue;
                     }
                     MissionSlot slot = new MissionSlot();

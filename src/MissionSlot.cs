@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using Jalnovio;
 
@@ -25,36 +24,25 @@ public class MissionSlot
 
     static int lastId;
 
+    static Profile CurrentProfile { get { return Singleton<GameController>.Instance.currentProfile; } }
+
     // Grows past every id in the current profile, so a loaded save never gets a duplicate.
     public static int NextId()
     {
-        Profile profile = CurrentProfile();
-        if (profile != null) {
-            foreach (MissionSlot slot in profile.CurrentMissions) {
-                lastId = Math.Max(lastId, slot.id);
-            }
+        foreach (MissionSlot slot in CurrentProfile.CurrentMissions) {
+            lastId = Math.Max(lastId, slot.id);
         }
         return ++lastId;
     }
 
-    static Profile CurrentProfile()
-    {
-        GameController gc = Singleton<GameController>.Instance;
-        return gc != null ? gc.currentProfile : null;
-    }
-
     public int GetProfit()
     {
-        PerksManager perks = Singleton<PerksManager>.Instance;
-        float factor = perks != null && product != null ? perks.GetProductBonusFactor(product) : 1f;
-        return Mathf.RoundToInt(profit * factor);
+        return Mathf.RoundToInt(profit * Singleton<PerksManager>.Instance.GetProductBonusFactor(product));
     }
 
     public int GetPenalty()
     {
-        PerksManager perks = Singleton<PerksManager>.Instance;
-        float factor = perks != null ? perks.GetFinesFactor() : 1f;
-        return Mathf.Max(0, Mathf.RoundToInt(profit * 0.25f * factor));
+        return Mathf.RoundToInt(profit * 0.25f * Singleton<PerksManager>.Instance.GetFinesFactor());
     }
 
     public string GetFormattedDistanceToFreightStationInKM()
@@ -64,66 +52,41 @@ public class MissionSlot
 
     public string GetSourceStationName()
     {
-        return missionPoint != null ? missionPoint.pointName : string.Empty;
+        return missionPoint.pointName;
     }
 
     public string GetDestinationStationName()
     {
-        return destination != null ? destination.pointName : string.Empty;
+        return destination.pointName;
     }
 
     public string GetFormattedMissionInfo()
     {
-        return (product != null ? product.productName : "?") + ": " + GetSourceStationName() + " - " + GetDestinationStationName();
+        return product.productName + ": " + GetSourceStationName() + " - " + GetDestinationStationName();
     }
 
-    // Share of the way from the source track to the destination track, projected on the straight
-    // line between them; 0 until the cargo is loaded or when there is no train.
+    // Share of the way from the source track to the destination track, the main loco projected on
+    // the straight line between them; 0 until the cargo is loaded.
     public float GetDistanceProgress()
     {
-        GameController gc = Singleton<GameController>.Instance;
-        if (missionState != MissionState.TrainLoaded || gc == null || gc.CurrentTrainSquad == null || TracksManager.Instance == null) {
+        if (missionState != MissionState.TrainLoaded) {
             return 0;
         }
-        GameObject source = TracksManager.Instance.GetSourceTrackAtPoint(this);
-        GameObject target = TracksManager.Instance.GetDestinationTrackAtPoint(this);
-        if (source == null || target == null) {
-            return 0;
-        }
-        TrainSquad squad = gc.CurrentTrainSquad;
-        Vector3 train = squad.GetMainLoco != null ? squad.GetMainLoco.Body.transform.position : squad.transform.position;
-        Vector3 way = target.transform.position - source.transform.position;
-        if (way.sqrMagnitude < 0.0001f) {
-            return 1;
-        }
-        return Mathf.Clamp01(Vector3.Dot(train - source.transform.position, way) / way.sqrMagnitude);
+        Vector3 source = TracksManager.Instance.GetSourceTrackAtPoint(this).transform.position;
+        Vector3 way = TracksManager.Instance.GetDestinationTrackAtPoint(this).transform.position - source;
+        Vector3 train = Singleton<GameController>.Instance.CurrentTrainSquad.GetMainLoco.Body.transform.position;
+        return Mathf.Clamp01(Vector3.Dot(train - source, way) / way.sqrMagnitude);
     }
 
-    // anyOwned: any wagon the player owns counts; false: only the wagons of the current train.
+    // Only called with true: any freight wagon the player owns that can carry the product counts.
     public bool DoesPlayerHaveWagonsForMission(bool anyOwned)
     {
-        Profile profile = CurrentProfile();
-        if (profile == null || product == null) {
-            return false;
-        }
-        List<PlayerRailVehicle> vehicles = anyOwned ? profile.playerWagons : profile.playerSquad.playerRailVehicles;
-        foreach (PlayerRailVehicle vehicle in vehicles) {
-            WagonObject model = vehicle.railVehicleSO as WagonObject;
-            if (vehicle.IsFreightWagon() && model != null && model.products != null && model.products.Contains(product)) {
-                return true;
-            }
-        }
-        return false;
+        return CurrentProfile.playerWagons.Exists(v => v.IsFreightWagon() && ((WagonObject)v.railVehicleSO).products.Contains(product));
     }
 
     public void CancelMission()
     {
-        Profile profile = CurrentProfile();
-        if (profile == null) {
-            Debug.LogError("CancelMission: currentProfile = null");
-            return;
-        }
-        profile.profileData.coins -= GetPenalty();
+        CurrentProfile.profileData.coins -= GetPenalty();
         Debug.Log("Freight mission " + id + " cancelled");
         Finish();
     }
@@ -132,24 +95,19 @@ public class MissionSlot
     // CurrentMissions, moves the selection to a remaining job and saves.
     public void Finish()
     {
-        Profile profile = CurrentProfile();
-        if (TracksManager.Instance != null) {
-            GameObject track = TracksManager.Instance.GetSourceTrackAtPoint(this);
-            TrainStartMissionPoint start = track != null ? track.GetComponent<TrainStartMissionPoint>() : null;
-            if (start != null && start.missionSlot == this) {
-                start.missionSlot = null;
-            }
-            track = TracksManager.Instance.GetDestinationTrackAtPoint(this);
-            TrainEndMissionPoint end = track != null ? track.GetComponent<TrainEndMissionPoint>() : null;
-            if (end != null && end.missionSlot == this) {
-                end.missionSlot = null;
-            }
+        Profile profile = CurrentProfile;
+        TrainStartMissionPoint start = TracksManager.Instance.GetSourceTrackAtPoint(this).GetComponent<TrainStartMissionPoint>();
+        if (start.missionSlot == this) {
+            start.missionSlot = null;
         }
-        GameController gc = Singleton<GameController>.Instance;
-        if (gc != null && gc.CurrentTrainSquad != null) {
-            foreach (TrainWagonMissionSlot wagon in gc.CurrentTrainSquad.GetComponentsInChildren<TrainWagonMissionSlot>()) {
-                PlayerWagon playerWagon = wagon.playerVehicle as PlayerWagon;
-                if (wagon.missionSlot == this || (playerWagon != null && playerWagon.mission == this)) {
+        TrainEndMissionPoint end = TracksManager.Instance.GetDestinationTrackAtPoint(this).GetComponent<TrainEndMissionPoint>();
+        if (end.missionSlot == this) {
+            end.missionSlot = null;
+        }
+        TrainSquad train = Singleton<GameController>.Instance.CurrentTrainSquad;
+        if (train != null) {
+            foreach (TrainWagonMissionSlot wagon in train.GetComponentsInChildren<TrainWagonMissionSlot>()) {
+                if (wagon.missionSlot == this) {
                     wagon.missionSlot = null;
                     WagonCargos cargos = wagon.GetComponent<WagonCargos>();
                     if (cargos != null) {
@@ -158,17 +116,14 @@ public class MissionSlot
                 }
             }
         }
-        if (profile == null) {
-            return;
-        }
         foreach (PlayerRailVehicle vehicle in profile.playerWagons) {
-            PlayerWagon playerWagon = vehicle as PlayerWagon;
-            if (playerWagon != null && playerWagon.mission == this) {
-                playerWagon.mission = null;
+            PlayerWagon wagon = (PlayerWagon)vehicle;
+            if (wagon.mission == this) {
+                wagon.mission = null;
             }
         }
         profile.CurrentMissions.Remove(this);
-        if (profile.selectedFreightMissionID == id || !profile.CurrentMissions.Exists(m => m.id == profile.selectedFreightMissionID)) {
+        if (!profile.CurrentMissions.Exists(m => m.id == profile.selectedFreightMissionID)) {
             profile.selectedFreightMissionID = profile.CurrentMissions.Count > 0 ? profile.CurrentMissions[0].id : -1;
         }
         Profiles.GetInstance().SaveProfile(profile, Profiles.SaveType.AUTOSAVE);

@@ -18,8 +18,5 @@ public class PasJobsSingleMission : MonoBehaviour
         profitUI.text = mission.GetProfit().ToString();
         distanceUI.text = ((int)(mission.GetTotalMissionDistance() / 1000f)).ToString() + " km";
         toggle.onValueChanged.AddListener(isOn => { if (isOn) uiPasJobs.DisplaySchedule(mission); });
-        if (selected) {
-            toggle.isOn = true;
-        }
     }
 }

@@ -12,11 +12,13 @@ public class PasMission
     public float comfort = 100;
     public int timeFromBegin;
     public int currentElementIndex;
+    // Every platform placed in this run: its passengers may still walk its waypoints after the train left.
     [NonSerialized]
-    GameObject platformTrigger;
+    List<GameObject> platforms = new List<GameObject>();
     [NonSerialized]
     bool passengersSpawned;
-    // After a departure the next stop's passengers wait until the loco has left the old station's trigger.
+    // Set when the doors close with the loco still in the old station's trigger: the next stop's
+    // passengers wait until it has left.
     [NonSerialized]
     bool departing;
 
@@ -36,8 +38,8 @@ public class PasMission
         for (int i = 0; i <= last; i++) {
             PasMissionElement e = new PasMissionElement();
             e.station = route.stations[i];
-            e.distance = i > 0 && i < route.distances.Count ? route.distances[i] : 0;
-            e.scheduledTime = i < route.times.Count ? route.times[i] : 0;
+            e.distance = route.distances[i];
+            e.scheduledTime = route.times[i];
             e.passengersIn = i < last ? route.passengers : 0;
             e.passengersOut = i > 0 ? route.passengers : 0;
             missionElements.Add(e);
@@ -45,7 +47,8 @@ public class PasMission
         currentElementIndex = 0;
         timeFromBegin = 0;
         comfort = 100;
-        RemoveTrigger();
+        platforms.ForEach(UnityEngine.Object.Destroy);
+        platforms.Clear();
         SetRelativeDistances();
     }
 
@@ -56,7 +59,7 @@ public class PasMission
 
     GameObject StationGO(PasMissionElement e)
     {
-        if (e.stationGO == null && TrainStationPassengersManager.Instance != null) {
+        if (e.stationGO == null) {
             e.stationGO = TrainStationPassengersManager.Instance.GetStationGO(e.station);
         }
         return e.stationGO;
@@ -64,69 +67,45 @@ public class PasMission
 
     public void SetStationsGO()
     {
-        foreach (PasMissionElement e in missionElements) {
-            StationGO(e);
-        }
-    }
-
-    void RemoveTrigger()
-    {
-        if (platformTrigger != null) {
-            UnityEngine.Object.Destroy(platformTrigger);
-        }
-        platformTrigger = null;
+        missionElements.ForEach(e => StationGO(e));
     }
 
     public void SelectPlatform()
     {
-        RemoveTrigger();
-        passengersSpawned = departing = false;
-        TrainStationPassengersManager tspm = TrainStationPassengersManager.Instance;
-        GameObject station = StationGO(Current);
-        if (station == null) {
-            return;
-        }
-        if (tspm.pasStationTriggerPrefab == null) {
-            Debug.LogError("SelectPlatform: no pasStationTriggerPrefab");
-            return;
-        }
-        platformTrigger = UnityEngine.Object.Instantiate(tspm.pasStationTriggerPrefab, station.transform.position, station.transform.rotation, station.transform);
+        passengersSpawned = false;
+        Transform station = StationGO(Current).transform;
+        platforms.Add(UnityEngine.Object.Instantiate(TrainStationPassengersManager.Instance.pasStationTriggerPrefab, station.position, station.rotation, station));
     }
 
     // Spawns the stop's passengers once, the first time it runs with the loco in the station trigger.
     public void PlatformActivator()
     {
         TrainStationPassengersManager tspm = TrainStationPassengersManager.Instance;
-        if (tspm != null && !tspm.locoInTrigger) {
-            departing = false;
-        }
-        if (passengersSpawned || departing || tspm == null || !tspm.locoInTrigger || NPCSpawner.Instance == null) {
+        if (passengersSpawned || departing || !tspm.locoInTrigger) {
             return;
         }
         passengersSpawned = true;
         PasMissionElement e = Current;
-        GameObject station = StationGO(e);
-        List<HumanWayPoint> spawners = station == null ? new List<HumanWayPoint>()
-            : station.GetComponentsInChildren<HumanWayPoint>().Where(w => w.wayPointType == HumanWayPoint.WayPointType.Spawner).ToList();
-        for (int i = 0; i < e.passengersIn && spawners.Count > 0; i++) {
+        Transform platform = platforms.Last().transform;
+        List<HumanWayPoint> spawners = StationGO(e).GetComponentsInChildren<HumanWayPoint>().Where(w => w.wayPointType == HumanWayPoint.WayPointType.Spawner).ToList();
+        for (int i = 0; i < e.passengersIn; i++) {
             HumanWayPoint spawner = spawners[i % spawners.Count];
-            SpawnPassenger(spawner.transform, HumanUI.PassengerType.coming, spawner.GetNextWayPoint());
+            SpawnPassenger(spawner.transform, platform, HumanUI.PassengerType.coming, spawner.GetNextWayPoint());
         }
-        GameObject coming = tspm.ComingPassengerWayPointsContainer;
-        for (int i = 0; i < e.passengersOut && coming != null; i++) {
-            if (SpawnPassenger(coming.transform, HumanUI.PassengerType.leaving, null)) {
+        for (int i = 0; i < e.passengersOut; i++) {
+            if (SpawnPassenger(tspm.ComingPassengerWayPointsContainer.transform, platform, HumanUI.PassengerType.leaving, null)) {
                 tspm.RegisterLeavingPassenger();
             }
         }
     }
 
-    bool SpawnPassenger(Transform at, HumanUI.PassengerType type, GameObject waypoint)
+    bool SpawnPassenger(Transform at, Transform platform, HumanUI.PassengerType type, GameObject waypoint)
     {
-        GameObject npc = NPCSpawner.Instance.InstantiateNPC(at.position, at.rotation);
-        HumanUI human = npc == null ? null : npc.GetComponent<HumanUI>();
-        if (human == null) {
+        GameObject npc = NPCSpawner.Instance.InstantiateNPC(at.position, at.rotation, platform);
+        if (npc == null) {
             return false;
         }
+        HumanUI human = npc.GetComponent<HumanUI>();
         human.passengerType = type;
         human.waypoint = waypoint;
         return true;
@@ -145,27 +124,25 @@ public class PasMission
 
     public void NextMissionElement()
     {
+        Profile profile = Singleton<GameController>.Instance.currentProfile;
         if (currentElementIndex < missionElements.Count - 1) {
             currentElementIndex++;
             Singleton<GameEvents>.Instance.PasMissionElementChange(this);
             SelectPlatform();
-            if (TrainStationPassengersManager.Instance != null && TrainStationPassengersManager.Instance.locoInTrigger) {
+            if (TrainStationPassengersManager.Instance.locoInTrigger) {
                 departing = true;
                 TrainEvents.OnLocoExitStationTrigger -= LocoLeftStation;
                 TrainEvents.OnLocoExitStationTrigger += LocoLeftStation;
             }
             return;
         }
-        Profile profile = Singleton<GameController>.Instance.currentProfile;
         profile.profileData.coins += GetProfit();
         Singleton<GameEvents>.Instance.PasMissionCompleted(this);
         // The first mission done, the next Missions list is built from every route.
         if (PlayerPrefs.GetInt("FirstPasMission") == 2) {
             PlayerPrefs.SetInt("FirstPasMission", 3);
         }
-        if (PanelsManager.Instance != null) {
-            PanelsManager.Instance.Open(PanelsManager.Instance.GetPanelById("PasMissionCompleted"), new Dictionary<string, object> { { "misja", this } });
-        }
+        PanelsManager.Instance.Open(PanelsManager.Instance.GetPanelById("PasMissionCompleted"), new Dictionary<string, object> { { "misja", this } });
         Release(profile);
     }
 
@@ -187,7 +164,7 @@ public class PasMission
     void Release(Profile profile)
     {
         profile.currentPasMission = null;
-        foreach (PlayerWagon wagon in profile.playerWagons.Concat(profile.playerSquad.playerRailVehicles).OfType<PlayerWagon>()) {
+        foreach (PlayerWagon wagon in profile.playerWagons.OfType<PlayerWagon>()) {
             wagon.pasMission = null;
         }
         Init();
@@ -201,7 +178,7 @@ public class PasMission
 
     public PasMissionPointObject GetFirstMissionPointSO()
     {
-        return missionElements.Count > 0 ? missionElements[0].station : null;
+        return missionElements[0].station;
     }
 
     public string GetFirstSationName()
@@ -211,7 +188,7 @@ public class PasMission
 
     public string GetLastSationName()
     {
-        return missionElements[missionElements.Count - 1].station.stationName;
+        return missionElements.Last().station.stationName;
     }
 
     public float GetTotalMissionDistance()
@@ -221,8 +198,7 @@ public class PasMission
 
     public int GetProfit()
     {
-        PerksManager perks = Singleton<PerksManager>.Instance;
-        return Mathf.RoundToInt(route.profit * (perks != null ? perks.GetPassengerBonusFactor() : 1f));
+        return Mathf.RoundToInt(route.profit * Singleton<PerksManager>.Instance.GetPassengerBonusFactor());
     }
 
     public int GetTotalMissionLate()
@@ -233,14 +209,13 @@ public class PasMission
     // Distance from the start to the last station reached (the first one counts as reached).
     float CoveredDistance()
     {
-        int passed = currentElementIndex - (missionElements.Count > 0 && Current.reached ? 0 : 1);
+        int passed = currentElementIndex - (Current.reached ? 0 : 1);
         return missionElements.Take(passed + 1).Sum(e => e.distance);
     }
 
     public float GetDistanceProgress()
     {
-        float total = GetTotalMissionDistance();
-        return total > 0 ? Mathf.Clamp01(CoveredDistance() / total) : 0;
+        return Mathf.Clamp01(CoveredDistance() / GetTotalMissionDistance());
     }
 
     // Distance of each station from the last station reached; negative for the ones behind.
@@ -258,8 +233,7 @@ public class PasMission
         if (IsFirstStation()) {
             return 0;
         }
-        PerksManager perks = Singleton<PerksManager>.Instance;
-        return Mathf.RoundToInt(route.profit * 0.25f * (perks != null ? perks.GetFinesFactor() : 1f));
+        return Mathf.RoundToInt(route.profit * 0.25f * Singleton<PerksManager>.Instance.GetFinesFactor());
     }
 
     public bool DoesPlayerHaveWagons()

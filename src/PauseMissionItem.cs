@@ -10,12 +10,7 @@ public class PauseMissionItem : MonoBehaviour
 
     public void Build()
     {
-        if (label != null) {
-            label.text = freightMission.GetFormattedMissionInfo();
-        }
-        if (button == null) {
-            button = GetComponent<Button>();
-        }
+        label.text = freightMission.GetFormattedMissionInfo();
         button.onClick.AddListener(() => panel.ClickItem(this));
     }
 }

@@ -10,21 +10,18 @@ public class PerkItem : MonoBehaviour
     public Text levelLabel;
     public Button addButton;
 
-    bool wired;
+    void Awake()
+    {
+        addButton.onClick.AddListener(AddPointClick);
+    }
 
     public void Build()
     {
-        if (!wired)
-        {
-            wired = true;
-            addButton.onClick.AddListener(AddPointClick);
-        }
         perkNameLabel.text = perkSO.perkName;
-        // AddPerkPoint writes under dictionaryKeyName, so the level is read under it too.
         levelLabel.text = Singleton<PerksManager>.Instance.GetPerkLevel(perkSO.dictionaryKeyName).ToString();
     }
 
-    public void AddPointClick()
+    void AddPointClick()
     {
         Singleton<PerksManager>.Instance.AddPerkPoint(perkSO);
         panel.DisplayPerkPointsValue();

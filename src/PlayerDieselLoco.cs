@@ -4,6 +4,7 @@ using UnityEngine;
 [Serializable]
 public class PlayerDieselLoco : PlayerRailVehicle
 {
+    public int engineState = 100;
     // Gallons; a new loco starts empty (LoadProfile refuels the first one).
     public float fuel;
 
@@ -14,11 +15,13 @@ public class PlayerDieselLoco : PlayerRailVehicle
         railVehicleSO = locoSO;
     }
 
-    float Capacity { get { DieselLocoObject locoSO = railVehicleSO as DieselLocoObject; return locoSO != null ? locoSO.fuelCapacity : 0f; } }
+    float Capacity { get { return ((DieselLocoObject)railVehicleSO).fuelCapacity; } }
 
     public override bool IsLoco() { return true; }
 
-    public override int GetRefuelQuantity() { return Mathf.Max(0, Mathf.CeilToInt((Capacity - fuel) / 10f)); }
+    public override int GetFormattedEngineState() { return engineState; }
+
+    public override int GetRefuelQuantity() { return Mathf.CeilToInt((Capacity - fuel) / 10f); }
 
     public void FixEngine() { engineState = 100; }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Jalnovio;
-using UnityEngine;
 
 [Serializable]
 public class PlayerSquad
@@ -30,8 +29,7 @@ public class PlayerSquad
     // Comfort (0..100) a mission starts with: the average of the passenger car models' comfort.
     public float GetMaxPasSquadComfort()
     {
-        var comforts = playerRailVehicles.Where(v => v.IsPasWagon()).Select(v => Mathf.Clamp(((WagonObject)v.railVehicleSO).comfort, 0f, 100f)).ToList();
-        return comforts.Count > 0 ? comforts.Average() : 0f;
+        return playerRailVehicles.Where(v => v.IsPasWagon()).Select(v => ((WagonObject)v.railVehicleSO).comfort).DefaultIfEmpty(0).Average();
     }
 
     public void DisconnectOneVehicle(PlayerRailVehicle vehicle)
@@ -44,8 +42,10 @@ public class PlayerSquad
         return playerRailVehicles.Count * DISASSEMBLE_COST_PER_VEHICLE;
     }
 
-    // Cancels every mission, charges the cost and sends the vehicles back to the garage; the old
-    // train object stays until Ride, which respawns because squadChanged is set.
+    // Cancels every mission, charges the cost and sends the vehicles back to the garage. The old
+    // train object stays and squadChanged is left alone: with it set, a Ride refused for the empty
+    // consist would still destroy the train the garage measures from. The slots mark the consist
+    // built next as changed, so Ride respawns it.
     public void Disassemble()
     {
         Profile profile = Singleton<GameController>.Instance.currentProfile;
@@ -60,7 +60,8 @@ public class PlayerSquad
         }
         profile.profileData.coins -= cost;
         playerRailVehicles.Clear();
-        squadChanged = true;
+        // As on a disconnect: the camera must not go down with the old train when Ride replaces it.
+        CameraManager.Instance.mainCamera.transform.parent = null;
         Profiles.GetInstance().SaveProfile(profile, Profiles.SaveType.AUTOSAVE);
     }
 }

@@ -14,11 +14,7 @@ public class PlayerWagon : PlayerRailVehicle
         railVehicleSO = wagonSO;
     }
 
-    public override bool IsPasWagon()
-    {
-        WagonObject wagonSO = railVehicleSO as WagonObject;
-        return wagonSO != null && wagonSO.isPassenger;
-    }
+    public override bool IsPasWagon() { return ((WagonObject)railVehicleSO).isPassenger; }
 
     public override bool IsFreightWagon() { return !IsPasWagon(); }
 }

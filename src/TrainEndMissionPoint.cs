@@ -26,22 +26,15 @@ public class TrainEndMissionPoint : MonoBehaviour
     {
         TrainSquad squad = other.GetComponentInParent<TrainSquad>();
         MissionSlot slot = missionSlot;
-        if (slot == null || !active || squad == null || slot.missionState != MissionSlot.MissionState.TrainLoaded) {
+        if (slot == null || !active || squad == null) {
             return;
         }
-        bool carried = false;
-        foreach (TrainWagonMissionSlot wagon in squad.GetComponentsInChildren<TrainWagonMissionSlot>()) {
-            PlayerWagon playerWagon = wagon.playerVehicle as PlayerWagon;
-            carried |= wagon.missionSlot == slot || (playerWagon != null && playerWagon.mission == slot);
-        }
-        if (!carried) {
+        if (!Array.Exists(squad.GetComponentsInChildren<TrainWagonMissionSlot>(), w => w.missionSlot == slot)) {
             Debug.Log("The train carries no cargo of freight mission " + slot.id);
             return;
         }
-        ProfileData data = Singleton<GameController>.Instance.currentProfile.profileData;
         int pay = slot.GetProfit();
-        data.coins += pay;
-        data.playerExperience += Mathf.RoundToInt(slot.distance);
+        Singleton<GameController>.Instance.currentProfile.profileData.coins += pay;
         Debug.Log("Freight mission " + slot.id + " delivered: +" + pay + " coins");
         slot.Finish();
     }

@@ -17,23 +17,19 @@ public class TrainStartMissionPoint : MonoBehaviour
     void OnTriggerEnter(Collider other)
     {
         TrainSquad squad = other.GetComponentInParent<TrainSquad>();
-        if (missionSlot == null || squad == null) {
+        MissionSlot slot = missionSlot;
+        if (slot == null || squad == null) {
             return;
         }
-        MissionSlot slot = missionSlot;
         int loaded = 0;
         foreach (TrainWagonMissionSlot wagon in squad.GetComponentsInChildren<TrainWagonMissionSlot>()) {
-            PlayerWagon playerWagon = wagon.playerVehicle as PlayerWagon;
-            WagonObject model = playerWagon != null ? playerWagon.railVehicleSO as WagonObject : null;
-            if (model == null || playerWagon.mission != null || !playerWagon.IsFreightWagon() || model.products == null || !model.products.Contains(slot.product)) {
+            PlayerWagon playerWagon = (PlayerWagon)wagon.playerVehicle;
+            if (playerWagon.mission != null || !playerWagon.IsFreightWagon() || !((WagonObject)playerWagon.railVehicleSO).products.Contains(slot.product)) {
                 continue;
             }
             playerWagon.mission = slot;
             wagon.missionSlot = slot;
-            WagonCargos cargos = wagon.GetComponent<WagonCargos>();
-            if (cargos != null) {
-                cargos.LoadCargo(slot.product);
-            }
+            wagon.GetComponent<WagonCargos>().LoadCargo(slot.product);
             loaded++;
         }
         if (loaded == 0) {
@@ -43,10 +39,7 @@ public class TrainStartMissionPoint : MonoBehaviour
         slot.missionState = MissionSlot.MissionState.TrainLoaded;
         slot.missionTimeLeft = slot.timeLimit;
         missionSlot = null;
-        GameObject track = TracksManager.Instance.GetDestinationTrackAtPoint(slot);
-        if (track != null) {
-            track.GetComponent<TrainEndMissionPoint>().SetSlot(slot);
-        }
+        TracksManager.Instance.GetDestinationTrackAtPoint(slot).GetComponent<TrainEndMissionPoint>().SetSlot(slot);
         Debug.Log("Freight mission " + slot.id + " loaded: " + loaded + " wagons of " + slot.product.productName);
         Profiles.GetInstance().SaveProfile(Singleton<GameController>.Instance.currentProfile, Profiles.SaveType.AUTOSAVE);
     }

@@ -12,8 +12,7 @@ public class UITutorialPopup : MonoBehaviour
     public void Show(TutorialData data)
     {
         current = data;
-        string pageText = data.tutorialText ?? string.Empty;
-        text.text = data.forceCaps ? pageText.ToUpper() : pageText;
+        text.text = data.forceCaps ? data.tutorialText.ToUpper() : data.tutorialText;
         popup.SetActive(true);
     }
 

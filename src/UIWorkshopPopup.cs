@@ -4,11 +4,9 @@ using UnityEngine.UI;
 public class UIWorkshopPopup : MonoBehaviour
 {
     public Text header;
-    public RailVehicleObject railVehicleSO;
 
     public void Display(RailVehicleObject so)
     {
-        railVehicleSO = so;
         header.text = so.modelName;
     }
 

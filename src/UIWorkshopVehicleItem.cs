@@ -2,9 +2,9 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
-// One vehicle in the workshop. In edit mode a click or a drag picks it for a GarageSlot, and the
-// remove button takes a connected or abandoned vehicle out of its train.
-public class UIWorkshopVehicleItem : MonoBehaviour, IPointerClickHandler, IBeginDragHandler, IDragHandler
+// One vehicle in the workshop. In edit mode a click picks it for a GarageSlot, and the remove
+// button takes a connected or abandoned vehicle out of its train.
+public class UIWorkshopVehicleItem : MonoBehaviour, IPointerClickHandler
 {
     public PlayerRailVehicle playerVehicle;
     public Text countValueUI;
@@ -16,16 +16,10 @@ public class UIWorkshopVehicleItem : MonoBehaviour, IPointerClickHandler, IBegin
     public GameObject fixRefuelIcon;
     public Button removeButton;
 
-    bool wired;
-
     public void Build()
     {
-        if (!wired)
-        {
-            wired = true;
-            fixRefuelIcon.GetComponent<Button>().onClick.AddListener(FixRefuelClick);
-            removeButton.onClick.AddListener(RemoveClick);
-        }
+        fixRefuelIcon.GetComponent<Button>().onClick.AddListener(() => squadGarage.FixRefuel(playerVehicle));
+        removeButton.onClick.AddListener(RemoveClick);
         nameLabel.text = playerVehicle.railVehicleSO.modelName;
         string state = "Brakes " + playerVehicle.GetFormattedBrakeState() + "%";
         PlayerDieselLoco loco = playerVehicle as PlayerDieselLoco;
@@ -42,13 +36,8 @@ public class UIWorkshopVehicleItem : MonoBehaviour, IPointerClickHandler, IBegin
         fixRefuelIcon.SetActive(show);
     }
 
-    public void FixRefuelClick()
-    {
-        squadGarage.FixRefuel(playerVehicle);
-    }
-
     // DisconectVehicleItem saves but does not refresh the containers.
-    public void RemoveClick()
+    void RemoveClick()
     {
         squadGarage.DisconectVehicleItem(this);
         squadGarage.OnlyRefresh();
@@ -60,17 +49,5 @@ public class UIWorkshopVehicleItem : MonoBehaviour, IPointerClickHandler, IBegin
         {
             squadGarage.SelectItem(this);
         }
-    }
-
-    public void OnBeginDrag(PointerEventData eventData)
-    {
-        if (squadGarage.editMode)
-        {
-            squadGarage.SelectItem(this);
-        }
-    }
-
-    public void OnDrag(PointerEventData eventData)
-    {
     }
 }

@@ -5,6 +5,6 @@ using UnityEngine;
 
 public static class MGAnalytics {
     public static void LogEvent(string name, params KeyValuePair<string, object>[] p) {
-        Debug.Log("Analytics: " + name + (p == null || p.Length == 0 ? "" : " " + string.Join(", ", p.Select(kv => kv.Key + "=" + kv.Value))));
+        Debug.Log("Analytics: " + name + " " + string.Join(", ", p.Select(kv => kv.Key + "=" + kv.Value)));
     }
 }

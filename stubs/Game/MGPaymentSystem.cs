@@ -10,12 +10,9 @@ public class MGPaymentSystem {
     // Only a test's own code may set this; the store then answers paid.
     public static bool storeAnswersPaid;
 
-    static MGPaymentSystem instance;
+    static readonly MGPaymentSystem instance = new MGPaymentSystem();
 
     public static MGPaymentSystem GetInstance() {
-        if (instance == null) {
-            instance = new MGPaymentSystem();
-        }
         return instance;
     }
 
@@ -31,17 +28,17 @@ public class MGPaymentSystem {
     public void InternalPurchase<T>(Inapp inapp, ref int coins, Action<T> onSuccess, T target, Action onFailure, int quantity) {
         int cost = inapp.coinPrice * quantity;
         if (coins < cost) {
-            onFailure?.Invoke();
+            onFailure();
             return;
         }
         coins -= cost;
-        onSuccess?.Invoke(target);
+        onSuccess(target);
         OnCoinChange?.Invoke();
     }
 
     public void InternalPurchaseDebet<T>(Inapp inapp, ref int coins, Action<T> onSuccess, T target, int quantity) {
         coins -= inapp.coinPrice * quantity;
-        onSuccess?.Invoke(target);
+        onSuccess(target);
         OnCoinChange?.Invoke();
     }
 }

@@ -8,7 +8,7 @@ using UnityEngine.SceneManagement;
 
 namespace UnityEngine {
     public static class Engine {
-        public const float FrameTime = 0.02f;
+        internal const float FrameTime = 0.02f;
         internal const int Awake = 0, OnEnable = 1, Start = 2, Update = 3, FixedUpdate = 4, OnDisable = 5, OnDestroy = 6;
         static readonly string[] messageNames = { "Awake", "OnEnable", "Start", "Update", "FixedUpdate", "OnDisable", "OnDestroy" };
         static readonly Dictionary<Type, MethodInfo[]> messages = new Dictionary<Type, MethodInfo[]>();
@@ -21,18 +21,15 @@ namespace UnityEngine {
 
         public static void Step() {
             Time.Tick();
+            // Start is skipped for an object destroyed before it.
             foreach (Component c in Components()) {
                 if (c.onEnabled && !c.started && !c.dead && !Doomed(c)) {
                     c.started = true;
-                    if (Send(c, Start) is IEnumerator e && c is MonoBehaviour mb) mb.StartCoroutine(e);
+                    Send(c, Start);
                 }
             }
-            if (Time.timeScale > 0f) {
-                Time.inFixed = true;
-                foreach (Component c in Components()) if (c.onEnabled && c.started && !c.dead) Send(c, FixedUpdate);
-                Time.inFixed = false;
-            }
-            foreach (Component c in Components()) if (c.onEnabled && c.started && !c.dead) Send(c, Update);
+            if (Time.timeScale > 0f) Each(FixedUpdate);
+            Each(Update);
             Coroutine.Pass();
             Invoker.Pass();
             FlushDestroys();
@@ -40,30 +37,30 @@ namespace UnityEngine {
         }
 
         public static void Advance(float seconds) {
-            int frames = Math.Max(1, (int)Math.Round(seconds / FrameTime));
-            for (int i = 0; i < frames; i++) Step();
+            for (int i = Math.Max(1, (int)Math.Round(seconds / FrameTime)); i > 0; i--) Step();
         }
 
         public static void Reset() {
             building = false;
-            for (int round = 0; round < 10; round++) {
-                List<GameObject> roots = live.OfType<GameObject>().Where(g => !g.dead && g.tr.par is null).ToList();
-                if (roots.Count == 0) break;
-                foreach (GameObject g in roots) DestroyNow(g);
+            for (int round = 0; round < 10 && SceneManager.Roots().Any(); round++) {
+                foreach (GameObject g in SceneManager.Roots()) DestroyNow(g);
                 FlushDestroys();
             }
             live.Clear();
             doomed.Clear();
             Coroutine.running.Clear();
-            Invoker.Clear();
+            Invoker.calls.Clear();
             Time.Clear();
-            SceneManager.Clear();
             Input.EndFrame();
             Resources.ClearCache();
             PlayerPrefs.Reload();
         }
 
         static List<Component> Components() { return live.OfType<Component>().ToList(); }
+
+        static void Each(int message) {
+            foreach (Component c in Components()) if (c.onEnabled && c.started && !c.dead) Send(c, message);
+        }
 
         static bool Doomed(Component c) {
             if (c.doomed) return true;
@@ -82,33 +79,33 @@ namespace UnityEngine {
             foreach (Component c in Components()) Refresh(c);
         }
 
-        // Brings a component's Awake/OnEnable/OnDisable state in line with its object and enabled flag.
+        // Brings a component's Awake/OnEnable/OnDisable state in line with its object.
         internal static void Refresh(Component c) {
-            if (c.dead || c.go is null) return;
+            if (c.dead) return;
             if (!c.go.activeInHierarchy) {
-                if (c is MonoBehaviour mb) mb.StopAllCoroutines();
-                if (c.onEnabled) {
-                    c.onEnabled = false;
-                    Send(c, OnDisable);
-                }
+                Disable(c);
                 return;
             }
             if (building) return;
             if (!c.awoken) {
                 c.awoken = true;
                 Send(c, Awake);
-                if (c.dead) return;
             }
-            bool on = c.go.activeInHierarchy && (!(c is Behaviour b) || b.on);
-            if (on != c.onEnabled) {
-                c.onEnabled = on;
-                Send(c, on ? OnEnable : OnDisable);
+            if (!c.onEnabled) {
+                c.onEnabled = true;
+                Send(c, OnEnable);
             }
         }
 
+        // The object and its subtree, parents first.
+        internal static List<GameObject> Tree(GameObject g) {
+            var all = new List<GameObject> { g };
+            for (int i = 0; i < all.Count; i++) all.InsertRange(i + 1, all[i].tr.kids.Select(k => k.go));
+            return all;
+        }
+
         internal static void RefreshTree(GameObject g) {
-            foreach (Component c in g.comps.ToArray()) Refresh(c);
-            foreach (Transform t in g.tr.kids.ToArray()) RefreshTree(t.go);
+            foreach (GameObject x in Tree(g)) foreach (Component c in x.comps.ToArray()) Refresh(c);
         }
 
         internal static void Destroy(Object o) {
@@ -125,37 +122,24 @@ namespace UnityEngine {
 
         // OnDisable on the whole subtree first, then OnDestroy on components whose Awake ran.
         internal static void DestroyNow(Object o) {
-            if (o is null || o.dead) return;
+            if (o.dead) return;
             o.doomed = true;
             if (o is GameObject g) {
-                var all = new List<GameObject>();
-                Collect(g, all);
+                List<GameObject> all = Tree(g);
                 foreach (GameObject x in all) foreach (Component c in x.comps.ToArray()) Disable(c);
                 foreach (GameObject x in all) foreach (Component c in x.comps.ToArray()) Finish(c);
                 foreach (GameObject x in all) x.dead = true;
                 g.tr.par?.kids.Remove(g.tr);
-            } else if (o is Transform) {
-                Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
             } else if (o is Component c) {
                 Disable(c);
                 Finish(c);
                 c.go.comps.Remove(c);
             } else {
-                if (o is ScriptableObject) {
-                    Send(o, OnDisable);
-                    Send(o, OnDestroy);
-                }
                 o.dead = true;
             }
         }
 
-        static void Collect(GameObject g, List<GameObject> all) {
-            all.Add(g);
-            foreach (Transform t in g.tr.kids.ToArray()) Collect(t.go, all);
-        }
-
         static void Disable(Component c) {
-            if (c.dead) return;
             if (c is MonoBehaviour mb) mb.StopAllCoroutines();
             if (c.onEnabled) {
                 c.onEnabled = false;
@@ -169,63 +153,51 @@ namespace UnityEngine {
             c.dead = true;
         }
 
-        internal static object Send(Object o, int message) {
+        internal static void Send(Object o, int message) {
             Type t = o.GetType();
-            if (!messages.TryGetValue(t, out MethodInfo[] ms)) {
-                ms = messageNames.Select(n => FindMethod(t, n, 0)).ToArray();
-                messages[t] = ms;
-            }
-            return ms[message] == null ? null : Call(o, ms[message], null);
+            if (!messages.TryGetValue(t, out MethodInfo[] ms)) messages[t] = ms = messageNames.Select(n => FindMethod(t, n, 0)).ToArray();
+            if (ms[message] != null) Call(o, ms[message], null);
         }
 
         // A method by name, public or not, declared on the type or any base class (most derived first).
         internal static MethodInfo FindMethod(Type type, string name, int argc) {
             if (methods.TryGetValue((type, name, argc), out MethodInfo found)) return found;
-            const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
             for (Type t = type; t != null && found == null; t = t.BaseType)
-                found = t.GetMethods(flags).FirstOrDefault(m => m.Name == name && !m.IsGenericMethodDefinition && m.GetParameters().Length == argc);
+                found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .FirstOrDefault(m => m.Name == name && !m.IsGenericMethodDefinition && m.GetParameters().Length == argc);
             return methods[(type, name, argc)] = found;
         }
 
         // As in Unity, an exception in a message is logged and the frame goes on.
-        internal static object Call(object target, MethodInfo m, object[] args) {
+        internal static void Call(object target, MethodInfo m, object[] args) {
             try {
-                return m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null);
-            } catch (System.Exception e) {
+                m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null);
+            } catch (Exception e) {
                 Debug.LogError(e);
-                return null;
             }
         }
     }
 
     public static class Time {
         internal static double scaled, unscaled;
-        internal static bool inFixed;
-        static float delta;
+        internal static int frame;
 
         public static float time { get { return (float)scaled; } }
-        public static float deltaTime { get { return inFixed ? fixedDeltaTime : delta; } }
-        public static float fixedDeltaTime { get; set; } = Engine.FrameTime;
+        public static float deltaTime { get { return Engine.FrameTime * timeScale; } }
+        public static float fixedDeltaTime { get { return Engine.FrameTime; } }
         public static float timeScale { get; set; } = 1f;
         public static float unscaledTime { get { return (float)unscaled; } }
-        public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup { get { return (float)unscaled; } }
-        public static int frameCount { get; private set; }
+        public static float unscaledDeltaTime { get { return Engine.FrameTime; } }
 
         internal static void Tick() {
-            frameCount++;
-            unscaledDeltaTime = Engine.FrameTime;
+            frame++;
             unscaled += 0.02;
             scaled += 0.02 * timeScale;
-            delta = (float)(0.02 * timeScale);
         }
 
         internal static void Clear() {
-            scaled = unscaled = 0;
-            delta = unscaledDeltaTime = 0f;
-            frameCount = 0;
+            scaled = unscaled = frame = 0;
             timeScale = 1f;
-            fixedDeltaTime = Engine.FrameTime;
         }
     }
 }

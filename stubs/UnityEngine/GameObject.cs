@@ -10,25 +10,19 @@ namespace UnityEngine {
         internal Transform tr;
         internal bool self = true, asset, ddol;
 
-        public GameObject() : this("New Game Object", false) { }
         public GameObject(string name) : this(name, false) { }
-
-        public GameObject(string name, params Type[] components) : this(name, false) {
-            foreach (Type t in components) AddComponent(t);
-        }
 
         internal GameObject(string name, bool rect) {
             this.name = name;
             Engine.live.Add(this);
-            tr = rect ? new RectTransform() : new Transform();
-            Attach(tr);
+            Attach(tr = rect ? new RectTransform() : new Transform());
         }
 
         public Transform transform { get { return tr; } }
-        public GameObject gameObject { get { return this; } }
         public int layer { get; set; }
         public bool activeSelf { get { return self; } }
 
+        // Never true for a prefab asset.
         public bool activeInHierarchy {
             get {
                 for (Transform t = tr; ; t = t.par) {
@@ -38,25 +32,11 @@ namespace UnityEngine {
             }
         }
 
-        // Active by activeSelf up the chain, prefab assets included (for GetComponentsInChildren).
-        internal bool ActiveChain {
-            get {
-                for (Transform t = tr; t is not null; t = t.par) if (!t.go.self) return false;
-                return true;
-            }
-        }
-
-        internal bool IsAsset { get { return tr.root.go.asset; } }
-
         public void SetActive(bool value) {
             if (self == value) return;
             bool was = activeInHierarchy;
             self = value;
             if (activeInHierarchy != was) Engine.RefreshTree(this);
-        }
-
-        public static GameObject Find(string name) {
-            return Engine.live.OfType<GameObject>().FirstOrDefault(g => !g.dead && g.name == name && g.activeInHierarchy);
         }
 
         internal void Attach(Component c) {
@@ -65,29 +45,23 @@ namespace UnityEngine {
             Engine.live.Add(c);
         }
 
+        internal IEnumerable<T> Comps<T>() { return comps.Where(c => !c.dead).OfType<T>(); }
+
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
+        // A RectTransform (which UI components need, as in Unity) replaces the Transform.
         public Component AddComponent(Type type) {
-            if (type == null || !typeof(Component).IsAssignableFrom(type) || type.IsAbstract) {
-                Debug.LogError("AddComponent: " + type + " is not a component type");
-                return null;
-            }
-            if (typeof(Transform).IsAssignableFrom(type)) {
-                if (type == typeof(RectTransform) && !(tr is RectTransform)) ToRect();
-                return tr;
-            }
-            foreach (RequireComponent r in type.GetCustomAttributes<RequireComponent>(true))
-                if (r.m_Type0 != null && GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
-            // UI components require a RectTransform, as in Unity.
-            if (type.Namespace == "UnityEngine.UI" && !(tr is RectTransform)) ToRect();
+            if (type == typeof(RectTransform) || type.Namespace == "UnityEngine.UI") ToRect();
+            if (typeof(Transform).IsAssignableFrom(type)) return tr;
             var c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
             Engine.Refresh(c);
             return c;
         }
 
-        // Adding a RectTransform replaces the Transform in place (same parent, sibling index and children).
+        // In place: same parent, sibling index and children.
         void ToRect() {
+            if (tr is RectTransform) return;
             var r = new RectTransform();
             r.CopyFrom(tr);
             r.go = this;
@@ -101,57 +75,26 @@ namespace UnityEngine {
             tr = r;
         }
 
-        public T GetComponent<T>() {
-            foreach (Component c in comps) if (c is T t && !c.dead) return t;
+        public T GetComponent<T>() { return Comps<T>().FirstOrDefault(); }
+        public Component GetComponent(Type type) { return Comps<Component>().FirstOrDefault(type.IsInstanceOfType); }
+        public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
+
+        // Depth first, the object itself first; active objects only.
+        public T[] GetComponentsInChildren<T>() {
+            return activeInHierarchy ? Engine.Tree(this).Where(g => g.activeInHierarchy).SelectMany(g => g.Comps<T>()).ToArray() : new T[0];
+        }
+
+        public T GetComponentInParent<T>() {
+            for (Transform t = tr; t is not null; t = t.par) if (t.go.GetComponent<T>() is T c) return c;
             return default(T);
         }
-
-        public Component GetComponent(Type type) {
-            return comps.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.dead);
-        }
-
-        public T[] GetComponents<T>() { return comps.Where(c => !c.dead).OfType<T>().ToArray(); }
-        public Component[] GetComponents(Type type) { return comps.Where(c => type.IsInstanceOfType(c) && !c.dead).ToArray(); }
-
-        public T GetComponentInChildren<T>(bool includeInactive = false) {
-            return GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-        }
-
-        // Depth first, the object itself first; only active objects unless includeInactive.
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false) {
-            var list = new List<T>();
-            if (includeInactive || ActiveChain) Gather(tr, includeInactive, list);
-            return list.ToArray();
-        }
-
-        static void Gather<T>(Transform t, bool includeInactive, List<T> list) {
-            foreach (Component c in t.go.comps) if (c is T x && !c.dead) list.Add(x);
-            foreach (Transform k in t.kids) if (includeInactive || k.go.self) Gather(k, includeInactive, list);
-        }
-
-        public T GetComponentInParent<T>(bool includeInactive = false) {
-            for (Transform t = tr; t is not null; t = t.par) {
-                if (!includeInactive && !t.go.ActiveChain) continue;
-                T c = t.go.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default(T);
-        }
-
-        public void SendMessage(string methodName) { Send(methodName, null, false); }
-        public void SendMessage(string methodName, object value) { Send(methodName, value, true); }
 
         // Every component with a method of that name, public or private, base classes included; a
         // one-parameter method gets the value, a parameterless one is called without it.
-        void Send(string methodName, object value, bool hasValue) {
-            foreach (Component c in comps.ToArray()) {
-                if (c.dead) continue;
-                MethodInfo m = hasValue ? Engine.FindMethod(c.GetType(), methodName, 1) : null;
-                if (m != null) {
-                    Type p = m.GetParameters()[0].ParameterType;
-                    if (value == null ? p.IsValueType : !p.IsInstanceOfType(value)) m = null;
-                }
-                if (m != null) Engine.Call(c, m, new[] { value });
+        public void SendMessage(string methodName, object value = null) {
+            foreach (Component c in Comps<Component>().ToArray()) {
+                MethodInfo m = value == null ? null : Engine.FindMethod(c.GetType(), methodName, 1);
+                if (m != null && m.GetParameters()[0].ParameterType.IsInstanceOfType(value)) Engine.Call(c, m, new[] { value });
                 else if ((m = Engine.FindMethod(c.GetType(), methodName, 0)) != null) Engine.Call(c, m, null);
             }
         }
@@ -161,10 +104,8 @@ namespace UnityEngine {
         // Not in the scene, never found, no messages; the root stays activeSelf so clones come out active.
         public static void Mark(GameObject go) {
             Transform t = go.tr;
-            if (t.par is not null) {
-                t.par.kids.Remove(t);
-                t.par = null;
-            }
+            t.par?.kids.Remove(t);
+            t.par = null;
             go.asset = true;
             go.self = true;
             Engine.RefreshTree(go);

@@ -6,7 +6,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -16,7 +15,7 @@ namespace UnityEngine {
     public static class HostConsole {
         const string Help =
             "click PATH                         press a button, switch a toggle on, or click an object\n" +
-            "call PATH Component.Method [ARG…]  call a method (ARG: number, bool, \"string\", null or a PATH)\n" +
+            "call PATH Component.Method [ARG…]  call a method (ARG: number, bool, \"string\", null, a PATH or an asset path)\n" +
             "set PATH Component.member VALUE    set a field or property\n" +
             "trigger PATH OTHERPATH enter|exit  OnTriggerEnter/Exit on PATH with OTHERPATH's Collider\n" +
             "key KEYCODE                        a key released this frame\n" +
@@ -27,291 +26,206 @@ namespace UnityEngine {
             "quit                               leave\n" +
             "PATH is /Root/Child/... by names (quote it if it has spaces); Name[N] is the N-th active one.";
 
-        const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public |
-                                 BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-
+        const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        static readonly object Fail = new object();
         static bool quit;
 
         class CommandError : Exception {
             public CommandError(string message) : base(message) { }
         }
 
-        struct Token {
-            public string text;
-            public bool quoted;
-        }
+        readonly record struct Token(string text, bool quoted);
 
         static void Print(string line) { Debug.Out.WriteLine(line); }
 
         public static void Run(TextReader input) {
             quit = false;
-            string line;
-            while (!quit && (line = input.ReadLine()) != null) Execute(line);
+            for (string line; !quit && (line = input.ReadLine()) != null;) Execute(line);
         }
 
         public static void Execute(string line) {
-            List<Token> args = Tokenize(line);
+            // Words, or "quoted" strings with \ escaping the next character.
+            List<Token> args = Regex.Matches(line, @"""((?:\\.|[^""\\])*)""?|\S+").Select(m => m.Groups[1].Success
+                ? new Token(Regex.Replace(m.Groups[1].Value, @"\\(.)", "$1"), true) : new Token(m.Value, false)).ToList();
             if (args.Count == 0 || args[0].text.StartsWith("#")) return;
             string command = args[0].text.ToLowerInvariant();
+            args.RemoveAt(0);
             try {
-                Run(command, args.Skip(1).ToList());
+                Run(command, args);
             } catch (CommandError e) {
                 Print("Error: " + e.Message);
                 return;
             } catch (Exception e) {
-                Print("Error: " + Describe(e is TargetInvocationException ? e.InnerException : e));
+                // The exception and the game's frames, without the console's reflection frames.
+                if (e is TargetInvocationException) e = e.InnerException;
+                Print("Error: " + string.Join("\n", e.ToString().Split('\n').TakeWhile(l => !l.Contains("System.Reflection.") && !l.Contains("UnityEngine.HostConsole."))));
             }
             // Deferred work (destroys, Start, coroutines) happens in the frame after the command.
-            if (command == "wait" || command == "show" || command == "help" || command == "quit") return;
-            try {
-                Engine.Step();
-            } catch (Exception e) {
-                Print("Error: " + Describe(e));
-            }
+            if (!(command is "wait" or "show" or "help" or "quit")) Engine.Step();
         }
 
-        // The exception and the game's frames, without the console's reflection frames.
-        static string Describe(Exception e) {
-            string[] lines = e.ToString().Split('\n');
-            return string.Join("\n", lines.TakeWhile(l => !l.Contains("System.Reflection.") && !l.Contains("UnityEngine.HostConsole.")));
-        }
-
-        static void Run(string command, List<Token> args) {
+        static void Run(string command, List<Token> a) {
+            (int min, int max) = command switch {
+                "click" or "key" or "scroll" or "wait" => (1, 1),
+                "call" => (2, 99),
+                "set" or "trigger" => (3, 3),
+                "show" => (0, 1),
+                "help" or "quit" => (0, 0),
+                _ => throw new CommandError("unknown command " + command + " (type help)")
+            };
+            if (a.Count < min || a.Count > max) throw Usage(command);
             switch (command) {
-                case "click": Need(args, 1, 1, "click PATH"); Click(Active(Find(args[0].text))); break;
-                case "call": Need(args, 2, int.MaxValue, "call PATH Component.Method [ARG…]"); Call(Find(args[0].text), args[1].text, args.Skip(2).ToList()); break;
-                case "set": Need(args, 3, 3, "set PATH Component.member VALUE"); SetMember(Find(args[0].text), args[1].text, args[2]); break;
-                case "trigger": Need(args, 3, 3, "trigger PATH OTHERPATH enter|exit"); Trigger(args); break;
-                case "key": {
-                    Need(args, 1, 1, "key KEYCODE");
-                    KeyCode key;
-                    if (!Enum.TryParse(args[0].text, true, out key)) throw new CommandError("unknown key " + args[0].text);
-                    Input.SetKeyUp(key);
+                case "click": Click(Active(Find(a[0].text))); break;
+                case "call": Call(Find(a[0].text), a[1].text, a.Skip(2).ToList()); break;
+                case "set": Set(Find(a[0].text), a[1].text, a[2]); break;
+                case "trigger": {
+                    GameObject target = Active(Find(a[0].text)), other = Find(a[1].text);
+                    Collider collider = other.Comps<Collider>().FirstOrDefault() ?? throw new CommandError("no Collider on " + other.name);
+                    target.SendMessage(a[2].text.ToLowerInvariant() switch { "enter" => "OnTriggerEnter", "exit" => "OnTriggerExit", _ => throw Usage(command) }, collider);
                     break;
                 }
-                case "scroll": Need(args, 1, 1, "scroll DELTA"); Input.SetScroll(Number(args[0].text)); break;
-                case "wait": Need(args, 1, 1, "wait SECONDS"); Engine.Advance(Number(args[0].text)); break;
-                case "show": Need(args, 0, 1, "show [PATH]"); Show(args.Count == 0 ? null : Active(Find(args[0].text))); break;
+                case "key": Input.SetKeyUp(Enum.TryParse(a[0].text, true, out KeyCode k) ? k : throw new CommandError("unknown key " + a[0].text)); break;
+                case "scroll": Input.SetScroll(Number(a[0].text)); break;
+                case "wait": Engine.Advance(Number(a[0].text)); break;
+                case "show":
+                    foreach (GameObject g in a.Count > 0 ? new[] { Active(Find(a[0].text)) } : SceneManager.Roots().Where(r => r.activeInHierarchy)) Show(g.tr, 0);
+                    break;
                 case "help": Print(Help); break;
-                case "quit": quit = true; break;
-                default: throw new CommandError("unknown command " + command + " (type help)");
+                default: quit = true; break;
             }
         }
 
-        static void Need(List<Token> args, int min, int max, string usage) {
-            if (args.Count < min || args.Count > max) throw new CommandError("usage: " + usage);
+        static CommandError Usage(string command) {
+            string line = Help.Split('\n').First(l => l.StartsWith(command + " "));
+            return new CommandError("usage: " + line.Substring(0, line.IndexOf("  ")));
         }
 
         static float Number(string s) {
-            float f;
-            if (!float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out f)) throw new CommandError("not a number: " + s);
-            return f;
-        }
-
-        static List<Token> Tokenize(string line) {
-            var tokens = new List<Token>();
-            int i = 0;
-            while (true) {
-                while (i < line.Length && char.IsWhiteSpace(line[i])) i++;
-                if (i >= line.Length) return tokens;
-                var sb = new StringBuilder();
-                bool quoted = line[i] == '"';
-                if (quoted) {
-                    for (i++; i < line.Length && line[i] != '"'; i++) {
-                        if (line[i] == '\\' && i + 1 < line.Length) i++;
-                        sb.Append(line[i]);
-                    }
-                    i++;
-                } else {
-                    for (; i < line.Length && !char.IsWhiteSpace(line[i]); i++) sb.Append(line[i]);
-                }
-                tokens.Add(new Token { text = sb.ToString(), quoted = quoted });
-            }
+            return float.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out float f) ? f : throw new CommandError("not a number: " + s);
         }
 
         // PATH lookup: scene roots (DontDestroyOnLoad ones too), then children by name; among several
-        // matches the first active one wins. "Name[N]" picks the N-th active child of that name.
+        // matches the first active one wins. "Name[N]" picks the N-th active one of that name.
         public static GameObject FindPath(string path) {
-            string[] parts = path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
-            if (parts.Length == 0) return null;
             var found = new List<GameObject>();
-            Match(SceneManager.GetRootObjects().Where(g => g != null).Select(g => g.transform).ToList(), parts, 0, found);
+            string[] parts = path.Split('/', StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length > 0) Match(SceneManager.Roots().Select(g => g.tr).ToList(), parts, 0, found);
             return found.FirstOrDefault(g => g.activeInHierarchy) ?? found.FirstOrDefault();
         }
 
         static void Match(List<Transform> level, string[] parts, int i, List<GameObject> found) {
-            string name = parts[i];
-            List<Transform> same = level.Where(t => t != null && t.name == name).ToList();
-            var m = Regex.Match(name, @"^(.*)\[(\d+)\]$");
-            if (same.Count == 0 && m.Success) {
-                int n = int.Parse(m.Groups[2].Value);
-                List<Transform> active = level.Where(t => t != null && t.name == m.Groups[1].Value && t.gameObject.activeInHierarchy).ToList();
-                same = n < active.Count ? new List<Transform> { active[n] } : new List<Transform>();
-            }
+            List<Transform> same = level.Where(t => t.name == parts[i]).ToList();
+            Match m = Regex.Match(parts[i], @"^(.*)\[(\d+)\]$");
+            if (same.Count == 0 && m.Success)
+                same = level.Where(t => t.name == m.Groups[1].Value && t.go.activeInHierarchy).Skip(int.Parse(m.Groups[2].Value)).Take(1).ToList();
             foreach (Transform t in same) {
-                if (i == parts.Length - 1) found.Add(t.gameObject);
-                else Match(Children(t), parts, i + 1, found);
+                if (i == parts.Length - 1) found.Add(t.go);
+                else Match(t.kids.ToList(), parts, i + 1, found);
             }
         }
 
-        static List<Transform> Children(Transform t) {
-            var list = new List<Transform>();
-            for (int i = 0; i < t.childCount; i++) list.Add(t.GetChild(i));
-            return list;
-        }
-
-        static GameObject Find(string path) {
-            GameObject go = FindPath(path);
-            if (go == null) throw new CommandError("no object at " + path);
-            return go;
-        }
-
-        static GameObject Active(GameObject go) {
-            if (!go.activeInHierarchy) throw new CommandError(go.name + " is not active");
-            return go;
-        }
-
-        static List<Component> Components(GameObject go) { return go.GetComponents<Component>().Where(c => c != null).ToList(); }
+        static GameObject Find(string path) { return FindPath(path) ?? throw new CommandError("no object at " + path); }
+        static GameObject Active(GameObject go) { return go.activeInHierarchy ? go : throw new CommandError(go.name + " is not active"); }
 
         static void Click(GameObject go) {
-            foreach (Component c in Components(go)) {
-                var button = c as Button;
-                if (button != null) {
-                    if (!button.isActiveAndEnabled || !button.interactable) throw new CommandError(go.name + " is not interactable");
-                    button.onClick.Invoke();
-                    return;
-                }
-                var toggle = c as Toggle;
-                if (toggle != null) {
-                    if (!toggle.isActiveAndEnabled || !toggle.interactable) throw new CommandError(go.name + " is not interactable");
-                    toggle.isOn = true;
-                    return;
-                }
-            }
-            var handler = Components(go).OfType<IPointerClickHandler>().FirstOrDefault();
-            if (handler == null) throw new CommandError("nothing to click on " + go.name);
-            handler.OnPointerClick(new PointerEventData(EventSystem.current));
+            if (go.GetComponent<Button>() is Button b) b.onClick.Invoke();
+            else if (go.GetComponent<Toggle>() is Toggle t) t.isOn = true;
+            else (go.GetComponent<IPointerClickHandler>() ?? throw new CommandError("nothing to click on " + go.name)).OnPointerClick(new PointerEventData());
+        }
+
+        static IEnumerable<Type> Bases(Type t) {
+            for (; t != null; t = t.BaseType) yield return t;
         }
 
         // "Type.member": a component of that type (or a subclass) on the object.
         static Component ComponentOf(GameObject go, string spec, out string member) {
             int dot = spec.LastIndexOf('.');
-            if (dot <= 0 || dot == spec.Length - 1) throw new CommandError("expected Component.member, got " + spec);
-            string typeName = spec.Substring(0, dot);
+            if (dot <= 0) throw new CommandError("expected Component.member, got " + spec);
+            string type = spec.Substring(0, dot);
             member = spec.Substring(dot + 1);
-            foreach (Component c in Components(go)) {
-                for (Type t = c.GetType(); t != null; t = t.BaseType)
-                    if (t.Name == typeName || t.FullName == typeName) return c;
-            }
-            throw new CommandError("no " + typeName + " on " + go.name);
+            return go.Comps<Component>().FirstOrDefault(c => Bases(c.GetType()).Any(t => t.Name == type || t.FullName == type))
+                ?? throw new CommandError("no " + type + " on " + go.name);
         }
 
         static void Call(GameObject go, string spec, List<Token> args) {
-            string name;
-            Component c = ComponentOf(go, spec, out name);
-            var methods = new List<MethodInfo>();
-            for (Type t = c.GetType(); t != null; t = t.BaseType) methods.AddRange(t.GetMethods(All).Where(m => m.Name == name));
+            Component c = ComponentOf(go, spec, out string name);
             // Overloads taking strings last, so that "5" goes to an int overload first.
-            foreach (MethodInfo method in methods.OrderBy(m => m.GetParameters().Count(p => p.ParameterType == typeof(string)))) {
-                ParameterInfo[] ps = method.GetParameters();
-                if (method.IsGenericMethodDefinition || args.Count > ps.Length || args.Count < ps.Count(p => !p.IsOptional)) continue;
-                var values = new object[ps.Length];
-                bool ok = true;
-                for (int i = 0; i < ps.Length && ok; i++) {
-                    if (i < args.Count) ok = TryConvert(args[i], ps[i].ParameterType, out values[i]);
-                    else values[i] = ps[i].DefaultValue;
-                }
-                if (!ok) continue;
-                object result = method.Invoke(method.IsStatic ? null : c, values);
-                if (method.ReturnType != typeof(void)) Print("-> " + Describe(result));
+            foreach (MethodInfo m in Bases(c.GetType()).SelectMany(t => t.GetMethods(All)).Where(m => m.Name == name && !m.IsGenericMethodDefinition)
+                         .OrderBy(m => m.GetParameters().Count(p => p.ParameterType == typeof(string)))) {
+                ParameterInfo[] ps = m.GetParameters();
+                if (args.Count > ps.Length || args.Count < ps.Count(p => !p.IsOptional)) continue;
+                object[] values = ps.Select((p, i) => i < args.Count ? Value(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+                if (values.Any(v => v == Fail)) continue;
+                object result = m.Invoke(m.IsStatic ? null : c, values);
+                if (m.ReturnType != typeof(void)) Print("-> " + Describe(result));
                 return;
             }
             throw new CommandError("no method " + spec + " taking " + string.Join(", ", args.Select(a => a.text)));
         }
 
-        static void SetMember(GameObject go, string spec, Token value) {
-            string name;
-            Component c = ComponentOf(go, spec, out name);
-            for (Type t = c.GetType(); t != null; t = t.BaseType) {
+        static void Set(GameObject go, string spec, Token value) {
+            Component c = ComponentOf(go, spec, out string name);
+            foreach (Type t in Bases(c.GetType())) {
                 FieldInfo f = t.GetField(name, All);
                 PropertyInfo p = f == null ? t.GetProperty(name, All) : null;
-                if (f == null && (p == null || !p.CanWrite)) continue;
-                object v;
-                Type type = f != null ? f.FieldType : p.PropertyType;
-                if (!TryConvert(value, type, out v)) throw new CommandError("cannot make a " + type.Name + " of " + value.text);
-                if (f != null) f.SetValue(f.IsStatic ? null : c, v);
+                if (f == null && p?.CanWrite != true) continue;
+                Type type = f?.FieldType ?? p.PropertyType;
+                object v = Value(value, type);
+                if (v == Fail) throw new CommandError("cannot make a " + type.Name + " of " + value.text);
+                if (f != null) f.SetValue(c, v);
                 else p.SetValue(c, v);
                 return;
             }
             throw new CommandError("no settable member " + spec);
         }
 
-        static bool TryConvert(Token token, Type type, out object value) {
-            value = null;
-            string s = token.text;
+        // An argument as the parameter's type: null, a number, bool, enum or string, a PATH for a
+        // GameObject or a component, an asset path for other engine objects; Fail when it is none.
+        static object Value(Token token, Type type) {
             Type inner = Nullable.GetUnderlyingType(type);
-            if (!token.quoted && s == "null") return !type.IsValueType || inner != null;
-            if (inner != null) type = inner;
+            if (!token.quoted && token.text == "null") return !type.IsValueType || inner != null ? null : Fail;
+            type = inner ?? type;
+            string s = token.text;
             try {
-                if (type == typeof(string) || type == typeof(object)) value = s;
-                else if (type.IsEnum) value = Enum.Parse(type, s, true);
-                else if (type.IsPrimitive || type == typeof(decimal)) value = token.quoted ? null : Convert.ChangeType(s, type, CultureInfo.InvariantCulture);
-                else if (type == typeof(GameObject)) value = FindPath(s);
-                else if (typeof(Component).IsAssignableFrom(type)) {
-                    GameObject go = FindPath(s);
-                    value = go == null ? null : Components(go).FirstOrDefault(type.IsInstanceOfType);
-                } else if (typeof(Object).IsAssignableFrom(type)) {
-                    Object asset = Resources.Load(s);
-                    value = type.IsInstanceOfType(asset) ? asset : null;
-                }
-            } catch (FormatException) {
-                return false;
-            } catch (ArgumentException) {
-                return false;
-            } catch (OverflowException) {
-                return false;
+                object v = type == typeof(string) || type == typeof(object) ? s
+                    : type.IsEnum ? Enum.Parse(type, s, true)
+                    : type.IsPrimitive || type == typeof(decimal) ? (token.quoted ? null : Convert.ChangeType(s, type, CultureInfo.InvariantCulture))
+                    : type == typeof(GameObject) ? FindPath(s)
+                    : typeof(Component).IsAssignableFrom(type) ? FindPath(s)?.Comps<Component>().FirstOrDefault(type.IsInstanceOfType)
+                    : typeof(Object).IsAssignableFrom(type) ? Resources.Load(s, type) : null;
+                return v ?? Fail;
+            } catch (Exception e) when (e is FormatException || e is ArgumentException || e is OverflowException) {
+                return Fail;
             }
-            return value != null;
         }
 
-        static void Trigger(List<Token> args) {
-            GameObject target = Active(Find(args[0].text));
-            GameObject other = Find(args[1].text);
-            Collider collider = Components(other).OfType<Collider>().FirstOrDefault();
-            if (collider == null) throw new CommandError("no Collider on " + other.name);
-            string what = args[2].text.ToLowerInvariant();
-            if (what != "enter" && what != "exit") throw new CommandError("usage: trigger PATH OTHERPATH enter|exit");
-            target.SendMessage(what == "enter" ? "OnTriggerEnter" : "OnTriggerExit", collider);
-        }
-
-        static void Show(GameObject go) {
-            if (go != null) ShowTree(go.transform, 0);
-            else foreach (GameObject root in SceneManager.GetRootObjects())
-                if (root != null && root.activeInHierarchy) ShowTree(root.transform, 0);
-        }
-
-        static void ShowTree(Transform t, int depth) {
-            var sb = new StringBuilder(new string(' ', depth * 2)).Append(t.name);
-            foreach (Component c in Components(t.gameObject)) {
-                if (c is Text) sb.Append(" [Text ").Append(Quote(((Text)c).text)).Append(']');
-                else if (c is Slider) sb.Append(" [Slider ").Append(Describe(((Slider)c).value)).Append(']');
-                else if (c is Toggle) sb.Append(" [Toggle ").Append(((Toggle)c).isOn ? "on" : "off").Append(']');
-                else if (c is Button) sb.Append(((Button)c).interactable ? " [Button]" : " [Button disabled]");
-                else if (c is TextMesh && !string.IsNullOrEmpty(((TextMesh)c).text)) sb.Append(" [TextMesh ").Append(Quote(((TextMesh)c).text)).Append(']');
+        // The object with each Text's text, Slider's value and Toggle's state, then its active children.
+        static void Show(Transform t, int depth) {
+            string line = new string(' ', depth * 2) + t.name;
+            foreach (Component c in t.go.Comps<Component>()) {
+                line += c switch {
+                    Text x => " [Text " + Quote(x.text) + "]",
+                    Slider x => " [Slider " + Describe(x.value) + "]",
+                    Toggle x => " [Toggle " + (x.isOn ? "on" : "off") + "]",
+                    Button => " [Button]",
+                    TextMesh x when !string.IsNullOrEmpty(x.text) => " [TextMesh " + Quote(x.text) + "]",
+                    _ => ""
+                };
             }
-            Print(sb.ToString());
-            foreach (Transform child in Children(t))
-                if (child != null && child.gameObject.activeSelf) ShowTree(child, depth + 1);
+            Print(line);
+            foreach (Transform k in t.kids.ToList()) if (k.go.self) Show(k, depth + 1);
         }
 
-        static string Quote(string s) { return "\"" + (s ?? "").Replace("\n", "\\n") + "\""; }
+        static string Quote(string s) { return "\"" + s.Replace("\n", "\\n") + "\""; }
 
         static string Describe(object o) {
-            if (o is float) return ((float)o).ToString("0.###", CultureInfo.InvariantCulture);
-            if (o is double) return ((double)o).ToString("0.###", CultureInfo.InvariantCulture);
-            if (o is bool) return (bool)o ? "true" : "false";
-            if (o is Object) return (Object)o == null ? "null" : o.ToString();
-            return o == null ? "null" : Convert.ToString(o, CultureInfo.InvariantCulture);
+            return o switch {
+                float f => f.ToString("0.###", CultureInfo.InvariantCulture),
+                double d => d.ToString("0.###", CultureInfo.InvariantCulture),
+                bool b => b ? "true" : "false",
+                Object u when u == null => "null",
+                _ => o == null ? "null" : Convert.ToString(o, CultureInfo.InvariantCulture)
+            };
         }
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: PlayerPrefs, kept in <persistentDataPath>/PlayerPrefs.json.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using Newtonsoft.Json;
 
@@ -13,15 +12,7 @@ namespace UnityEngine {
 
         static Dictionary<string, object> Prefs {
             get {
-                if (prefs == null) {
-                    try {
-                        prefs = File.Exists(FilePath)
-                            ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(FilePath)) : null;
-                    } catch (Exception e) {
-                        Debug.LogError("PlayerPrefs: unreadable " + FilePath + ": " + e.Message);
-                    }
-                    if (prefs == null) prefs = new Dictionary<string, object>();
-                }
+                if (prefs == null) prefs = File.Exists(FilePath) ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(FilePath)) : new Dictionary<string, object>();
                 return prefs;
             }
         }
@@ -34,43 +25,21 @@ namespace UnityEngine {
             Save();
         }
 
-        static object Get(string key) {
-            object v;
-            return Prefs.TryGetValue(key, out v) ? v : null;
-        }
+        // Numbers come back from the file as long or double.
+        static object Get(string key, object defaultValue) { return Prefs.TryGetValue(key, out object v) ? v : defaultValue; }
 
         public static bool HasKey(string key) { return Prefs.ContainsKey(key); }
-
-        public static string GetString(string key, string defaultValue = "") {
-            string s = Get(key) as string;
-            return s ?? defaultValue;
-        }
-
-        public static int GetInt(string key, int defaultValue = 0) {
-            object v = Get(key);
-            return v is long || v is int || v is double ? Convert.ToInt32(v, CultureInfo.InvariantCulture) : defaultValue;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f) {
-            object v = Get(key);
-            return v is long || v is int || v is double || v is float ? Convert.ToSingle(v, CultureInfo.InvariantCulture) : defaultValue;
-        }
-
+        public static string GetString(string key, string defaultValue = "") { return Get(key, defaultValue) as string ?? defaultValue; }
+        public static int GetInt(string key) { return Convert.ToInt32(Get(key, 0)); }
+        public static float GetFloat(string key, float defaultValue) { return Convert.ToSingle(Get(key, defaultValue)); }
         public static void SetString(string key, string value) { Put(key, value ?? ""); }
-        public static void SetInt(string key, int value) { Put(key, (long)value); }
-        public static void SetFloat(string key, float value) { Put(key, (double)value); }
+        public static void SetInt(string key, int value) { Put(key, value); }
+        public static void SetFloat(string key, float value) { Put(key, value); }
 
         public static void DeleteKey(string key) {
             if (Prefs.Remove(key)) Save();
         }
 
-        public static void DeleteAll() {
-            Prefs.Clear();
-            Save();
-        }
-
-        public static void Save() {
-            File.WriteAllText(FilePath, JsonConvert.SerializeObject(Prefs, Formatting.Indented));
-        }
+        public static void Save() { File.WriteAllText(FilePath, JsonConvert.SerializeObject(Prefs)); }
     }
 }

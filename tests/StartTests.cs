@@ -1,0 +1,336 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Jalnovio;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+public class StartTests : GameTest {
+    class ParamsPanel : Panel {
+        public int opens;
+        public Dictionary<string, object> got;
+        public override void Open(Dictionary<string, object> p = null) { opens++; got = p; }
+    }
+
+    static Profiles Saves { get { return Profiles.GetInstance(); } }
+    static string Slot { get { return PlayerPrefs.GetString("SlotId"); } }
+    string Dir(string id) { return Path.Combine(dataPath, id); }
+    static bool Active(string path) { return HostConsole.FindPath(path).activeSelf; }
+
+    // A new run of the program on the same data folder.
+    static void Quit() {
+        Engine.Reset();
+        typeof(Profiles).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+    }
+
+    static void Relaunch() {
+        Quit();
+        Play();
+    }
+
+    static void Tap(string path) {
+        Run("click " + path);
+    }
+
+    [Fact]
+    public void FirstLaunchSavesTheStartProfileSpawnsItsTrainOpensMissionsAndAutosaves() {
+        TrainSquad spawned = null;
+        TrainEvents.TrainSpawnAction onSpawn = t => spawned = t;
+        TrainEvents.OnPlayerTrainSpawn += onSpawn;
+        try {
+            Play();
+        } finally {
+            TrainEvents.OnPlayerTrainSpawn -= onSpawn;
+        }
+        Profile p = Profile;
+        Assert.Equal(5000, p.profileData.coins);
+        Assert.Equal(50, p.profileData.gems);
+        PlayerDieselLoco loco = Assert.IsType<PlayerDieselLoco>(Assert.Single(p.playerLocos));
+        Assert.Equal(0, loco.GetRefuelQuantity());
+        PlayerWagon wagon = Assert.IsType<PlayerWagon>(Assert.Single(p.playerWagons));
+        Assert.Equal(new PlayerRailVehicle[] { loco, wagon }, p.playerSquad.playerRailVehicles);
+        Assert.Equal(p.profileID, Slot);
+        Assert.Equal(1, PlayerPrefs.GetInt("FirstPasMission"));
+        Assert.Equal(1, Saves.LoadProfile(Slot).lastSaveID);
+        Assert.Same(GameController.Instance.CurrentTrainSquad, spawned);
+        Assert.Same(p.playerSquad, Find<TrainSquad>("/Train").playerSquad);
+        Assert.NotNull(HostConsole.FindPath("/Train/Coach/Sonda"));
+
+        Run("wait 2.9");
+        Assert.False(Active("/Canvas/Missions"));
+        Run("wait 0.2");
+        Assert.True(Active("/Canvas/Missions"));
+        Run("wait 26.8");
+        Assert.Equal(1, p.lastSaveID);
+        Run("wait 0.2");
+        Assert.Equal(2, Saves.LoadProfile(Slot).lastSaveID);
+        Run("wait 30");
+        Assert.Equal(3, Saves.LoadProfile(Slot).lastSaveID);
+    }
+
+    [Fact]
+    public void AProfileSavedThreeTimesOpensNoPanelOrTheGarageWhenItsSquadHasNoLoco() {
+        Play();
+        Relaunch();
+        Relaunch();
+        Assert.Equal(3, Profile.lastSaveID);
+        Run("wait 3.1");
+        Assert.False(Active("/Canvas/Missions"));
+        Assert.False(Active("/Canvas/SquadGarage"));
+        Relaunch();
+        Profile.playerSquad.playerRailVehicles.RemoveAll(v => v.IsLoco());
+        Run("wait 3.1");
+        Assert.False(Active("/Canvas/Missions"));
+        Assert.True(Active("/Canvas/SquadGarage"));
+    }
+
+    [Fact]
+    public void NextLaunchBringsBackTheProfileWithItsTypesSharedObjectsAssetsAndMissions() {
+        Play();
+        Profile.playerWagons.Add(new PlayerWagon(Resources.Load<WagonObject>("SO/Vehicles/Hopper")));
+        Profile.playerSquad.playerRailVehicles.Add(Profile.playerWagons[1]);
+        Run("wait 4", "click /Canvas/Missions/Passengers", "click /Canvas/Missions/List/MissionPasItem(Clone)", "click /Canvas/Missions/Select", "click /Canvas/ModalWindow/buttonsContainer/Button(Clone)");
+        PlayerPrefs.SetInt("FirstPasMission", 0);
+        Run("call /Canvas PanelsManager.Open /Canvas/Missions", "click /Canvas/Missions/Freight",
+            "click /Canvas/Missions/List/MissionFreightItem(Clone)", "click /Canvas/Missions/Select", "click /Canvas/ModalWindow/buttonsContainer/Button(Clone)");
+        File.WriteAllText("/tmp/scratch3/dbg", Log + (Profile.currentPasMission != null));
+        Profile before = Profile;
+        MissionSlot taken = Assert.Single(before.CurrentMissions);
+        Run("wait 27");
+
+        Relaunch();
+        Profile p = Profile;
+        GameController gc = GameController.Instance;
+        Assert.NotSame(before, p);
+        Assert.Equal(before.profileData.coins, p.profileData.coins);
+        Assert.Same(Assert.IsType<PlayerDieselLoco>(p.playerLocos[0]), p.playerSquad.playerRailVehicles[0]);
+        Assert.Same(p.playerWagons[1], p.playerSquad.playerRailVehicles[2]);
+        Assert.Same(Resources.Load<WagonObject>("SO/Vehicles/Hopper"), p.playerWagons[1].railVehicleSO);
+        MissionSlot slot = Assert.Single(p.CurrentMissions);
+        Assert.Equal(taken.id, slot.id);
+        Assert.Contains(gc.missionPointList, m => ReferenceEquals(m, slot.missionPoint));
+        Assert.Contains(gc.missionPointList, m => ReferenceEquals(m, slot.destination));
+        Assert.Same(Resources.Load<ProductObject>("SO/Products/" + slot.product.name), slot.product);
+        TrainStartMissionPoint start = Find<TrainStartMissionPoint>("/Tracks/" + slot.missionPoint.pointName + "/Track" + slot.sourceTrackNo);
+        Assert.Same(slot, start.missionSlot);
+        Assert.Same(p.currentPasMission, ((PlayerWagon)p.playerWagons[0]).pasMission);
+        Assert.NotNull(HostConsole.FindPath("/Stations/" + p.currentPasMission.route.stations[0].stationName + "/Platform(Clone)"));
+    }
+
+    [Fact]
+    public void ABrokenSaveWithBackupsAsksForARestorePointUnlessANewSaveIsForced() {
+        Play();
+        string id = Slot;
+        foreach (string broken in new[] { "{broken", "{}" }) {
+            Quit();
+            File.WriteAllText(Path.Combine(Dir(id), "profile"), broken);
+            SceneManager.LoadScene("Menu");
+            Tap("/Menu/Play");
+            Assert.True(Active("/Canvas/RestoreProfile"));
+            Assert.Null(UnityEngine.Object.FindObjectOfType<InitProfile>());
+        }
+        Assert.Contains("Load Profile failed", Log);
+        Run("set /Menu LoadProfile.forceNewSave true", "click /Menu/Play");
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<InitProfile>());
+        Assert.Equal(id, Profile.profileID);
+        Assert.Equal(1, Profile.lastSaveID);
+        Assert.Equal(5000, Profile.profileData.coins);
+        Assert.Single(Profile.playerLocos);
+    }
+
+    [Fact]
+    public void SavesCountUpBackUpAndListTheProfilesThatInitReloads() {
+        Play();
+        Profile first = Profile, second = new Profile();
+        Assert.True(Saves.SaveProfile(second, Profiles.SaveType.USERSAVE));
+        Assert.True(Saves.SaveProfile(second, Profiles.SaveType.USERSAVE));
+        Assert.Equal(20, second.profileID.Length);
+        Assert.Equal(2, second.lastSaveID);
+        string newest = Directory.GetFiles(Path.Combine(Dir(second.profileID), "previous")).Max();
+        Assert.InRange(long.Parse(Path.GetFileName(newest)), DateTimeOffset.Now.ToUnixTimeSeconds() - 5, DateTimeOffset.Now.ToUnixTimeSeconds());
+        Assert.Equal(File.ReadAllText(Path.Combine(Dir(second.profileID), "profile")), File.ReadAllText(newest));
+        Assert.Equal(first.profileID + " " + second.profileID, PlayerPrefs.GetString("profilesIDs"));
+        Assert.Same(second, Saves.GetProfileByID(second.profileID));
+
+        Quit();
+        Assert.Null(Saves.GetProfileByID(second.profileID));
+        Saves.Init();
+        Assert.Equal(new[] { first.profileID, second.profileID }, Saves.GetProfilesList().Select(p => p.profileID));
+        Assert.Equal(2, Saves.GetProfileByID(second.profileID).lastSaveID);
+        PlayerPrefs.SetString("profilesIDs", second.profileID);
+        Saves.Reinit();
+        Assert.Equal(second.profileID, Assert.Single(Saves.GetProfilesList()).profileID);
+    }
+
+    [Fact]
+    public void DeletingRemovesOnlyTheGivenProfileOrTheSlotAndNothingWithoutASlot() {
+        Play();
+        string id = Slot;
+        Profile other = new Profile();
+        Saves.SaveProfile(other, Profiles.SaveType.USERSAVE);
+        Saves.DeleteProfile(other);
+        Assert.False(Directory.Exists(Dir(other.profileID)));
+        Assert.True(Directory.Exists(Dir(id)));
+
+        PlayerPrefs.DeleteKey("SlotId");
+        Profiles.DeleteProfile();
+        Assert.True(Directory.Exists(Dir(id)));
+        Assert.Equal(id + " " + other.profileID, PlayerPrefs.GetString("profilesIDs"));
+
+        PlayerPrefs.SetString("SlotId", id);
+        Profiles.DeleteProfile();
+        Assert.False(Directory.Exists(Dir(id)));
+        Assert.False(PlayerPrefs.HasKey("SlotId"));
+        Assert.Equal(other.profileID, PlayerPrefs.GetString("profilesIDs"));
+    }
+
+    [Fact]
+    public void ACloudSaveComesBackAsANewLocalProfile() {
+        Play();
+        Assert.Null(Saves.LoadProfileCloud());
+        Saves.SaveProfileToCloud(Profile);
+        Profile back = Saves.LoadProfileCloud();
+        Assert.NotEqual(Profile.profileID, back.profileID);
+        Assert.Equal(Profiles.SaveType.CLOUD, back.type);
+        Assert.IsType<PlayerDieselLoco>(back.playerLocos[0]);
+        Assert.Equal(Profile.profileData.coins, Saves.LoadProfile(back.profileID).profileData.coins);
+        Assert.Equal(new[] { Profile.profileID, back.profileID }, Saves.GetProfilesList().Select(p => p.profileID).OrderBy(i => i != Profile.profileID));
+        Assert.False(MGPlayerPrefs.useCloud);
+    }
+
+    [Fact]
+    public void AnUnreadableProfileFileIsSavedAnewUntilTheThirdFailure() {
+        Play();
+        string file = Path.Combine(Dir(Slot), "profile");
+        for (int i = 0; i < 2; i++) {
+            File.WriteAllText(file, "{broken");
+            Assert.True(Saves.SaveProfile(Profile, Profiles.SaveType.AUTOSAVE));
+            Assert.Equal(Profile.lastSaveID, Saves.LoadProfile(Slot).lastSaveID);
+        }
+        File.WriteAllText(file, "{broken");
+        Assert.False(Saves.SaveProfile(Profile, Profiles.SaveType.AUTOSAVE));
+        Assert.Equal("{broken", File.ReadAllText(file));
+        Assert.True(Saves.SaveProfile(Profile, Profiles.SaveType.AUTOSAVE));
+        Assert.Equal(Profile.lastSaveID, Saves.LoadProfile(Slot).lastSaveID);
+    }
+
+    string saveDate;
+
+    // The first launch's backup and older ones (newest first); then the game goes on, and the profile breaks.
+    List<string> BreakWithBackups(int older, params string[] play) {
+        Play();
+        saveDate = Profile.saveDate;
+        string previous = Path.Combine(Dir(Slot), "previous"), file = Path.Combine(Dir(Slot), "profile");
+        List<string> names = Directory.GetFiles(previous).Select(Path.GetFileName).ToList();
+        for (int i = older - 1; i >= 0; i--) {
+            names.Add((1700000000 + 3600 * i).ToString());
+            File.Copy(file, Path.Combine(previous, names.Last()));
+        }
+        Run(play);
+        Quit();
+        File.WriteAllText(file, "");
+        SceneManager.LoadScene("Menu");
+        Tap("/Menu/Play");
+        return names;
+    }
+
+    static List<RestorePointItem> Items() {
+        Transform list = Find<UIRestoreProfile>("/Canvas/RestoreProfile").restorePointsContainer;
+        return Enumerable.Range(0, list.childCount).Select(i => list.GetChild(i).GetComponent<RestorePointItem>()).ToList();
+    }
+
+    [Fact]
+    public void RestorePointsListNewestFirstFifteenAtATimeAsTheListScrollsDown() {
+        List<string> names = BreakWithBackups(35);
+        Assert.Equal(names.Take(15), Items().Select(i => i.fileName));
+        Assert.StartsWith(saveDate, Items()[0].dateLabel.text);
+        Run("set /Canvas/RestoreProfile/scrollRect ScrollRect.verticalNormalizedPosition 0.5");
+        Assert.Equal(15, Items().Count);
+        Run("set /Canvas/RestoreProfile/scrollRect ScrollRect.verticalNormalizedPosition 0.05");
+        Assert.Equal(names.Take(30), Items().Select(i => i.fileName));
+        Run("wait 0.02");
+        Assert.Equal(names, Items().Select(i => i.fileName));
+    }
+
+    [Fact]
+    public void ClickingARestorePointMakesItTheSlotsProfileAndPlaysOn() {
+        BreakWithBackups(1, "wait 4", "click /Canvas/Tutorial/Popup/Close", "click /Canvas/Missions/List/MissionPasItem(Clone)",
+            "click /Canvas/Missions/Select", "click /Canvas/ModalWindow/buttonsContainer/Button(Clone)", "wait 30");
+        string id = Slot;
+        Assert.NotNull(Saves.LoadProfile(id, Items().Max(i => i.fileName), true).currentPasMission);
+        Tap("/Canvas/RestoreProfile/restorePointsContainer/RestorePoint(Clone)[" + Items().FindIndex(i => i.fileName == "1700000000") + "]");
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<InitProfile>());
+        Assert.Equal(id, Profile.profileID);
+        Assert.Equal(id, Slot);
+        Assert.Null(Profile.currentPasMission);
+        Assert.Equal(Profile.lastSaveID, Saves.LoadProfile(id).lastSaveID);
+        Assert.Same(Profile.playerSquad, Find<TrainSquad>("/Train").playerSquad);
+        Relaunch();
+        Assert.NotNull(UnityEngine.Object.FindObjectOfType<InitProfile>());
+        Assert.Null(Profile.currentPasMission);
+    }
+
+    [Fact]
+    public void PanelsOpenWithTheirParamsGoBackCloseAndChangeScene() {
+        Play();
+        Run("wait 3.1", "click /Canvas/Tutorial/Popup/Close", "click /Canvas/Missions/Garage");
+        Assert.False(Active("/Canvas/Missions"));
+        Assert.True(Active("/Canvas/SquadGarage"));
+        Tap("/Canvas/SquadGarage/Back");
+        Assert.False(Active("/Canvas/SquadGarage"));
+        Assert.True(Active("/Canvas/Missions"));
+
+        PanelsManager pm = PanelsManager.Instance;
+        ParamsPanel rec = new GameObject("Rec").AddComponent<ParamsPanel>();
+        rec.id = "Rec";
+        pm.panels.Add(rec);
+        var ps = new Dictionary<string, object> { { "misja", null } };
+        pm.Open(pm.GetPanelById("Rec"), ps);
+        Assert.Same(ps, rec.got);
+        Assert.False(Active("/Canvas/Missions"));
+        pm.Open(rec);
+        Assert.Equal(2, rec.opens);
+        Assert.Null(rec.got);
+        pm.Open(pm.GetPanelById("LocoWagonDealer"));
+        Assert.Contains("LocoWagonDealer", Log);
+        Assert.Equal(2, rec.opens);
+        pm.Back();
+        Assert.True(Active("/Canvas/Missions"));
+        pm.Close();
+        Assert.False(Active("/Canvas/Missions"));
+        pm.OpenScene("Menu");
+        Assert.Null(UnityEngine.Object.FindObjectOfType<InitProfile>());
+        Assert.True(Active("/Menu/Play"));
+    }
+
+    [Fact]
+    public void AModalButtonHidesTheWindowThenRunsItsEvent() {
+        Play();
+        ModalWindow mw = ModalWindow.Instance;
+        var seen = new List<bool>();
+        UnityEvent next = new UnityEvent();
+        next.AddListener(() => {
+            seen.Add(mw.gameObject.activeSelf);
+            mw.SetDescription("Next");
+            mw.Show();
+        });
+        RectTransform ok = Find<UIMissions>("/Canvas/Missions").modalButtonPrefab;
+        mw.Initialize();
+        mw.AddButton(ok, "Go", next, "go");
+        mw.AddButton(ok, "No", null, "no");
+        mw.Show();
+        Assert.Equal("No", mw.GetButtonById("no").label.text);
+        Tap("/Canvas/ModalWindow/buttonsContainer/Button(Clone)[0]");
+        Assert.Equal(new[] { false }, seen);
+        Assert.True(mw.gameObject.activeSelf);
+        Assert.Equal("Next", mw.description.text);
+        Tap("/Canvas/ModalWindow/buttonsContainer/Button(Clone)[1]");
+        Assert.False(mw.gameObject.activeSelf);
+        mw.Initialize();
+        Assert.Null(mw.GetButtonById("go"));
+    }
+}
