@@ -177,6 +177,8 @@ public class Profiles {
                 files.Add(f.Name);
             }
         }
+        // Oldest first, as UIRestoreProfile expects; not every file system lists by name.
+        files.Sort(StringComparer.Ordinal);
         return files;
     }
 

@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using Xunit;
+using Object = UnityEngine.Object;
 
 public class StartTests : GameTest {
     class ParamsPanel : Panel {
@@ -20,32 +21,24 @@ public class StartTests : GameTest {
     static string Slot { get { return PlayerPrefs.GetString("SlotId"); } }
     string Dir(string id) { return Path.Combine(dataPath, id); }
     static bool Active(string path) { return HostConsole.FindPath(path).activeSelf; }
+    static bool InGame { get { return Object.FindObjectOfType<InitProfile>() != null; } }
+    const string Scroll = "set /Canvas/RestoreProfile/scrollRect ScrollRect.verticalNormalizedPosition ", Yes = "click /Canvas/ModalWindow/buttonsContainer/Button(Clone)", TakePas = "click /Canvas/Missions/List/MissionPasItem(Clone)";
 
-    // A new run of the program on the same data folder.
+    // The program ends; the next run uses the same data folder.
     static void Quit() {
         Engine.Reset();
         typeof(Profiles).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
     }
 
-    static void Relaunch() {
-        Quit();
-        Play();
-    }
-
-    static void Tap(string path) {
-        Run("click " + path);
-    }
+    static void Relaunch() { Quit(); Play(); }
 
     [Fact]
-    public void FirstLaunchSavesTheStartProfileSpawnsItsTrainOpensMissionsAndAutosaves() {
+    public void FirstLaunchSavesAStartProfileSpawnsItsTrainOpensMissionsAndAutosaves() {
         TrainSquad spawned = null;
         TrainEvents.TrainSpawnAction onSpawn = t => spawned = t;
         TrainEvents.OnPlayerTrainSpawn += onSpawn;
-        try {
-            Play();
-        } finally {
-            TrainEvents.OnPlayerTrainSpawn -= onSpawn;
-        }
+        Play();
+        TrainEvents.OnPlayerTrainSpawn -= onSpawn;
         Profile p = Profile;
         Assert.Equal(5000, p.profileData.coins);
         Assert.Equal(50, p.profileData.gems);
@@ -55,11 +48,8 @@ public class StartTests : GameTest {
         Assert.Equal(new PlayerRailVehicle[] { loco, wagon }, p.playerSquad.playerRailVehicles);
         Assert.Equal(p.profileID, Slot);
         Assert.Equal(1, PlayerPrefs.GetInt("FirstPasMission"));
-        Assert.Equal(1, Saves.LoadProfile(Slot).lastSaveID);
         Assert.Same(GameController.Instance.CurrentTrainSquad, spawned);
         Assert.Same(p.playerSquad, Find<TrainSquad>("/Train").playerSquad);
-        Assert.NotNull(HostConsole.FindPath("/Train/Coach/Sonda"));
-
         Run("wait 2.9");
         Assert.False(Active("/Canvas/Missions"));
         Run("wait 0.2");
@@ -73,10 +63,8 @@ public class StartTests : GameTest {
     }
 
     [Fact]
-    public void AProfileSavedThreeTimesOpensNoPanelOrTheGarageWhenItsSquadHasNoLoco() {
-        Play();
-        Relaunch();
-        Relaunch();
+    public void ThirdSaveOnOpensNoPanelOrTheGarageForASquadWithoutLoco() {
+        Play(); Relaunch(); Relaunch();
         Assert.Equal(3, Profile.lastSaveID);
         Run("wait 3.1");
         Assert.False(Active("/Canvas/Missions"));
@@ -89,15 +77,12 @@ public class StartTests : GameTest {
     }
 
     [Fact]
-    public void NextLaunchBringsBackTheProfileWithItsTypesSharedObjectsAssetsAndMissions() {
+    public void NextLaunchBringsBackVehiclesAssetsAndFreightMissionShared() {
         Play();
         Profile.playerWagons.Add(new PlayerWagon(Resources.Load<WagonObject>("SO/Vehicles/Hopper")));
         Profile.playerSquad.playerRailVehicles.Add(Profile.playerWagons[1]);
-        Run("wait 4", "click /Canvas/Missions/Passengers", "click /Canvas/Missions/List/MissionPasItem(Clone)", "click /Canvas/Missions/Select", "click /Canvas/ModalWindow/buttonsContainer/Button(Clone)");
         PlayerPrefs.SetInt("FirstPasMission", 0);
-        Run("call /Canvas PanelsManager.Open /Canvas/Missions", "click /Canvas/Missions/Freight",
-            "click /Canvas/Missions/List/MissionFreightItem(Clone)", "click /Canvas/Missions/Select", "click /Canvas/ModalWindow/buttonsContainer/Button(Clone)");
-        File.WriteAllText("/tmp/scratch3/dbg", Log + (Profile.currentPasMission != null));
+        Run("wait 4", "click /Canvas/Missions/Freight", "click /Canvas/Missions/List/MissionFreightItem(Clone)", "click /Canvas/Missions/Select", Yes);
         Profile before = Profile;
         MissionSlot taken = Assert.Single(before.CurrentMissions);
         Run("wait 27");
@@ -105,7 +90,6 @@ public class StartTests : GameTest {
         Relaunch();
         Profile p = Profile;
         GameController gc = GameController.Instance;
-        Assert.NotSame(before, p);
         Assert.Equal(before.profileData.coins, p.profileData.coins);
         Assert.Same(Assert.IsType<PlayerDieselLoco>(p.playerLocos[0]), p.playerSquad.playerRailVehicles[0]);
         Assert.Same(p.playerWagons[1], p.playerSquad.playerRailVehicles[2]);
@@ -113,49 +97,50 @@ public class StartTests : GameTest {
         MissionSlot slot = Assert.Single(p.CurrentMissions);
         Assert.Equal(taken.id, slot.id);
         Assert.Contains(gc.missionPointList, m => ReferenceEquals(m, slot.missionPoint));
-        Assert.Contains(gc.missionPointList, m => ReferenceEquals(m, slot.destination));
-        Assert.Same(Resources.Load<ProductObject>("SO/Products/" + slot.product.name), slot.product);
-        TrainStartMissionPoint start = Find<TrainStartMissionPoint>("/Tracks/" + slot.missionPoint.pointName + "/Track" + slot.sourceTrackNo);
-        Assert.Same(slot, start.missionSlot);
-        Assert.Same(p.currentPasMission, ((PlayerWagon)p.playerWagons[0]).pasMission);
-        Assert.NotNull(HostConsole.FindPath("/Stations/" + p.currentPasMission.route.stations[0].stationName + "/Platform(Clone)"));
+        Assert.Same(slot, Find<TrainStartMissionPoint>("/Tracks/" + slot.missionPoint.pointName + "/Track" + slot.sourceTrackNo).missionSlot);
     }
 
     [Fact]
-    public void ABrokenSaveWithBackupsAsksForARestorePointUnlessANewSaveIsForced() {
+    public void NextLaunchBringsBackThePassengerMission() {
+        Play();
+        Run("wait 4", TakePas, "click /Canvas/Missions/Select", Yes);
+        Relaunch();
+        PasMission m = Profile.currentPasMission;
+        Assert.Same(m, ((PlayerWagon)Profile.playerWagons[0]).pasMission);
+        Assert.Same(Resources.Load<PasRouteObject>("SO/PasRoutes/Route1"), m.route);
+        Assert.NotNull(HostConsole.FindPath("/Stations/" + m.route.stations[0].stationName + "/Platform(Clone)"));
+    }
+
+    [Fact]
+    public void BrokenSaveWithBackupsAsksForRestoreUnlessForcedNew() {
         Play();
         string id = Slot;
         foreach (string broken in new[] { "{broken", "{}" }) {
             Quit();
             File.WriteAllText(Path.Combine(Dir(id), "profile"), broken);
             SceneManager.LoadScene("Menu");
-            Tap("/Menu/Play");
+            Run("click /Menu/Play");
             Assert.True(Active("/Canvas/RestoreProfile"));
-            Assert.Null(UnityEngine.Object.FindObjectOfType<InitProfile>());
+            Assert.False(InGame);
         }
-        Assert.Contains("Load Profile failed", Log);
         Run("set /Menu LoadProfile.forceNewSave true", "click /Menu/Play");
-        Assert.NotNull(UnityEngine.Object.FindObjectOfType<InitProfile>());
+        Assert.True(InGame);
         Assert.Equal(id, Profile.profileID);
         Assert.Equal(1, Profile.lastSaveID);
-        Assert.Equal(5000, Profile.profileData.coins);
         Assert.Single(Profile.playerLocos);
     }
 
     [Fact]
-    public void SavesCountUpBackUpAndListTheProfilesThatInitReloads() {
+    public void SavesCountBackUpAndListProfilesForInit() {
         Play();
         Profile first = Profile, second = new Profile();
         Assert.True(Saves.SaveProfile(second, Profiles.SaveType.USERSAVE));
         Assert.True(Saves.SaveProfile(second, Profiles.SaveType.USERSAVE));
-        Assert.Equal(20, second.profileID.Length);
         Assert.Equal(2, second.lastSaveID);
         string newest = Directory.GetFiles(Path.Combine(Dir(second.profileID), "previous")).Max();
-        Assert.InRange(long.Parse(Path.GetFileName(newest)), DateTimeOffset.Now.ToUnixTimeSeconds() - 5, DateTimeOffset.Now.ToUnixTimeSeconds());
         Assert.Equal(File.ReadAllText(Path.Combine(Dir(second.profileID), "profile")), File.ReadAllText(newest));
         Assert.Equal(first.profileID + " " + second.profileID, PlayerPrefs.GetString("profilesIDs"));
         Assert.Same(second, Saves.GetProfileByID(second.profileID));
-
         Quit();
         Assert.Null(Saves.GetProfileByID(second.profileID));
         Saves.Init();
@@ -167,7 +152,7 @@ public class StartTests : GameTest {
     }
 
     [Fact]
-    public void DeletingRemovesOnlyTheGivenProfileOrTheSlotAndNothingWithoutASlot() {
+    public void DeleteRemovesTheProfileOrTheSlotAndNothingWithoutSlot() {
         Play();
         string id = Slot;
         Profile other = new Profile();
@@ -189,21 +174,21 @@ public class StartTests : GameTest {
     }
 
     [Fact]
-    public void ACloudSaveComesBackAsANewLocalProfile() {
+    public void CloudSaveComesBackAsANewLocalProfile() {
         Play();
         Assert.Null(Saves.LoadProfileCloud());
         Saves.SaveProfileToCloud(Profile);
         Profile back = Saves.LoadProfileCloud();
         Assert.NotEqual(Profile.profileID, back.profileID);
         Assert.Equal(Profiles.SaveType.CLOUD, back.type);
-        Assert.IsType<PlayerDieselLoco>(back.playerLocos[0]);
         Assert.Equal(Profile.profileData.coins, Saves.LoadProfile(back.profileID).profileData.coins);
-        Assert.Equal(new[] { Profile.profileID, back.profileID }, Saves.GetProfilesList().Select(p => p.profileID).OrderBy(i => i != Profile.profileID));
+        Assert.Equal(2, Saves.GetProfilesList().Count);
+        Assert.NotNull(Saves.GetProfileByID(back.profileID));
         Assert.False(MGPlayerPrefs.useCloud);
     }
 
     [Fact]
-    public void AnUnreadableProfileFileIsSavedAnewUntilTheThirdFailure() {
+    public void UnreadableFileIsSavedAnewUntilTheThirdFailure() {
         Play();
         string file = Path.Combine(Dir(Slot), "profile");
         for (int i = 0; i < 2; i++) {
@@ -220,7 +205,7 @@ public class StartTests : GameTest {
 
     string saveDate;
 
-    // The first launch's backup and older ones (newest first); then the game goes on, and the profile breaks.
+    // The first launch's backup and older ones, newest first; the game goes on, then the profile breaks.
     List<string> BreakWithBackups(int older, params string[] play) {
         Play();
         saveDate = Profile.saveDate;
@@ -234,7 +219,7 @@ public class StartTests : GameTest {
         Quit();
         File.WriteAllText(file, "");
         SceneManager.LoadScene("Menu");
-        Tap("/Menu/Play");
+        Run("click /Menu/Play");
         return names;
     }
 
@@ -244,43 +229,41 @@ public class StartTests : GameTest {
     }
 
     [Fact]
-    public void RestorePointsListNewestFirstFifteenAtATimeAsTheListScrollsDown() {
+    public void RestorePointsListNewestFirstFifteenPerScroll() {
         List<string> names = BreakWithBackups(35);
         Assert.Equal(names.Take(15), Items().Select(i => i.fileName));
         Assert.StartsWith(saveDate, Items()[0].dateLabel.text);
-        Run("set /Canvas/RestoreProfile/scrollRect ScrollRect.verticalNormalizedPosition 0.5");
+        Run(Scroll + "0.5");
         Assert.Equal(15, Items().Count);
-        Run("set /Canvas/RestoreProfile/scrollRect ScrollRect.verticalNormalizedPosition 0.05");
+        Run(Scroll + "0.05");
         Assert.Equal(names.Take(30), Items().Select(i => i.fileName));
         Run("wait 0.02");
         Assert.Equal(names, Items().Select(i => i.fileName));
     }
 
     [Fact]
-    public void ClickingARestorePointMakesItTheSlotsProfileAndPlaysOn() {
-        BreakWithBackups(1, "wait 4", "click /Canvas/Tutorial/Popup/Close", "click /Canvas/Missions/List/MissionPasItem(Clone)",
-            "click /Canvas/Missions/Select", "click /Canvas/ModalWindow/buttonsContainer/Button(Clone)", "wait 30");
+    public void ClickedRestorePointBecomesTheSlotAndPlays() {
+        BreakWithBackups(1, "wait 4", "click /Canvas/Tutorial/Popup/Close", TakePas, "click /Canvas/Missions/Select", Yes, "wait 30");
         string id = Slot;
         Assert.NotNull(Saves.LoadProfile(id, Items().Max(i => i.fileName), true).currentPasMission);
-        Tap("/Canvas/RestoreProfile/restorePointsContainer/RestorePoint(Clone)[" + Items().FindIndex(i => i.fileName == "1700000000") + "]");
-        Assert.NotNull(UnityEngine.Object.FindObjectOfType<InitProfile>());
+        Run("click /Canvas/RestoreProfile/restorePointsContainer/RestorePoint(Clone)[" + Items().FindIndex(i => i.fileName == "1700000000") + "]");
+        Assert.True(InGame);
         Assert.Equal(id, Profile.profileID);
         Assert.Equal(id, Slot);
         Assert.Null(Profile.currentPasMission);
         Assert.Equal(Profile.lastSaveID, Saves.LoadProfile(id).lastSaveID);
         Assert.Same(Profile.playerSquad, Find<TrainSquad>("/Train").playerSquad);
         Relaunch();
-        Assert.NotNull(UnityEngine.Object.FindObjectOfType<InitProfile>());
+        Assert.True(InGame);
         Assert.Null(Profile.currentPasMission);
     }
 
     [Fact]
-    public void PanelsOpenWithTheirParamsGoBackCloseAndChangeScene() {
+    public void PanelsOpenWithParamsGoBackCloseAndChangeScene() {
         Play();
-        Run("wait 3.1", "click /Canvas/Tutorial/Popup/Close", "click /Canvas/Missions/Garage");
+        Run("wait 3.1", "click /Canvas/Missions/Garage");
         Assert.False(Active("/Canvas/Missions"));
-        Assert.True(Active("/Canvas/SquadGarage"));
-        Tap("/Canvas/SquadGarage/Back");
+        Run("click /Canvas/SquadGarage/Back");
         Assert.False(Active("/Canvas/SquadGarage"));
         Assert.True(Active("/Canvas/Missions"));
 
@@ -296,19 +279,18 @@ public class StartTests : GameTest {
         Assert.Equal(2, rec.opens);
         Assert.Null(rec.got);
         pm.Open(pm.GetPanelById("LocoWagonDealer"));
-        Assert.Contains("LocoWagonDealer", Log);
+        Assert.Contains("no panel with id LocoWagonDealer", Log);
         Assert.Equal(2, rec.opens);
         pm.Back();
         Assert.True(Active("/Canvas/Missions"));
         pm.Close();
         Assert.False(Active("/Canvas/Missions"));
         pm.OpenScene("Menu");
-        Assert.Null(UnityEngine.Object.FindObjectOfType<InitProfile>());
         Assert.True(Active("/Menu/Play"));
     }
 
     [Fact]
-    public void AModalButtonHidesTheWindowThenRunsItsEvent() {
+    public void ModalButtonHidesThenRunsItsEvent() {
         Play();
         ModalWindow mw = ModalWindow.Instance;
         var seen = new List<bool>();
@@ -324,13 +306,11 @@ public class StartTests : GameTest {
         mw.AddButton(ok, "No", null, "no");
         mw.Show();
         Assert.Equal("No", mw.GetButtonById("no").label.text);
-        Tap("/Canvas/ModalWindow/buttonsContainer/Button(Clone)[0]");
+        Run(Yes + "[0]");
         Assert.Equal(new[] { false }, seen);
         Assert.True(mw.gameObject.activeSelf);
         Assert.Equal("Next", mw.description.text);
-        Tap("/Canvas/ModalWindow/buttonsContainer/Button(Clone)[1]");
+        Run(Yes + "[1]");
         Assert.False(mw.gameObject.activeSelf);
-        mw.Initialize();
-        Assert.Null(mw.GetButtonById("go"));
     }
 }

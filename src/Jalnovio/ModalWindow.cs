@@ -35,29 +35,19 @@ namespace Jalnovio {
         public ModalWindowButton AddButton(RectTransform buttonPrefab, string label, UnityEvent onClick, string id) {
             RectTransform item = UIUtils.InstantiateItem(buttonPrefab, buttonsContainer);
             ModalWindowButton button = item.GetComponent<ModalWindowButton>();
-            if (button == null) {
-                Debug.LogError("ModalWindow: button prefab " + buttonPrefab.name + " has no ModalWindowButton");
-                return null;
-            }
-            if (button.label != null) {
-                button.label.text = label;
-            }
+            button.label.text = label;
             // Hidden first: the listener may open the next dialog in this same window.
             button.button.onClick.AddListener(() => {
                 Hide();
-                if (onClick != null) {
-                    onClick.Invoke();
-                }
+                onClick?.Invoke();
             });
-            if (id != null) {
-                buttons[id] = button;
-            }
+            buttons[id] = button;
             return button;
         }
 
         public ModalWindowButton GetButtonById(string id) {
             ModalWindowButton button;
-            if (id == null || !buttons.TryGetValue(id, out button)) {
+            if (!buttons.TryGetValue(id, out button)) {
                 Debug.LogError("ModalWindow: no button with id " + id);
                 return null;
             }

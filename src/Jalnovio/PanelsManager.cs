@@ -24,7 +24,7 @@ namespace Jalnovio {
 
         public Panel GetPanelById(string id) {
             foreach (Panel panel in panels) {
-                if (panel != null && panel.id == id) {
+                if (panel.id == id) {
                     return panel;
                 }
             }
