@@ -53,11 +53,11 @@ public static class Scenes {
         tm.display = true;
         tm.lastTutorialPage = Resources.Load<TutorialData>("SO/Tutorials/NextMission");
         GameObject cam = Go("Camera");
-        cam.transform.position = new Vector3(0, 30, -60);
         cam.AddComponent<Camera_Distance>();
         cam.AddComponent<CameraManager>().mainCamera = cam.AddComponent<Camera>();
         Go("MovableObjects").AddComponent<MovableObjects>();
 
+        Transform map = Go("Map").transform;
         TracksManager tracks = Go("Tracks").AddComponent<TracksManager>();
         tracks.freightMissionPoints = new List<MapMissionPoint>();
         foreach (MissionPointObject p in gc.missionPointList) {
@@ -73,6 +73,7 @@ public static class Scenes {
                 t.AddComponent<TrainEndMissionPoint>();
             }
             tracks.freightMissionPoints.Add(mp);
+            Marker(map, p.pointName, p.position).freightMissionPointSO = p;
         }
         // Stations lie along z, 2000 m apart as the routes count them; index 9 (the first route's start) at the origin.
         TrainStationPassengersManager sm = Go("Stations").AddComponent<TrainStationPassengersManager>();
@@ -84,6 +85,7 @@ public static class Scenes {
             mp.pasMissionPoint = gc.pasMissionPointList[i];
             mp.transform.position = new Vector3(0, 0, 2000 * (9 - i));
             sm.pasMapMissionPoints.Add(mp);
+            Marker(map, mp.name, mp.transform.position).pasMissionPointSO = mp.pasMissionPoint;
         }
         sm.gameObject.AddComponent<TestDoor>();
         // The line through the stations, a signal that snaps onto it and a barrier that breaks past 30°.
@@ -96,16 +98,9 @@ public static class Scenes {
         NPCSpawner npc = Go("NPCSpawner").AddComponent<NPCSpawner>();
         npc.malePrefabs = new List<GameObject> { Passenger("Man") };
         npc.femalePrefabs = new List<GameObject> { Passenger("Woman") };
-        npc.maleTextures = new List<Texture> { new Texture2D(1, 1) };
-        npc.femaleTextures = new List<Texture> { new Texture2D(1, 1) };
+        npc.maleTextures = new List<Texture> { new Texture() };
+        npc.femaleTextures = new List<Texture> { new Texture() };
         npc.maleShirtMaxRandomX = npc.malePantsMaxRandomZ = npc.femaleShirtMaxRandomX = npc.femalePantsMaxRandomZ = 3;
-        Transform map = Go("Map").transform;
-        foreach (MissionPointObject p in gc.missionPointList) {
-            Marker(map, p.pointName, p.position).freightMissionPointSO = p;
-        }
-        foreach (PasMapMissionPoint s in sm.pasMapMissionPoints) {
-            Marker(map, s.name, s.transform.position).pasMissionPointSO = s.pasMissionPoint;
-        }
 
         PanelsManager pm = Go("Canvas").AddComponent<PanelsManager>();
         Transform canvas = pm.transform;
@@ -122,7 +117,7 @@ public static class Scenes {
         ms.modalButtonPrefab = ms.noMissionButton = ok;
         ms.modalGrayButtonPrefab = gray;
         ms.MissionPointNameUI = Go("PointName", ms.transform).AddComponent<UIText>();
-        ms.missionsListContainer = Rect(Go("List", ms.transform));
+        ms.missionsListContainer = Go("List", ms.transform).AddComponent<RectTransform>();
         ms.selectMissionButton = Rect(Btn(ms.transform, "Select", ms.SelectMissionClick));
         ms.prevCityButton = Rect(Btn(ms.transform, "Prev", ms.PrevPointClick));
         ms.nextCityButton = Rect(Btn(ms.transform, "Next", ms.NextPointClick));
@@ -212,7 +207,7 @@ public static class Scenes {
         w.garageSlotPrefab = Item<GarageSlot>("GarageSlot");
         w.garageDisconectedDividerPrefab = Item<RectTransform>("Divider");
         w.GarageVehicleItemRamkaPrefab = Item<RectTransform>("Frame");
-        w.GarageVehicleItemTrescPrefab = Item<UIWorkshopVehicleItem>("Vehicle", i => i.fixRefuelIcon = Btn(i.transform, "FixRefuel", null).gameObject);
+        w.GarageVehicleItemTrescPrefab = Item<UIWorkshopVehicleItem>("Vehicle", i => i.fixRefuelIcon = Go("FixRefuel", i.transform).AddComponent<Button>().gameObject);
         w.modalButtonPrefab = ok;
         w.modalNoButtonPrefab = no;
         w.modalButtonWithPricePrefab = w.modalNoButtonWithPricePrefab = priced;
@@ -290,7 +285,6 @@ public static class Scenes {
     static UIMissionPoint Marker(Transform map, string name, Vector3 at) {
         UIMissionPoint m = Fill(Go(name, map).AddComponent<UIMissionPoint>());
         m.transform.position = at;
-        m.cityNameLabel.text = name;
         return m;
     }
 
@@ -308,12 +302,12 @@ public static class Scenes {
     // An item prefab: a RectTransform root with T, set up, its widgets filled, marked as an asset.
     static RectTransform Item<T>(string name, System.Action<T> setup = null) where T : Component {
         GameObject go = new GameObject(name);
-        go.AddComponent<RectTransform>();
+        RectTransform rt = go.AddComponent<RectTransform>();
         T c = go.AddComponent<T>();
         setup?.Invoke(c);
         Fill(c);
         Prefab.Mark(go);
-        return Rect(go);
+        return rt;
     }
 
     // A blank child for each null engine-widget field (GameObject, Text, Button, RectTransform ...) of c.
@@ -334,9 +328,7 @@ public static class Scenes {
 
     static Button Btn(Transform parent, string name, UnityAction click) {
         Button b = Go(name, parent).AddComponent<Button>();
-        if (click != null) {
-            b.onClick.AddListener(click);
-        }
+        b.onClick.AddListener(click);
         return b;
     }
 
@@ -348,11 +340,7 @@ public static class Scenes {
     }
 
     static RectTransform Rect(Component c) {
-        return Rect(c.gameObject);
-    }
-
-    static RectTransform Rect(GameObject go) {
-        return go.AddComponent<RectTransform>();
+        return (RectTransform)c.transform;
     }
 
     static List<T> All<T>(string folder) where T : Object {

@@ -1,5 +1,4 @@
-public class DieselLocoObject : LocoObject
-{
+public class DieselLocoObject : LocoObject {
     // Gallons.
     public float fuelCapacity;
 }

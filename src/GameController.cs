@@ -30,17 +30,16 @@ public class GameController : Singleton<GameController> {
         currentProfile = p;
     }
 
-    // restorePosition: the profile keeps no train position, so the train is placed at spawnPoint,
-    // else where the train it replaces stands (respawn from the garage), else at the origin.
+    // Callers pass no spawn point or mission, and the profile keeps no train position: a respawn
+    // stands where the train it replaces stands, a first train at the origin.
     public void SpawnTrain(PlayerSquad squad, Transform spawnPoint = null, bool restorePosition = false, MissionSlot mission = null) {
         GameObject train = new GameObject("Train");
         // Built inactive so every component gets its fields before Awake/OnEnable.
         train.SetActive(false);
         train.layer = 18;
-        Transform at = spawnPoint != null ? spawnPoint : (CurrentTrainSquad != null ? CurrentTrainSquad.transform : null);
-        if (at != null) {
-            train.transform.position = at.position;
-            train.transform.rotation = at.rotation;
+        if (CurrentTrainSquad != null) {
+            train.transform.position = CurrentTrainSquad.transform.position;
+            train.transform.rotation = CurrentTrainSquad.transform.rotation;
         }
         TrainSquad trainSquad = train.AddComponent<TrainSquad>();
         trainSquad.playerSquad = squad;
@@ -62,7 +61,7 @@ public class GameController : Singleton<GameController> {
             go.AddComponent<TrainWagonPseudoPhysic>().data = (WagonObject)vehicle.railVehicleSO;
             TrainWagonMissionSlot slot = go.AddComponent<TrainWagonMissionSlot>();
             slot.playerVehicle = vehicle;
-            slot.missionSlot = wagon.mission != null ? wagon.mission : mission;
+            slot.missionSlot = wagon.mission;
             if (vehicle.IsFreightWagon()) {
                 WagonCargos cargos = go.AddComponent<WagonCargos>();
                 cargos.emptyWagonMeshesOff = new GameObject[0];
@@ -84,40 +83,26 @@ public class GameController : Singleton<GameController> {
 
     GameObject AddChild(GameObject parent, string name) {
         GameObject child = new GameObject(name);
-        child.transform.SetParent(parent.transform);
-        child.transform.localPosition = Vector3.zero;
-        child.transform.localRotation = Quaternion.identity;
+        child.transform.SetParent(parent.transform, false);
         return child;
     }
 
     // The selected mission is kept as profile.selectedFreightMissionID (set by
     // GameEvents.DisplayFreightMission); an unknown id falls back to the first current mission.
     public MissionSlot GetSelectedFreightMission() {
-        if (currentProfile == null || currentProfile.CurrentMissions.Count == 0) {
-            return null;
-        }
-        foreach (MissionSlot slot in currentProfile.CurrentMissions) {
-            if (slot.id == currentProfile.selectedFreightMissionID) {
-                return slot;
-            }
-        }
-        return currentProfile.CurrentMissions[0];
+        List<MissionSlot> missions = currentProfile.CurrentMissions;
+        return missions.Find(m => m.id == currentProfile.selectedFreightMissionID) ?? missions.FirstOrDefault();
     }
 
     // A model stays locked until the player owns a vehicle of it.
     public void CheckWagonsForLock() {
         Profile p = currentProfile;
-        if (p == null) {
-            return;
-        }
-        p.locoLockTable = locoList.Select(so => !p.playerLocos.Any(v => v != null && v.railVehicleSO == so)).ToArray();
-        p.wagonLockTable = wagonList.Select(so => !p.playerWagons.Any(v => v != null && v.railVehicleSO == so)).ToArray();
+        p.locoLockTable = locoList.Select(so => !p.playerLocos.Any(v => v.railVehicleSO == so)).ToArray();
+        p.wagonLockTable = wagonList.Select(so => !p.playerWagons.Any(v => v.railVehicleSO == so)).ToArray();
     }
 
     public void LogMissionPoint(UIMissionPoint point) {
-        if (!uiMissionPoints.Contains(point)) {
-            uiMissionPoints.Add(point);
-        }
+        uiMissionPoints.Add(point);
     }
 
     public void LogOutMissionPoint(UIMissionPoint point) {

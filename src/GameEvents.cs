@@ -49,10 +49,7 @@ public class GameEvents : Singleton<GameEvents> {
 
     // Also makes m the selected freight mission (GameController.GetSelectedFreightMission).
     public void DisplayFreightMission(MissionSlot m) {
-        GameController gc = GameController.Instance;
-        if (gc != null && gc.currentProfile != null) {
-            gc.currentProfile.selectedFreightMissionID = m != null ? m.id : -1;
-        }
+        GameController.Instance.currentProfile.selectedFreightMissionID = m != null ? m.id : -1;
         OnDisplayFreightMission?.Invoke(m);
     }
 }

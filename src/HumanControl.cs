@@ -1,28 +1,18 @@
 using UnityEngine;
 
 // No root motion here: Walk and the strafes move the passenger in Update; the Animator only gets the state.
-public class HumanControl : MonoBehaviour
-{
+public class HumanControl : MonoBehaviour {
     public float walkSpeed = 1.2f;
     public float strafeSpeed = 1f;
     Animator animator;
     bool walking;
     int strafe;
 
-    public void SetAnimator()
-    {
+    public void SetAnimator() {
         animator = GetComponent<Animator>();
     }
 
-    void SetState(string parameter, bool value)
-    {
-        if (animator != null) {
-            animator.SetBool(parameter, value);
-        }
-    }
-
-    void Update()
-    {
+    void Update() {
         if (walking) {
             transform.position += transform.forward * walkSpeed * Time.deltaTime;
         }
@@ -31,61 +21,52 @@ public class HumanControl : MonoBehaviour
         }
     }
 
-    public void Walk()
-    {
+    public void Walk() {
         walking = true;
         StrafeStop();
-        SetState("Walk", true);
+        animator.SetBool("Walk", true);
     }
 
-    public void WalkStop()
-    {
+    public void WalkStop() {
         walking = false;
         StrafeStop();
-        SetState("Walk", false);
+        animator.SetBool("Walk", false);
     }
 
-    public void RotateLeft()
-    {
-        SetState("RotateLeft", true);
-        SetState("RotateRight", false);
+    public void RotateLeft() {
+        animator.SetBool("RotateLeft", true);
+        animator.SetBool("RotateRight", false);
     }
 
-    public void RotateRight()
-    {
-        SetState("RotateRight", true);
-        SetState("RotateLeft", false);
+    public void RotateRight() {
+        animator.SetBool("RotateRight", true);
+        animator.SetBool("RotateLeft", false);
     }
 
-    public void RotateStop()
-    {
-        SetState("RotateLeft", false);
-        SetState("RotateRight", false);
+    public void RotateStop() {
+        animator.SetBool("RotateLeft", false);
+        animator.SetBool("RotateRight", false);
     }
 
-    public void StrafeLeft()
-    {
+    public void StrafeLeft() {
         Strafe(-1);
     }
 
-    public void StrafeRight()
-    {
+    public void StrafeRight() {
         Strafe(1);
     }
 
-    void Strafe(int side)
-    {
+    void Strafe(int side) {
         walking = false;
         strafe = side;
-        SetState("Walk", false);
-        SetState("StrafeLeft", side < 0);
-        SetState("StrafeRight", side > 0);
+        animator.SetBool("Walk", false);
+        animator.SetBool("StrafeLeft", side < 0);
+        animator.SetBool("StrafeRight", side > 0);
     }
 
-    void StrafeStop()
-    {
+    void StrafeStop() {
         strafe = 0;
-        SetState("StrafeLeft", false);
-        SetState("StrafeRight", false);
+        animator.SetBool("StrafeLeft", false);
+        animator.SetBool("StrafeRight", false);
     }
 }

@@ -1,3 +1,2 @@
-public interface IMissionPointObject
-{
+public interface IMissionPointObject {
 }

@@ -1,3 +1,2 @@
-public class LocoObject : RailVehicleObject
-{
+public class LocoObject : RailVehicleObject {
 }

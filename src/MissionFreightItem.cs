@@ -1,8 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public class MissionFreightItem : MonoBehaviour
-{
+public class MissionFreightItem : MonoBehaviour {
     public MissionSlot freightMission;
     public Toggle toggle;
     public UIMissions panel;
@@ -12,8 +11,7 @@ public class MissionFreightItem : MonoBehaviour
     public Text profitUI;
     public Text distanceUI;
 
-    public void Build()
-    {
+    public void Build() {
         productUI.text = freightMission.product.productName;
         sourceUI.text = freightMission.GetSourceStationName();
         destinationUI.text = freightMission.GetDestinationStationName();

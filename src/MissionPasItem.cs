@@ -1,8 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public class MissionPasItem : MonoBehaviour
-{
+public class MissionPasItem : MonoBehaviour {
     public PasMission pasMission;
     public Toggle toggle;
     public UIMissions panel;
@@ -11,12 +10,11 @@ public class MissionPasItem : MonoBehaviour
     public Text profitUI;
     public Text distanceUI;
 
-    public void Build()
-    {
+    public void Build() {
         firstStationUI.text = pasMission.GetFirstSationName();
         lastStationUI.text = pasMission.GetLastSationName();
         profitUI.text = pasMission.GetProfit().ToString();
-        distanceUI.text = ((int)(pasMission.GetTotalMissionDistance() / 1000f)).ToString() + " km";
+        distanceUI.text = (int)(pasMission.GetTotalMissionDistance() / 1000f) + " km";
         toggle.onValueChanged.AddListener(isOn => panel.pasMissionClick(isOn ? pasMission : null));
     }
 }

@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Jalnovio;
 
-public class MissionPointObject : ScriptableObject, IMissionPointObject
-{
+public class MissionPointObject : ScriptableObject, IMissionPointObject {
     public string pointName;
     // World position in metres; distances between points are taken from it.
     public Vector3 position;
@@ -13,8 +12,7 @@ public class MissionPointObject : ScriptableObject, IMissionPointObject
 
     // One offer per other freight point and product of the freight wagon models, except those the
     // player is running from here; offers already listed stay.
-    public void CheckJobs()
-    {
+    public void CheckJobs() {
         GameController gc = Singleton<GameController>.Instance;
         List<MissionSlot> current = gc.currentProfile.CurrentMissions;
         foreach (MissionPointObject target in gc.missionPointList) {

@@ -3,8 +3,7 @@ using UnityEngine;
 using Jalnovio;
 
 [Serializable]
-public class MissionSlot
-{
+public class MissionSlot {
     public enum MissionState { Offered, TrainEmpty, TrainLoaded }
 
     public MissionState missionState;
@@ -27,48 +26,40 @@ public class MissionSlot
     static Profile CurrentProfile { get { return Singleton<GameController>.Instance.currentProfile; } }
 
     // Grows past every id in the current profile, so a loaded save never gets a duplicate.
-    public static int NextId()
-    {
+    public static int NextId() {
         foreach (MissionSlot slot in CurrentProfile.CurrentMissions) {
             lastId = Math.Max(lastId, slot.id);
         }
         return ++lastId;
     }
 
-    public int GetProfit()
-    {
+    public int GetProfit() {
         return Mathf.RoundToInt(profit * Singleton<PerksManager>.Instance.GetProductBonusFactor(product));
     }
 
-    public int GetPenalty()
-    {
+    public int GetPenalty() {
         return Mathf.RoundToInt(profit * 0.25f * Singleton<PerksManager>.Instance.GetFinesFactor());
     }
 
-    public string GetFormattedDistanceToFreightStationInKM()
-    {
+    public string GetFormattedDistanceToFreightStationInKM() {
         return Mathf.RoundToInt(distance) + " km";
     }
 
-    public string GetSourceStationName()
-    {
+    public string GetSourceStationName() {
         return missionPoint.pointName;
     }
 
-    public string GetDestinationStationName()
-    {
+    public string GetDestinationStationName() {
         return destination.pointName;
     }
 
-    public string GetFormattedMissionInfo()
-    {
+    public string GetFormattedMissionInfo() {
         return product.productName + ": " + GetSourceStationName() + " - " + GetDestinationStationName();
     }
 
     // Share of the way from the source track to the destination track, the main loco projected on
     // the straight line between them; 0 until the cargo is loaded.
-    public float GetDistanceProgress()
-    {
+    public float GetDistanceProgress() {
         if (missionState != MissionState.TrainLoaded) {
             return 0;
         }
@@ -79,13 +70,11 @@ public class MissionSlot
     }
 
     // Only called with true: any freight wagon the player owns that can carry the product counts.
-    public bool DoesPlayerHaveWagonsForMission(bool anyOwned)
-    {
+    public bool DoesPlayerHaveWagonsForMission(bool anyOwned) {
         return CurrentProfile.playerWagons.Exists(v => v.IsFreightWagon() && ((WagonObject)v.railVehicleSO).products.Contains(product));
     }
 
-    public void CancelMission()
-    {
+    public void CancelMission() {
         CurrentProfile.profileData.coins -= GetPenalty();
         Debug.Log("Freight mission " + id + " cancelled");
         Finish();
@@ -93,8 +82,7 @@ public class MissionSlot
 
     // Ends the job (delivered or cancelled): frees its tracks, empties its wagons, drops it from
     // CurrentMissions, moves the selection to a remaining job and saves.
-    public void Finish()
-    {
+    public void Finish() {
         Profile profile = CurrentProfile;
         TrainStartMissionPoint start = TracksManager.Instance.GetSourceTrackAtPoint(this).GetComponent<TrainStartMissionPoint>();
         if (start.missionSlot == this) {
@@ -104,20 +92,17 @@ public class MissionSlot
         if (end.missionSlot == this) {
             end.missionSlot = null;
         }
+        // No train stands in the scene after a Ride refused for a changed consist.
         TrainSquad train = Singleton<GameController>.Instance.CurrentTrainSquad;
         if (train != null) {
             foreach (TrainWagonMissionSlot wagon in train.GetComponentsInChildren<TrainWagonMissionSlot>()) {
                 if (wagon.missionSlot == this) {
                     wagon.missionSlot = null;
-                    WagonCargos cargos = wagon.GetComponent<WagonCargos>();
-                    if (cargos != null) {
-                        cargos.UnloadCargo();
-                    }
+                    wagon.GetComponent<WagonCargos>().UnloadCargo();
                 }
             }
         }
-        foreach (PlayerRailVehicle vehicle in profile.playerWagons) {
-            PlayerWagon wagon = (PlayerWagon)vehicle;
+        foreach (PlayerWagon wagon in profile.playerWagons) {
             if (wagon.mission == this) {
                 wagon.mission = null;
             }

@@ -1,8 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 
-public class PasJobsSingleMission : MonoBehaviour
-{
+public class PasJobsSingleMission : MonoBehaviour {
     public PasMission mission;
     public Toggle toggle;
     public UIPasJobs uiPasJobs;
@@ -11,12 +10,11 @@ public class PasJobsSingleMission : MonoBehaviour
     public Text profitUI;
     public Text distanceUI;
 
-    public void Build(bool selected)
-    {
+    public void Build(bool selected) {
         firstStationUI.text = mission.GetFirstSationName();
         lastStationUI.text = mission.GetLastSationName();
         profitUI.text = mission.GetProfit().ToString();
-        distanceUI.text = ((int)(mission.GetTotalMissionDistance() / 1000f)).ToString() + " km";
+        distanceUI.text = (int)(mission.GetTotalMissionDistance() / 1000f) + " km";
         toggle.onValueChanged.AddListener(isOn => { if (isOn) uiPasJobs.DisplaySchedule(mission); });
     }
 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-public class PasMapMissionPoint : MonoBehaviour
-{
+public class PasMapMissionPoint : MonoBehaviour {
     public PasMissionPointObject pasMissionPoint;
 }

@@ -5,8 +5,7 @@ using UnityEngine;
 using Jalnovio;
 
 [Serializable]
-public class PasMission
-{
+public class PasMission {
     public PasRouteObject route;
     public List<PasMissionElement> missionElements = new List<PasMissionElement>();
     public float comfort = 100;
@@ -24,15 +23,13 @@ public class PasMission
 
     public PasMission() {}
 
-    public PasMission(PasRouteObject route)
-    {
+    public PasMission(PasRouteObject route) {
         this.route = route;
     }
 
     PasMissionElement Current { get { return missionElements[currentElementIndex]; } }
 
-    public void Init()
-    {
+    public void Init() {
         missionElements = new List<PasMissionElement>();
         int last = route.stations.Count - 1;
         for (int i = 0; i <= last; i++) {
@@ -52,34 +49,29 @@ public class PasMission
         SetRelativeDistances();
     }
 
-    public bool IsFirstStation()
-    {
+    public bool IsFirstStation() {
         return currentElementIndex == 0;
     }
 
-    GameObject StationGO(PasMissionElement e)
-    {
+    GameObject StationGO(PasMissionElement e) {
         if (e.stationGO == null) {
             e.stationGO = TrainStationPassengersManager.Instance.GetStationGO(e.station);
         }
         return e.stationGO;
     }
 
-    public void SetStationsGO()
-    {
+    public void SetStationsGO() {
         missionElements.ForEach(e => StationGO(e));
     }
 
-    public void SelectPlatform()
-    {
+    public void SelectPlatform() {
         passengersSpawned = false;
         Transform station = StationGO(Current).transform;
         platforms.Add(UnityEngine.Object.Instantiate(TrainStationPassengersManager.Instance.pasStationTriggerPrefab, station.position, station.rotation, station));
     }
 
     // Spawns the stop's passengers once, the first time it runs with the loco in the station trigger.
-    public void PlatformActivator()
-    {
+    public void PlatformActivator() {
         TrainStationPassengersManager tspm = TrainStationPassengersManager.Instance;
         if (passengersSpawned || departing || !tspm.locoInTrigger) {
             return;
@@ -99,8 +91,7 @@ public class PasMission
         }
     }
 
-    bool SpawnPassenger(Transform at, Transform platform, HumanUI.PassengerType type, GameObject waypoint)
-    {
+    bool SpawnPassenger(Transform at, Transform platform, HumanUI.PassengerType type, GameObject waypoint) {
         GameObject npc = NPCSpawner.Instance.InstantiateNPC(at.position, at.rotation, platform);
         if (npc == null) {
             return false;
@@ -111,8 +102,7 @@ public class PasMission
         return true;
     }
 
-    public void TrainArrived()
-    {
+    public void TrainArrived() {
         PasMissionElement e = Current;
         if (e.reached) {
             return;
@@ -122,8 +112,7 @@ public class PasMission
         e.late = Mathf.Max(0, e.arrivalTime - e.scheduledTime);
     }
 
-    public void NextMissionElement()
-    {
+    public void NextMissionElement() {
         Profile profile = Singleton<GameController>.Instance.currentProfile;
         if (currentElementIndex < missionElements.Count - 1) {
             currentElementIndex++;
@@ -146,14 +135,12 @@ public class PasMission
         Release(profile);
     }
 
-    void LocoLeftStation()
-    {
+    void LocoLeftStation() {
         departing = false;
         TrainEvents.OnLocoExitStationTrigger -= LocoLeftStation;
     }
 
-    public void CancelMission()
-    {
+    public void CancelMission() {
         Profile profile = Singleton<GameController>.Instance.currentProfile;
         profile.profileData.coins -= GetPenalty();
         Singleton<GameEvents>.Instance.CancelPasMission(this);
@@ -161,66 +148,55 @@ public class PasMission
     }
 
     // Clears the mission from the profile and the cars and resets it, so it can be picked again.
-    void Release(Profile profile)
-    {
+    void Release(Profile profile) {
         profile.currentPasMission = null;
-        foreach (PlayerWagon wagon in profile.playerWagons.OfType<PlayerWagon>()) {
+        foreach (PlayerWagon wagon in profile.playerWagons) {
             wagon.pasMission = null;
         }
         Init();
         Profiles.GetInstance().SaveProfile(profile, Profiles.SaveType.AUTOSAVE);
     }
 
-    public List<IMissionPointObject> GetPasStationObjects()
-    {
+    public List<IMissionPointObject> GetPasStationObjects() {
         return missionElements.Select(e => (IMissionPointObject)e.station).ToList();
     }
 
-    public PasMissionPointObject GetFirstMissionPointSO()
-    {
+    public PasMissionPointObject GetFirstMissionPointSO() {
         return missionElements[0].station;
     }
 
-    public string GetFirstSationName()
-    {
+    public string GetFirstSationName() {
         return missionElements[0].station.stationName;
     }
 
-    public string GetLastSationName()
-    {
+    public string GetLastSationName() {
         return missionElements.Last().station.stationName;
     }
 
-    public float GetTotalMissionDistance()
-    {
+    public float GetTotalMissionDistance() {
         return missionElements.Sum(e => e.distance);
     }
 
-    public int GetProfit()
-    {
+    public int GetProfit() {
         return Mathf.RoundToInt(route.profit * Singleton<PerksManager>.Instance.GetPassengerBonusFactor());
     }
 
-    public int GetTotalMissionLate()
-    {
+    public int GetTotalMissionLate() {
         return missionElements.Sum(e => e.late);
     }
 
     // Distance from the start to the last station reached (the first one counts as reached).
-    float CoveredDistance()
-    {
+    float CoveredDistance() {
         int passed = currentElementIndex - (Current.reached ? 0 : 1);
         return missionElements.Take(passed + 1).Sum(e => e.distance);
     }
 
-    public float GetDistanceProgress()
-    {
+    public float GetDistanceProgress() {
         return Mathf.Clamp01(CoveredDistance() / GetTotalMissionDistance());
     }
 
     // Distance of each station from the last station reached; negative for the ones behind.
-    public void SetRelativeDistances()
-    {
+    public void SetRelativeDistances() {
         float covered = CoveredDistance(), sum = 0;
         foreach (PasMissionElement e in missionElements) {
             sum += e.distance;
@@ -228,16 +204,14 @@ public class PasMission
         }
     }
 
-    public int GetPenalty()
-    {
+    public int GetPenalty() {
         if (IsFirstStation()) {
             return 0;
         }
         return Mathf.RoundToInt(route.profit * 0.25f * Singleton<PerksManager>.Instance.GetFinesFactor());
     }
 
-    public bool DoesPlayerHaveWagons()
-    {
+    public bool DoesPlayerHaveWagons() {
         return Singleton<GameController>.Instance.currentProfile.playerWagons.Any(v => v.IsPasWagon());
     }
 }

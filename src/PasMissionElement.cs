@@ -2,8 +2,7 @@ using System;
 using UnityEngine;
 
 [Serializable]
-public class PasMissionElement
-{
+public class PasMissionElement {
     public PasMissionPointObject station;
     public int scheduledTime;
     public int arrivalTime;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-public class PasMissionPointObject : ScriptableObject, IMissionPointObject
-{
+public class PasMissionPointObject : ScriptableObject, IMissionPointObject {
     public string stationName;
 }

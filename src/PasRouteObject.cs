@@ -1,8 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class PasRouteObject : ScriptableObject
-{
+public class PasRouteObject : ScriptableObject {
     public List<PasMissionPointObject> stations = new List<PasMissionPointObject>();
     // Per station, in metres from the previous station (the first entry is 0).
     public List<float> distances = new List<float>();

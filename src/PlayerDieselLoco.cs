@@ -2,16 +2,14 @@ using System;
 using UnityEngine;
 
 [Serializable]
-public class PlayerDieselLoco : PlayerRailVehicle
-{
+public class PlayerDieselLoco : PlayerRailVehicle {
     public int engineState = 100;
     // Gallons; a new loco starts empty (LoadProfile refuels the first one).
     public float fuel;
 
     public PlayerDieselLoco() { }
 
-    public PlayerDieselLoco(DieselLocoObject locoSO)
-    {
+    public PlayerDieselLoco(DieselLocoObject locoSO) {
         railVehicleSO = locoSO;
     }
 

@@ -5,8 +5,7 @@ using Jalnovio;
 // A vehicle the player owns. Condition is a whole percent, 100 = no damage; a price is the
 // per-unit coin price times the units still missing, the same quantity the purchases charge.
 [Serializable]
-public abstract class PlayerRailVehicle
-{
+public abstract class PlayerRailVehicle {
     public RailVehicleObject railVehicleSO;
     public int brakeState = 100;
 
@@ -14,14 +13,12 @@ public abstract class PlayerRailVehicle
     public virtual bool IsPasWagon() { return false; }
     public virtual bool IsFreightWagon() { return false; }
 
-    public bool IsConnected()
-    {
+    public bool IsConnected() {
         return Singleton<GameController>.Instance.currentProfile.playerSquad.playerRailVehicles.Contains(this);
     }
 
     // Left on the map in one of the profile's other squads (playerSquads never holds the train).
-    public bool IsAbandoned()
-    {
+    public bool IsAbandoned() {
         return Singleton<GameController>.Instance.currentProfile.playerSquads.Any(s => s.playerRailVehicles.Contains(this));
     }
 

@@ -4,20 +4,14 @@ using System.Linq;
 using Jalnovio;
 
 [Serializable]
-public class PlayerSquad
-{
+public class PlayerSquad {
     const int DISASSEMBLE_COST_PER_VEHICLE = 100;
 
     // The consist in order; the same objects as in the profile's playerLocos/playerWagons.
-    public List<PlayerRailVehicle> playerRailVehicles;
+    public List<PlayerRailVehicle> playerRailVehicles = new List<PlayerRailVehicle>();
     // Unsaved consist edits; never saved, so a loaded train starts unchanged.
     [NonSerialized]
     public bool squadChanged;
-
-    public PlayerSquad()
-    {
-        playerRailVehicles = new List<PlayerRailVehicle>();
-    }
 
     public bool ContainsLoco() { return playerRailVehicles.Any(v => v.IsLoco()); }
     // True for a train of locos only too.
@@ -27,18 +21,15 @@ public class PlayerSquad
     public bool IsPasSquad() { return GetPasWagonCount() >= 5; }
 
     // Comfort (0..100) a mission starts with: the average of the passenger car models' comfort.
-    public float GetMaxPasSquadComfort()
-    {
+    public float GetMaxPasSquadComfort() {
         return playerRailVehicles.Where(v => v.IsPasWagon()).Select(v => ((WagonObject)v.railVehicleSO).comfort).DefaultIfEmpty(0).Average();
     }
 
-    public void DisconnectOneVehicle(PlayerRailVehicle vehicle)
-    {
+    public void DisconnectOneVehicle(PlayerRailVehicle vehicle) {
         playerRailVehicles.Remove(vehicle);
     }
 
-    public int GetDisassembleCost()
-    {
+    public int GetDisassembleCost() {
         return playerRailVehicles.Count * DISASSEMBLE_COST_PER_VEHICLE;
     }
 
@@ -46,18 +37,13 @@ public class PlayerSquad
     // train object stays and squadChanged is left alone: with it set, a Ride refused for the empty
     // consist would still destroy the train the garage measures from. The slots mark the consist
     // built next as changed, so Ride respawns it.
-    public void Disassemble()
-    {
+    public void Disassemble() {
         Profile profile = Singleton<GameController>.Instance.currentProfile;
         int cost = GetDisassembleCost();
-        foreach (MissionSlot slot in profile.CurrentMissions.ToList())
-        {
+        foreach (MissionSlot slot in profile.CurrentMissions.ToList()) {
             slot.CancelMission();
         }
-        if (profile.currentPasMission != null)
-        {
-            profile.currentPasMission.CancelMission();
-        }
+        profile.currentPasMission?.CancelMission();
         profile.profileData.coins -= cost;
         playerRailVehicles.Clear();
         // As on a disconnect: the camera must not go down with the old train when Ride replaces it.

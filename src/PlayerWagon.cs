@@ -1,16 +1,14 @@
 using System;
 
 [Serializable]
-public class PlayerWagon : PlayerRailVehicle
-{
+public class PlayerWagon : PlayerRailVehicle {
     public MissionSlot mission;
     public PasMission pasMission;
     public long unlockTime;
 
     public PlayerWagon() { }
 
-    public PlayerWagon(WagonObject wagonSO)
-    {
+    public PlayerWagon(WagonObject wagonSO) {
         railVehicleSO = wagonSO;
     }
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 
-public class ProductObject : ScriptableObject
-{
+public class ProductObject : ScriptableObject {
     public string productName;
     public bool isVisibleAmount;
     public PerkObject perk;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-public class RailVehicle : MonoBehaviour
-{
+public class RailVehicle : MonoBehaviour {
     public GameObject Body { get { return gameObject; } }
 }

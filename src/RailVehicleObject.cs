@@ -1,6 +1,5 @@
 using UnityEngine;
 
-public class RailVehicleObject : ScriptableObject
-{
+public class RailVehicleObject : ScriptableObject {
     public string modelName;
 }

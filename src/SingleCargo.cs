@@ -1,7 +1,6 @@
 using UnityEngine;
 
-public class SingleCargo : MonoBehaviour
-{
+public class SingleCargo : MonoBehaviour {
     public bool capOff;
     public float lowAmountCargoPosition;
 }

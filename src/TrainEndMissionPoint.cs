@@ -2,28 +2,24 @@ using System;
 using UnityEngine;
 using Jalnovio;
 
-public class TrainEndMissionPoint : MonoBehaviour
-{
+public class TrainEndMissionPoint : MonoBehaviour {
     [NonSerialized]
     public MissionSlot missionSlot;
     // false while the slot only reserves the track (before loading)
     bool active;
 
-    public void SetInactiveEndMissionSlot(MissionSlot slot)
-    {
+    public void SetInactiveEndMissionSlot(MissionSlot slot) {
         missionSlot = slot;
         active = false;
     }
 
-    public void SetSlot(MissionSlot slot)
-    {
+    public void SetSlot(MissionSlot slot) {
         missionSlot = slot;
         active = true;
     }
 
     // Delivery: the player train arrives with at least one wagon of the loaded job.
-    void OnTriggerEnter(Collider other)
-    {
+    void OnTriggerEnter(Collider other) {
         TrainSquad squad = other.GetComponentInParent<TrainSquad>();
         MissionSlot slot = missionSlot;
         if (slot == null || !active || squad == null) {

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-public class TrainPseudoPhysic : MonoBehaviour
-{
+public class TrainPseudoPhysic : MonoBehaviour {
     public float Speed { get { return GetComponent<TrainEngine>().currentSpeed; } }
 }

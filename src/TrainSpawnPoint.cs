@@ -1,5 +1,4 @@
 using UnityEngine;
 
-public class TrainSpawnPoint : MonoBehaviour
-{
+public class TrainSpawnPoint : MonoBehaviour {
 }

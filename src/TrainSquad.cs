@@ -1,7 +1,6 @@
 using UnityEngine;
 
-public class TrainSquad : MonoBehaviour
-{
+public class TrainSquad : MonoBehaviour {
     public PlayerSquad playerSquad;
     public RailVehicle mainLoco;
     public RailVehicle GetMainLoco { get { return mainLoco; } }

@@ -2,20 +2,17 @@ using System;
 using UnityEngine;
 using Jalnovio;
 
-public class TrainStartMissionPoint : MonoBehaviour
-{
+public class TrainStartMissionPoint : MonoBehaviour {
     [NonSerialized]
     public MissionSlot missionSlot;
 
-    public void SetSlot(MissionSlot slot)
-    {
+    public void SetSlot(MissionSlot slot) {
         missionSlot = slot;
     }
 
     // The player train loads the reserved job onto every free wagon of its own that can carry the
     // product; with no such wagon the track stays reserved.
-    void OnTriggerEnter(Collider other)
-    {
+    void OnTriggerEnter(Collider other) {
         TrainSquad squad = other.GetComponentInParent<TrainSquad>();
         MissionSlot slot = missionSlot;
         if (slot == null || squad == null) {

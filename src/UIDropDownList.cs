@@ -1,5 +1,4 @@
 using UnityEngine;
 
-public class UIDropDownList : MonoBehaviour
-{
+public class UIDropDownList : MonoBehaviour {
 }

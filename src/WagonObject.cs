@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
-public class WagonObject : RailVehicleObject
-{
+public class WagonObject : RailVehicleObject {
     public List<ProductObject> products;
     // Parallel to products: cargo prefab names under Resources/Prefabs/Trains/Cargo/.
     public List<string> productPrefabsName;

@@ -1,7 +1,8 @@
-// Stand-in for Easy Save 2 and the MG file layer over it: JSON files under Application.persistentDataPath; the cloud is the local folder <persistentDataPath>/cloud/.
+// Stand-in for the save library Easy Save 2 and the file layer over it (ES2InvalidDataException, MGFile): JSON files under Application.persistentDataPath; the cloud is the local folder <persistentDataPath>/cloud/.
 using System;
 using System.IO;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 
 public class ES2InvalidDataException : Exception {
@@ -29,17 +30,12 @@ public static class MGFile {
         }
     }
 
+    // An existing file that is not JSON is not overwritten (Profiles.SaveProfile expects the exception).
     public static void EasySave<T>(T obj, string key, bool flag) {
         string path = FilePath(key);
         if (File.Exists(path)) {
             try {
-                using (JsonTextReader r = new JsonTextReader(new StreamReader(path))) {
-                    if (!r.Read()) {
-                        throw new ES2InvalidDataException();
-                    }
-                    while (r.Read()) {
-                    }
-                }
+                JToken.Parse(File.ReadAllText(path));
             } catch (JsonException) {
                 throw new ES2InvalidDataException();
             }
@@ -71,7 +67,6 @@ public static class MGFile {
     }
 
     public static T EasyLoadCloud<T>(string key) {
-        string path = FilePath(key, "cloud");
-        return File.Exists(path) ? Read<T>(path) : default(T);
+        return Read<T>(FilePath(key, "cloud"));
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the LeanTween asset: value tweens run over frames by a hidden "~LeanTween" object and end exactly on `to`.
+// Stand-in for the LeanTween tweening library: value tweens run over frames by a hidden "~LeanTween" object and end exactly on `to`.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -14,7 +14,7 @@ public static class LeanTween {
             UnityEngine.Object.DontDestroyOnLoad(host);
             runner = host.AddComponent<Runner>();
         }
-        LTDescr d = new LTDescr(go, from, to, time);
+        LTDescr d = new LTDescr(from, to, time);
         tweens.Add(d);
         return d;
     }
@@ -31,13 +31,11 @@ public static class LeanTween {
 }
 
 public class LTDescr {
-    readonly GameObject go;
     readonly float from, to, time, startTime = Time.time, startUnscaled = Time.unscaledTime;
     bool useEstimatedTime;
     Action<float> onUpdate;
 
-    internal LTDescr(GameObject go, float from, float to, float time) {
-        this.go = go;
+    internal LTDescr(float from, float to, float time) {
         this.from = from;
         this.to = to;
         this.time = time;
@@ -53,11 +51,8 @@ public class LTDescr {
         return this;
     }
 
-    // True when the tween is over: its object was destroyed, or it reached `to`.
+    // True when the tween has reached `to`.
     internal bool Step() {
-        if ((object)go != null && go == null) {
-            return true;
-        }
         float t = useEstimatedTime ? Time.unscaledTime - startUnscaled : Time.time - startTime;
         bool done = t >= time;
         onUpdate?.Invoke(done ? to : from + (to - from) * t / time);

@@ -1,4 +1,4 @@
-// Stand-in for MG's analytics SDK: each event and its parameters go to Debug.Log.
+// Stand-in for the analytics service (MGAnalytics): each event and its parameters go to Debug.Log.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

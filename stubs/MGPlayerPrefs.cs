@@ -1,4 +1,4 @@
-// Stand-in for MG's PlayerPrefs wrapper: PlayerPrefs, plus the cloud key-value store replaced by the local file <persistentDataPath>/cloudprefs.json.
+// Stand-in for the PlayerPrefs wrapper with a cloud store (MGPlayerPrefs): PlayerPrefs, with the cloud key-value store replaced by the local file <persistentDataPath>/cloudprefs.json.
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
@@ -16,7 +16,6 @@ public static class MGPlayerPrefs {
     // Writes always go to the local prefs; with useCloud they also go to the cloud store.
     public static void SetString(string key, string value) {
         PlayerPrefs.SetString(key, value);
-        PlayerPrefs.Save();
         if (useCloud) {
             Dictionary<string, string> cloud = Cloud();
             cloud[key] = value;

@@ -1,4 +1,4 @@
-// Stand-in for MG's asset streaming manager: there is no streaming, so GetInstance() answers null.
+// Stand-in for the asset streaming manager (MGStreamManager): there is no streaming, so GetInstance() answers null.
 public class MGStreamManager {
     public static MGStreamManager GetInstance() {
         return null;

@@ -1,44 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using State = MissionSlot.MissionState;
 
 public class FreightTests : GameTest {
-    const string Items = "/Canvas/Missions/List/MissionFreightItem(Clone)";
+    const string Items = "/Canvas/Missions/List/MissionFreightItem(Clone)", Select = "click /Canvas/Missions/Select";
     const string NoSiding = "No free siding available for further cargo";
 
-    static WagonObject Hopper { get { return GameController.Instance.wagonList.First(w => !w.isPassenger); } }
-
-    // The dealer is out of scope: the test hands the player a freight wagon and rides it.
-    internal static PlayerWagon Ride(WagonObject model) {
-        PlayerWagon w = new PlayerWagon(model);
-        Profile.playerWagons.Add(w);
-        Profile.playerSquad.playerRailVehicles.Add(w);
-        Profile.playerSquad.squadChanged = true;
-        Run("call /Canvas/SquadGarage UIWorkshop.Ride");
-        return w;
-    }
-
-    // A freight train with offers unlocked (as after the first passenger mission); Missions opens at 3 s.
-    internal static PlayerWagon Start(WagonObject model = null) {
-        Play();
-        PlayerWagon w = Ride(model ?? Hopper);
-        PlayerPrefs.SetInt("FirstPasMission", 0);
-        Run("wait 3");
-        return w;
-    }
-
-    internal static MissionSlot Pick(int item) {
-        Run("click " + Items + "[" + item + "]", "click /Canvas/Missions/Select", "click /Canvas/ModalWindow/buttonsContainer/Button(Clone)");
-        return Profile.CurrentMissions.Last();
-    }
-
-    static string Modal { get { return Find<Text>("/Canvas/ModalWindow/description").text; } }
-
-    static string PointName { get { return Find<Text>("/Canvas/Missions/PointName").text; } }
+    static string PointName { get { return Text("/Canvas/Missions/PointName"); } }
 
     static List<string> Offers() {
         return Find<RectTransform>("/Canvas/Missions/List").GetComponentsInChildren<MissionFreightItem>()
@@ -52,44 +22,47 @@ public class FreightTests : GameTest {
     static Transform Cargo { get { return HostConsole.FindPath("/Train/Hopper/Cargo").transform; } }
 
     [Fact]
-    public void OffersOwnedProductsFirstThenByNameAndPointsWrapAround() {
+    public void OffersOwnedProductsFirstThenByNameFromTheNearestPointAndWrapAround() {
+        Resources.Load<MissionPointObject>("SO/MissionPoints/F5").position = Vector3.zero;
+        Play();
         WagonObject tanker = ScriptableObject.CreateInstance<WagonObject>();
         tanker.products = new List<ProductObject> { Resources.Load<ProductObject>("SO/Products/Fuel") };
-        Start(tanker);
-        Assert.Equal("Ashford", PointName);
+        PlayerWagon w = new PlayerWagon(tanker);
+        Profile.playerWagons.Add(w);
+        Profile.playerSquad.playerRailVehicles.Add(w);
+        PlayerPrefs.SetInt("FirstPasMission", 0);
+        Run("wait 3");
+        Assert.Equal("Fairview", PointName);
         List<string> offers = Offers();
         Assert.Equal(new[] { "Fuel", "Fuel", "Fuel", "Fuel", "Fuel", "Coal", "Coal", "Coal", "Coal", "Coal" }, offers.Select(o => o.Split(' ')[0]));
-        Assert.Equal("Fuel Ashford-Bexley", offers[0]);
+        Assert.Equal("Fuel Fairview-Ashford", offers[0]);
 
-        Run("click /Canvas/Missions/Next");
-        Assert.Equal("Bexley", PointName);
-        Assert.All(Offers(), o => Assert.Contains(" Bexley-", o));
-        Run("click /Canvas/Missions/Prev", "click /Canvas/Missions/Prev");
-        Assert.Equal("Fairview", PointName);
         Run("click /Canvas/Missions/Next");
         Assert.Equal("Ashford", PointName);
-
-        Run("click " + Items + "[0]");
+        Assert.All(Offers(), o => Assert.Contains(" Ashford-", o));
+        Run("click /Canvas/Missions/Prev", "click /Canvas/Missions/Prev");
+        Assert.Equal("Elmira", PointName);
+        Run("click /Canvas/Missions/Next", "click " + Items + "[0]");
         GameController gc = GameController.Instance;
+        Assert.Equal(gc.activeMissionPointColor, Find<UIMissionPoint>("/Map/Fairview").sprite.color);
         Assert.Equal(gc.activeMissionPointColor, Find<UIMissionPoint>("/Map/Ashford").sprite.color);
-        Assert.Equal(gc.activeMissionPointColor, Find<UIMissionPoint>("/Map/Bexley").sprite.color);
         Assert.Equal(gc.inactiveMissionPointColor, Find<UIMissionPoint>("/Map/Carlow").sprite.color);
     }
 
     [Fact]
     public void BeforeTheFirstPassengerMissionTheViewStaysOnPointFiveWithoutOffers() {
         Play();
-        Ride(Hopper);
+        AddWagon("Hopper");
         Run("wait 3");
         Assert.Equal("Fairview", PointName);
         Assert.Empty(Offers());
-        Assert.False(HostConsole.FindPath("/Canvas/Missions/Next").activeSelf);
+        Assert.False(Active("/Canvas/Missions/Next"));
     }
 
     [Fact]
     public void PickReservesFreeTracksSelectsAndDropsTheOffer() {
-        Start();
-        MissionSlot a = Pick(0);
+        StartFreight();
+        MissionSlot a = PickFreight(0);
         Assert.Equal(State.TrainEmpty, a.missionState);
         Assert.Equal("Coal Ashford-Bexley", a.product.productName + " Ashford-" + a.destination.pointName);
         Assert.Same(a, Track<TrainStartMissionPoint>("Ashford", 0).missionSlot);
@@ -99,48 +72,51 @@ public class FreightTests : GameTest {
         Assert.Equal(9, Offers().Count);
         Assert.DoesNotContain("Coal Ashford-Bexley", Offers());
 
-        MissionSlot b = Pick(0);
+        MissionSlot b = PickFreight(0);
         Assert.Equal(1, b.sourceTrackNo);
         Assert.Equal(0, b.destinationTrackNo);
         Assert.Same(b, Track<TrainStartMissionPoint>("Ashford", 1).missionSlot);
         Assert.Same(b, GameController.Instance.GetSelectedFreightMission());
 
-        Run("click " + Items + "[0]", "click /Canvas/Missions/Select");
-        Assert.Equal(NoSiding, Modal);
-        Run("click /Canvas/ModalWindow/buttonsContainer/Button(Clone)");
+        Run("click " + Items + "[0]", Select);
+        Assert.Equal(NoSiding, ModalText);
+        Run(Yes);
         Assert.Equal(2, Profile.CurrentMissions.Count);
     }
 
     [Fact]
     public void PickIsRefusedWhileAPassengerMissionIsActive() {
         Play();
-        Run("wait 3", "click /Canvas/Missions/List/MissionPasItem(Clone)", "click /Canvas/Missions/Select", "click /Canvas/ModalWindow/buttonsContainer/Button(Clone)");
-        Assert.NotNull(Profile.currentPasMission);
-        Ride(Hopper);
+        PickPasMission();
+        AddWagon("Hopper");
         PlayerPrefs.SetInt("FirstPasMission", 0);
-        Run("call /Canvas PanelsManager.Open /Canvas/Missions", "click " + Items + "[0]", "click /Canvas/Missions/Select");
-        Assert.Equal("You can't start any Freight mission while you have a Passenger mission active", Modal);
+        Open("Missions");
+        Run("click /Canvas/Missions/Freight", "click " + Items + "[0]", Select);
+        Assert.Equal("You can't start any Freight mission while you have a Passenger mission active", ModalText);
         Assert.Empty(Profile.CurrentMissions);
     }
 
     [Fact]
-    public void ATrackStaysBusyWithTheTrainOnItAndAfterRespawnUntilItLeaves() {
-        Start();
+    public void ATrackStaysBusyWithTheTrainOnItAndAfterRespawnUntilItLeavesOtherCollidersAside() {
+        StartFreight();
         Run("trigger /Tracks/Ashford/Track0 /Train enter", "trigger /Tracks/Ashford/Track1 /Train enter");
-        Run("click " + Items + "[0]", "click /Canvas/Missions/Select");
-        Assert.Equal(NoSiding, Modal);
-        Ride(Hopper);
-        Run("call /Canvas PanelsManager.Open /Canvas/Missions", "click " + Items + "[0]", "click /Canvas/Missions/Select");
-        Assert.Equal(NoSiding, Modal);
-        Run("click /Canvas/ModalWindow/buttonsContainer/Button(Clone)", "trigger /Tracks/Ashford/Track1 /Train exit");
-        Assert.Equal(1, Pick(0).sourceTrackNo);
+        Run("click " + Items + "[0]", Select);
+        Assert.Equal(NoSiding, ModalText);
+        Profile.playerSquad.squadChanged = true;
+        Run(Yes, "call /Canvas/SquadGarage UIWorkshop.Ride");
+        Open("Missions");
+        Run("click " + Items + "[0]", Select);
+        Assert.Equal(NoSiding, ModalText);
+        new GameObject("Car").AddComponent<Collider>();
+        Run(Yes, "trigger /Tracks/Ashford/Track1 /Train exit", "trigger /Tracks/Ashford/Track1 /Car enter");
+        Assert.Equal(1, PickFreight(0).sourceTrackNo);
         Assert.False(Track<CheckTrack>("Ashford", 0).CheckIfTrackFree());
     }
 
     [Fact]
     public void LoadingStartsTheCountdownOfLoadedJobsOnly() {
-        PlayerWagon wagon = Start();
-        MissionSlot a = Pick(0), b = Pick(0);
+        PlayerWagon wagon = StartFreight();
+        MissionSlot a = PickFreight(0), b = PickFreight(0);
         Run("trigger /Tracks/Ashford/Track0 /Train enter");
         Assert.Equal(State.TrainLoaded, a.missionState);
         Assert.Equal(a.timeLimit, a.missionTimeLeft);
@@ -153,19 +129,20 @@ public class FreightTests : GameTest {
         Assert.Same(a, wagon.mission);
         Run("wait 5");
         Assert.Equal(a.timeLimit - 5, a.missionTimeLeft);
-        a.missionTimeLeft = 2; // nine minutes on
+        a.missionTimeLeft = 2;
         Run("wait 5");
         Assert.Equal(-3, a.missionTimeLeft);
         Assert.Equal(0, b.missionTimeLeft);
-        Run("call /Canvas PanelsManager.Open /Canvas/Pause", "click /Canvas/Pause/freightMissionsContainer/dropdownContent/PauseMissionItem(Clone)[0]");
-        Assert.Equal("-00:03", Find<Text>("/Canvas/Pause/freightMissionsContainer/timeLeftUI").text);
+        Open("Pause");
+        Run("click /Canvas/Pause/freightMissionsContainer/dropdownContent/PauseMissionItem(Clone)[0]");
+        Assert.Equal("-00:03", Text("/Canvas/Pause/freightMissionsContainer/timeLeftUI"));
     }
 
     [Fact]
     public void DeliveryPaysTheProfitWithThePerkBonusAndFreesTheJob() {
-        PlayerWagon wagon = Start();
+        PlayerWagon wagon = StartFreight();
         Profile.perks["TransportGranular"] = 2;
-        MissionSlot a = Pick(0);
+        MissionSlot a = PickFreight(0);
         Run("trigger /Tracks/Bexley/Track0 /Train enter", "trigger /Tracks/Bexley/Track0 /Train exit");
         Run("trigger /Tracks/Ashford/Track0 /Train enter", "trigger /Tracks/Bexley/Track1 /Train enter");
         Assert.Contains(a, Profile.CurrentMissions);
@@ -179,14 +156,17 @@ public class FreightTests : GameTest {
         Assert.True(Profile.lastSaveID > saves);
     }
 
+    // Through the pause panel: its Cancel asks with the penalty, then shows the next job or none.
     [Fact]
     public void CancelChargesThePenaltyFreesTracksAndWagonsAndMovesTheSelection() {
-        PlayerWagon wagon = Start();
-        MissionSlot a = Pick(0), b = Pick(0);
+        PlayerWagon wagon = StartFreight();
+        MissionSlot a = PickFreight(0), b = PickFreight(0);
         Run("trigger /Tracks/Ashford/Track0 /Train enter", "trigger /Tracks/Ashford/Track0 /Train exit");
-        int coins = Profile.profileData.coins, saves = Profile.lastSaveID;
-        Run("call /Canvas PanelsManager.Open /Canvas/Pause", "click /Canvas/Pause/freightMissionsContainer/dropdownContent/PauseMissionItem(Clone)[0]",
-            "click /Canvas/Pause/Cancel", "click /Canvas/ModalWindow/buttonsContainer/PriceButton(Clone)");
+        int coins = Profile.profileData.coins;
+        Open("Pause");
+        Run("click /Canvas/Pause/freightMissionsContainer/dropdownContent/PauseMissionItem(Clone)[0]", "click /Canvas/Pause/Cancel");
+        Assert.Equal(a.GetPenalty().ToString(), Text(Price));
+        Run(PricedYes);
         Assert.Equal(coins - a.GetPenalty(), Profile.profileData.coins);
         Assert.Equal(new[] { b }, Profile.CurrentMissions);
         Assert.True(Track<CheckTrack>("Bexley", 0).CheckIfTrackFree());
@@ -194,30 +174,33 @@ public class FreightTests : GameTest {
         Assert.Null(wagon.mission);
         Assert.Equal(0, Cargo.childCount);
         Assert.Equal(b.id, Profile.selectedFreightMissionID);
-        Assert.True(Profile.lastSaveID > saves);
+        Assert.Equal(b.id, Assert.Single(Saved.CurrentMissions).id);
+        Assert.Equal("Carlow", Text("/Canvas/Pause/freightMissionsContainer/destinationUI"));
 
-        Run("click /Canvas/Pause/Cancel", "click /Canvas/ModalWindow/buttonsContainer/PriceButton(Clone)");
+        Run("click /Canvas/Pause/Cancel", PricedYes);
         Assert.Equal(-1, Profile.selectedFreightMissionID);
         Assert.True(Track<CheckTrack>("Ashford", 1).CheckIfTrackFree());
+        Assert.True(Active("/Canvas/Pause/noMissionsContainer"));
+        Assert.False(Active("/Canvas/Pause/freightMissionsContainer"));
     }
 
     [Fact]
-    public void AfterARestartTheJobsAreBackOnTheirTracksAndTheSelectedOneShown() {
-        Start();
-        MissionSlot a = Pick(0), b = Pick(0);
+    public void AfterARestartTheJobsAreBackOnTheirTracksSharedAndTheSelectedOneShown() {
+        StartFreight();
+        MissionSlot a = PickFreight(0), b = PickFreight(0);
         Run("trigger /Tracks/Ashford/Track0 /Train enter");
         MissionSlot shown = null;
         GameEvents.FreightMissionAction record = m => shown = m;
         GameEvents.OnDisplayFreightMission += record;
         try {
-            Engine.Reset();
-            typeof(Profiles).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-            Play();
+            Relaunch();
         } finally {
             GameEvents.OnDisplayFreightMission -= record;
         }
         MissionSlot loaded = Profile.CurrentMissions[0], empty = Profile.CurrentMissions[1];
         Assert.Equal(b.id, shown.id);
+        Assert.Same(loaded, ((PlayerWagon)Profile.playerWagons[1]).mission);
+        Assert.Contains(GameController.Instance.missionPointList, m => ReferenceEquals(m, loaded.missionPoint));
         Assert.Null(Track<TrainStartMissionPoint>("Ashford", 0).missionSlot);
         Assert.Same(loaded, Track<TrainEndMissionPoint>("Bexley", 0).missionSlot);
         Assert.Same(empty, Track<TrainStartMissionPoint>("Ashford", 1).missionSlot);

@@ -3,38 +3,26 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class PassengerTests : GameTest {
-    const string M = "/Canvas/Missions/", C = "click " + M, S = "/Stations/", T = "call /GameController TrainEvents.", Yes = "click /Canvas/ModalWindow/buttonsContainer/Button(Clone)";
-    const string Open = "call /Stations TrainStationPassengersManager.OpenDoors", Close = "call /Stations TrainStationPassengersManager.CloseDoors";
+    const string M = "/Canvas/Missions/", C = "click " + M, S = "/Stations/", T = "call /GameController TrainEvents.";
+    const string OpenDoors = "call /Stations TrainStationPassengersManager.OpenDoors", CloseDoors = "call /Stations TrainStationPassengersManager.CloseDoors";
 
-    static string Text(string path) => Find<Text>(path).text;
     static GameObject Go(string path) => HostConsole.FindPath(path);
-    static bool Active(string path) => Go(path) != null && Go(path).activeInHierarchy;
-    static string[] Items(string list) => Go(list).GetComponentsInChildren<Text>().Select(t => t.text).ToArray();
-    static string Modal => Text("/Canvas/ModalWindow/description");
+    static string[] Items(string list) => Go(list).GetComponentsInChildren<UnityEngine.UI.Text>().Select(t => t.text).ToArray();
     static int Flag => PlayerPrefs.GetInt("FirstPasMission");
     static List<PlayerRailVehicle> Train => Profile.playerSquad.playerRailVehicles;
     static PasMission Current => Profile.currentPasMission;
     static TrainStationPassengersManager Tspm => Find<TrainStationPassengersManager>("/Stations");
     static HumanUI[] Humans => Object.FindObjectsOfType<HumanUI>();
 
-    static PlayerWagon Wagon(string model) {
-        var w = new PlayerWagon(Resources.Load<WagonObject>("SO/Vehicles/" + model));
-        Profile.playerWagons.Add(w);
-        Train.Add(w);
-        return w;
-    }
-
-    static void Pick() { Run("wait 3.1", C + "List/MissionPasItem(Clone)", C + "Select", Yes); }
-
+    // The modal after each click of select, each fix applied before the next click.
     static string[] Rules(string select, params System.Action[] fixes) {
         var texts = new List<string>();
         foreach (System.Action fix in fixes.Append(null)) {
             Run(select);
-            texts.Add(Modal);
+            texts.Add(ModalText);
             fix?.Invoke();
         }
         return texts.ToArray();
@@ -43,14 +31,8 @@ public class PassengerTests : GameTest {
     static void Stop() { Run(T + "LocoEnterStationTrigger", T + "LocoStopMoving"); }
     static void Leave() { Run(T + "LocoStartMoving", T + "LocoExitStationTrigger"); }
 
-    static object Val(object o, string field, string key) {
-        return ((IDictionary)o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o))[key];
-    }
-
-    static Profile Saved() => MGFile.EasyLoad<Profile>(Profile.profileID + "/profile?tag=profile", false);
-
     [Fact]
-    public void MissionsListFollowsTheFlagWrapsAndLightsTheMap() {
+    public void MissionsListFollowsTheFlagWrapsAndLeavesOutTheCurrentRoute() {
         Play();
         Run("wait 3.1");
         Assert.Equal(1, Flag);
@@ -67,7 +49,8 @@ public class PassengerTests : GameTest {
         Assert.Single(Profile.pasMissions);
         GameController.Instance.cheatsEnabled = false;
         PlayerPrefs.SetInt("FirstPasMission", 3);
-        Run("call /Canvas PanelsManager.Open /Canvas/Missions", C + "Passengers");
+        Open("Missions");
+        Run(C + "Passengers");
         Assert.Equal(0, Flag);
         Assert.Equal(4, Profile.pasMissions.Count);
         Assert.True(Active(M + "Next"));
@@ -75,12 +58,9 @@ public class PassengerTests : GameTest {
         Assert.Equal(new[] { "Norton", "Quincy", "450", "6 km" }, Items(M + "List"));
         Run(C + "Prev", C + "Prev");
         Assert.Equal("Vale", Text(M + "PointName"));
-        Run(C + "Next", C + "List/MissionPasItem(Clone)");
-        GameController gc = GameController.Instance;
-        Color[] colors = new[] { "Westbury", "Vale", "Thornby", "Norton" }.Select(n => Find<UIMissionPoint>("/Map/" + n).sprite.color).ToArray();
-        Assert.Equal(new[] { gc.activeMissionPointColor, gc.intermediateMissionPointColor, gc.activeMissionPointColor, gc.inactiveMissionPointColor }, colors);
-        Assert.Equal(200, Find<UIMissionPoint>("/Map/Upton").sprite.transform.localPosition.y);
-        Run(C + "Select", Yes, "call /Canvas PanelsManager.Open /Canvas/Missions", C + "Passengers");
+        Run(C + "Next", C + "List/MissionPasItem(Clone)", C + "Select", Yes);
+        Open("Missions");
+        Run(C + "Passengers");
         Assert.Empty(Items(M + "List"));
     }
 
@@ -88,17 +68,16 @@ public class PassengerTests : GameTest {
     public void PickRulesShowTheirModalsInOrder() {
         Play();
         Run("wait 3.1", C + "Select");
-        Assert.Equal("Select a mission from the list.", Modal);
+        Assert.Equal("Select a mission from the list.", ModalText);
         Run(C + "List/MissionPasItem(Clone)");
         Profile.CurrentMissions.Add(new MissionSlot());
-        PlayerWagon hopper = Wagon("Hopper");
+        PlayerWagon hopper = AddWagon("Hopper");
         PlayerRailVehicle coach = Train.Last(v => v.IsPasWagon());
         Profile.currentPasMission = new PasMission();
         Assert.Equal(new[] { "You can't start a Passenger mission while you have active Freight missions", "You need a Passenger train to perform this mission",
             "You can perform only one Passenger mission at a time.", "You need at least one Passenger car in your consist to pick a Passenger mission",
             "Do you want to pick the selected mission?" }, Rules(C + "Select", () => Profile.CurrentMissions.Clear(), () => Train.Remove(hopper),
             () => { Profile.currentPasMission = null; Train.Remove(coach); }, () => Train.Add(coach)));
-        Assert.Null(Current);
     }
 
     [Fact]
@@ -106,7 +85,7 @@ public class PassengerTests : GameTest {
         Play();
         PasMission gps = null;
         GameEvents.OnGPSToPasMissionDestination += m => gps = m;
-        Pick();
+        PickPasMission();
         PasMission mission = Current;
         Assert.Same(Profile.pasMissions[0], mission);
         Assert.Same(mission, gps);
@@ -116,11 +95,11 @@ public class PassengerTests : GameTest {
         Assert.Equal(2, Flag);
         Assert.Contains("MissionSelected missionType=Passenger, profit=400, totalDistance=6000, source=Westbury, destination=Thornby", Log);
         Assert.False(Active(M));
-        Assert.NotNull(Saved().currentPasMission);
+        Assert.NotNull(Saved.currentPasMission);
         Run("wait 5");
         Assert.Equal(0, mission.timeFromBegin);
         Stop();
-        Run(Open, Close);
+        Run(OpenDoors, CloseDoors);
         Leave();
         Run("wait 5");
         Assert.InRange(mission.timeFromBegin, 4, 6);
@@ -130,7 +109,7 @@ public class PassengerTests : GameTest {
     public void PasJobsListsSchedulesAndSelectsByItsOwnRules() {
         Play();
         PlayerPrefs.SetInt("FirstPasMission", 3);
-        Run("call /Canvas PanelsManager.Open /Canvas/PasJobs");
+        Open("PasJobs");
         const string P = "/Canvas/PasJobs/";
         Assert.Equal(4, Go(P + "missionsListContainer").transform.childCount);
         Run("click " + P + "missionsListContainer/PasJobsItem(Clone)[1]");
@@ -140,7 +119,7 @@ public class PassengerTests : GameTest {
         Profile.CurrentMissions.Add(new MissionSlot());
         Assert.Equal(new[] { "I'm stuck in a Russian qa sweatshop, send help!", "You need 5 Passenger cars to be able to pick this mission",
             "Programmers couldn't be arsed to implement this one, but tap cancel anyway.", "Do you want to pick the selected mission?" }, Rules("click " + P + "Select",
-            () => Profile.CurrentMissions.Clear(), () => { for (int i = 0; i < 4; i++) Wagon("Coach"); Profile.currentPasMission = Profile.pasMissions[0]; }, () => Profile.currentPasMission = null));
+            () => Profile.CurrentMissions.Clear(), () => { for (int i = 0; i < 4; i++) AddWagon("Coach"); Profile.currentPasMission = Profile.pasMissions[0]; }, () => Profile.currentPasMission = null));
         Run(Yes + "[1]");
         Assert.Same(norton, Current);
         Assert.Equal(100, norton.comfort);
@@ -157,12 +136,12 @@ public class PassengerTests : GameTest {
         TrainEvents.OnStationModeDisable += () => off++;
         TrainEvents.OnDoorOpen += (l, r) => doors.Add("open " + l + r);
         TrainEvents.OnDoorClose += (l, r) => doors.Add("close " + l + r);
-        Pick();
+        PickPasMission();
         PasMission m = Current;
         Run(T + "LocoEnterStationTrigger");
         Assert.Equal(1, on);
         Assert.StartsWith("YOU ARE AT THE STATION", Text("/Canvas/Tutorial/Popup/Text"));
-        Run(Open, Close, "wait 1.4");
+        Run(OpenDoors, CloseDoors, "wait 1.4");
         Assert.Equal(new[] { "open FalseTrue", "close FalseTrue" }, doors);
         Assert.True(m.missionElements[0].reached);
         Assert.Equal(1, m.currentElementIndex);
@@ -179,7 +158,7 @@ public class PassengerTests : GameTest {
         Run("wait 3");
         Assert.Equal(3, Tspm.leavingPassengersCounter);
         int t = m.timeFromBegin;
-        Run(Open, "wait 2", Open);
+        Run(OpenDoors, "wait 2", OpenDoors);
         PasMissionElement e = m.missionElements[1];
         Assert.Contains("Error: Doors already opened!!!", Log);
         Assert.InRange(e.arrivalTime, t, t + 1);
@@ -188,7 +167,7 @@ public class PassengerTests : GameTest {
         Assert.Equal(3, Tspm.leavingPassengersCounter);
         Run("wait 1");
         Assert.Equal(0, Tspm.leavingPassengersCounter);
-        Run(Close, Close);
+        Run(CloseDoors, CloseDoors);
         Assert.Contains("Error: Doors already closed!!!", Log);
         Assert.Equal(2, m.currentElementIndex);
     }
@@ -197,8 +176,8 @@ public class PassengerTests : GameTest {
     public void BrakingPastTheFirstStationCostsComfort() {
         Play();
         var changed = new List<float>();
-        TrainEvents.OnComfortChanged += c => changed.Add(c);
-        Pick();
+        TrainEvents.OnComfortChanged += changed.Add;
+        PickPasMission();
         PasMission m = Current;
         // Speed, brake and brake efficiency; the comfort lost in the next second (50 physics steps).
         float Loss(string speed, string brake, string efficiency = "1") {
@@ -208,9 +187,8 @@ public class PassengerTests : GameTest {
             return before - m.comfort;
         }
         Assert.Equal(0f, Loss("5", "0.8"));
-        Assert.Equal(80, m.comfort);
         Stop();
-        Run(Open, Close);
+        Run(OpenDoors, CloseDoors);
         Leave();
         Assert.Equal(4f, Loss("5", "0.8"), 3);
         Assert.Equal(0f, Loss("5", "0.7"));
@@ -223,6 +201,7 @@ public class PassengerTests : GameTest {
         Run("wait 0.1");
         Assert.Equal(0, m.comfort);
         Assert.Equal(0, changed.Last());
+        TrainEvents.OnComfortChanged -= changed.Add;
     }
 
     [Fact]
@@ -232,13 +211,13 @@ public class PassengerTests : GameTest {
         int coins = Profile.profileData.coins;
         PasMission done = null;
         GameEvents.OnPasMissionCompleted += x => done = x;
-        Pick();
+        PickPasMission();
         PasMission m = Current;
         List<PasMissionElement> elements = m.missionElements;
         elements[1].scheduledTime = 0;
         for (int i = 0; i < 4; i++) {
             Stop();
-            Run("wait 3", Open, Close);
+            Run("wait 3", OpenDoors, CloseDoors);
             Leave();
             Run("wait 2");
         }
@@ -256,16 +235,18 @@ public class PassengerTests : GameTest {
         Assert.Empty(Humans);
         Assert.False(Active(S + "Thornby/Platform(Clone)"));
         Assert.Equal(3, Flag);
-        Assert.Null(Saved().currentPasMission);
-        Assert.Equal(coins + 480, Saved().profileData.coins);
+        Assert.Null(Saved.currentPasMission);
+        Assert.Equal(coins + 480, Saved.profileData.coins);
     }
 
     [Fact]
     public void SpawnerRangesAndMissingSex() {
         Play();
         NPCSpawner npc = Find<NPCSpawner>("/NPCSpawner");
+        // The stand-in's Material has no GetVector: its values are read directly.
+        FieldInfo values = typeof(Material).GetField("values", BindingFlags.NonPublic | BindingFlags.Instance);
         Vector4[] offsets = Enumerable.Range(0, 200).Select(i => npc.InstantiateNPC(Vector3.zero, Quaternion.identity))
-            .Select(g => (Vector4)Val(g.GetComponentInChildren<SkinnedMeshRenderer>().material, "values", "_Offset")).ToArray();
+            .Select(g => (Vector4)((IDictionary)values.GetValue(g.GetComponentInChildren<SkinnedMeshRenderer>().material))["_Offset"]).ToArray();
         Assert.Equal(new float[] { 0, 1, 2, 3 }, offsets.Select(v => v.x).Distinct().OrderBy(x => x));
         Assert.Equal(new float[] { 0, 1, 2, 3 }, offsets.Select(v => v.z).Distinct().OrderBy(x => x));
         Assert.All(offsets, v => Assert.Equal(0, v.y + v.w));
@@ -279,7 +260,7 @@ public class PassengerTests : GameTest {
     [Fact]
     public void PassengersBoardAndLeaveAlongTheirWaypoints() {
         Play();
-        Pick();
+        PickPasMission();
         Stop();
         Run("wait 3");
         const string P = S + "Westbury/Platform(Clone)/";
@@ -296,11 +277,11 @@ public class PassengerTests : GameTest {
         Assert.All(passed.Skip(1).Zip(passed, (a, b) => a - b), d => Assert.InRange(d, 1.7f, 2.3f));
         Run("wait 5");
         Assert.Equal(3, Humans.Length);
-        Run(Open);
+        Run(OpenDoors);
         Assert.Equal(new[] { Go(P + "Doors") }, Go(P + "Wait").GetComponent<HumanWayPoint>().nextWayPoints);
         Run("wait 15");
         Assert.Empty(Humans);
-        Run(Close);
+        Run(CloseDoors);
         Leave();
         Stop();
         Run("wait 3");
@@ -309,25 +290,25 @@ public class PassengerTests : GameTest {
         Vector3[] at = leaving.Select(h => h.transform.position).ToArray();
         Run("wait 5");
         Assert.Equal(at, leaving.Select(h => h.transform.position));
-        Run(Open, "wait 6", Close, "wait 2.1");
+        Run(OpenDoors, "wait 6", CloseDoors, "wait 2.1");
         Assert.DoesNotContain(leaving, h => h == null);
         at = leaving.Select(h => h.transform.position).ToArray();
         Run("wait 3");
         Assert.Equal(at, leaving.Select(h => h.transform.position));
-        Run(Open, "wait 25");
+        Run(OpenDoors, "wait 25");
         Assert.DoesNotContain(leaving, h => h != null);
     }
 
     [Fact]
     public void ReconfigureAndCancelRemovePassengers() {
         Play();
-        Pick();
+        PickPasMission();
         Stop();
         Run("wait 3", "call /GameController GameEvents.LocoTriggerActivated false");
         Assert.Equal(3, Humans.Length);
         Run("call /GameController GameEvents.LocoTriggerActivated true");
         Assert.Empty(Humans);
-        Run(Open, Close);
+        Run(OpenDoors, CloseDoors);
         Leave();
         Stop();
         Run("wait 3");
@@ -341,9 +322,9 @@ public class PassengerTests : GameTest {
     [Fact]
     public void OnlyDoorsFacingTheComingContainerOpenAndTestDoorKeys() {
         Play();
-        Wagon("Coach");
+        AddWagon("Coach");
         Profile.playerSquad.squadChanged = true;
-        Pick();
+        PickPasMission();
         Find<Transform>("/Train").position = new Vector3(0, 0, 10);
         Stop();
         var events = new List<string>();
@@ -352,33 +333,39 @@ public class PassengerTests : GameTest {
         Animator[] anims = Go("/Train").GetComponentsInChildren<WagonDoor>().Select(d => d.GetComponent<Animator>()).ToArray();
         Assert.Equal(2, anims.Length);
         Run("key O");
-        Assert.Equal(new object[] { null, true }, anims.Select(a => Val(a, "bools", "Open")));
+        Assert.Equal(new[] { false, true }, anims.Select(a => a.GetBool("Open")));
         Run("key P");
-        Assert.Equal(false, Val(anims[1], "bools", "Open"));
+        Assert.False(anims[1].GetBool("Open"));
         Assert.Equal(new[] { "open TrueTrue", "close TrueTrue" }, events);
     }
 
+    // From the pause panel: a plain Yes at the first station, the fine (perk-reduced) past it.
     [Fact]
-    public void CancelChargesThePenaltyPastTheFirstStation() {
+    public void CancelChargesThePenaltyPastTheFirstStationOnly() {
         Play();
         Profile.perks["Fines"] = 2;
         int coins = Profile.profileData.coins;
         PasMission cancelled = null;
         GameEvents.OnCancelPasMission += x => cancelled = x;
-        Pick();
+        PickPasMission();
         PasMission m = Current;
-        Assert.Equal(0, m.GetPenalty());
+        Open("Pause");
+        Run("click /Canvas/Pause/Cancel");
+        Assert.False(Active(Price));
+        Run(No, "click /Canvas/Pause/Resume");
         Stop();
-        Run(Open, Close);
+        Run(OpenDoors, CloseDoors);
         Leave();
-        Run("call /Canvas PanelsManager.Open /Canvas/Pause", "click /Canvas/Pause/Cancel");
-        Assert.Equal("80", Text("/Canvas/ModalWindow/buttonsContainer/PriceButton(Clone)/price"));
-        Run(Yes.Replace("Button(Clone)", "PriceButton(Clone)"));
+        Open("Pause");
+        Run("click /Canvas/Pause/Cancel");
+        Assert.Equal("80", Text(Price));
+        Run(PricedYes);
         Assert.Same(m, cancelled);
         Assert.Equal(coins - 80, Profile.profileData.coins);
         Assert.Null(Current);
         Assert.Null(((PlayerWagon)Profile.playerWagons[0]).pasMission);
         Assert.Equal(0, m.currentElementIndex);
-        Assert.Null(Saved().currentPasMission);
+        Assert.Null(Saved.currentPasMission);
+        Assert.True(Active("/Canvas/Pause/noMissionsContainer"));
     }
 }

@@ -1,61 +1,46 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
+// Cancelling from the pause panel is tested with each kind of mission (FreightTests, PassengerTests).
 public class PauseTests : GameTest {
-    const string Yes = "click /Canvas/ModalWindow/buttonsContainer/Button(Clone)";
-    const string PricedYes = "click /Canvas/ModalWindow/buttonsContainer/PriceButton(Clone)";
-
     static UIPause Pause { get { return Find<UIPause>("/Canvas/Pause"); } }
-
-    static void Open() {
-        Run("call /Canvas PanelsManager.Open /Canvas/Pause");
-    }
-
-    static void PickPassengerMission() {
-        Play();
-        Run("wait 3", "click /Canvas/Missions/List/MissionPasItem(Clone)", "click /Canvas/Missions/Select", Yes);
-    }
 
     [Fact]
     public void OpenShowsTheEmptyStateAndPausesUntilHiddenThenMenu() {
         var states = new List<GameController.GameState>();
-        GameEvents.GameStateAction record = states.Add;
-        GameEvents.OnGameStateChange += record;
-        try {
-            Play();
-            Open();
-            Assert.True(Pause.noMissionsContainer.gameObject.activeSelf);
-            Assert.False(Pause.pasMissionContainer.gameObject.activeSelf);
-            Assert.False(Pause.freightMissionsContainer.gameObject.activeSelf);
-            Assert.Equal(GameController.GameState.Pause, states.Last());
-            Assert.Equal("TapJobs", Find<UITutorialPopup>("/Canvas/Tutorial").GetCurrentData().id);
+        GameEvents.OnGameStateChange += states.Add;
+        Play();
+        Open("Pause");
+        Assert.True(Pause.noMissionsContainer.gameObject.activeSelf);
+        Assert.False(Pause.pasMissionContainer.gameObject.activeSelf);
+        Assert.False(Pause.freightMissionsContainer.gameObject.activeSelf);
+        Assert.Equal(GameController.GameState.Pause, states.Last());
+        Assert.Equal("TapJobs", Find<UITutorialPopup>("/Canvas/Tutorial").GetCurrentData().id);
 
-            Run("call /Canvas PanelsManager.Open /Canvas/Settings");
-            Assert.False(Pause.gameObject.activeSelf);
-            Assert.Equal(GameController.GameState.NotSet, states.Last());
-            Run("click /Canvas/Settings/Back");
-            Assert.True(Pause.gameObject.activeSelf);
-            Assert.Equal(GameController.GameState.Pause, states.Last());
-            Run("click /Canvas/Pause/Resume");
-            Assert.False(Pause.gameObject.activeSelf);
-            Assert.Equal(GameController.GameState.NotSet, states.Last());
-        } finally {
-            GameEvents.OnGameStateChange -= record;
-        }
-        Open();
+        Open("Settings");
+        Assert.False(Pause.gameObject.activeSelf);
+        Assert.Equal(GameController.GameState.NotSet, states.Last());
+        Run("click /Canvas/Settings/Back");
+        Assert.True(Pause.gameObject.activeSelf);
+        Assert.Equal(GameController.GameState.Pause, states.Last());
+        Run("click /Canvas/Pause/Resume");
+        Assert.False(Pause.gameObject.activeSelf);
+        Assert.Equal(GameController.GameState.NotSet, states.Last());
+        GameEvents.OnGameStateChange -= states.Add;
+        Open("Pause");
         Run("click /Canvas/Pause/Menu");
-        Assert.NotNull(HostConsole.FindPath("/Menu/Play"));
+        Assert.True(Active("/Menu/Play"));
     }
 
     [Fact]
     public void APassengerMissionShowsItsProgressScheduleAndStations() {
-        PickPassengerMission();
+        Play();
+        PickPasMission();
         Run("call /Stations TrainStationPassengersManager.OpenDoors", "call /Stations TrainStationPassengersManager.CloseDoors",
             "wait 2", "call /Stations TrainStationPassengersManager.OpenDoors");
-        Open();
+        Open("Pause");
         Assert.True(Pause.pasMissionContainer.gameObject.activeSelf);
         Assert.Equal("33", Pause.pasDistanceProgressPercent.text);
         Assert.Equal(1 / 3f, Pause.pasDistanceProgressSlider.value, 3);
@@ -69,32 +54,14 @@ public class PauseTests : GameTest {
     }
 
     [Fact]
-    public void CancellingAPassengerMissionAsksThePenaltyPastTheFirstStation() {
-        PickPassengerMission();
-        Open();
-        Run("click /Canvas/Pause/Cancel");
-        Assert.Null(HostConsole.FindPath("/Canvas/ModalWindow/buttonsContainer/PriceButton(Clone)"));
-        Run("click /Canvas/ModalWindow/buttonsContainer/GrayButton(Clone)", "click /Canvas/Pause/Resume");
-
-        Run("call /Stations TrainStationPassengersManager.OpenDoors", "call /Stations TrainStationPassengersManager.CloseDoors");
-        int coins = Profile.profileData.coins, penalty = Profile.currentPasMission.GetPenalty();
-        Open();
-        Run("click /Canvas/Pause/Cancel");
-        Assert.Equal(penalty.ToString(), Find<Text>("/Canvas/ModalWindow/buttonsContainer/PriceButton(Clone)/price").text);
-        Run(PricedYes);
-        Assert.Null(Profile.currentPasMission);
-        Assert.Equal(coins - penalty, Profile.profileData.coins);
-        Assert.True(Pause.noMissionsContainer.gameObject.activeSelf);
-    }
-
-    [Fact]
-    public void FreightMissionsFillTheDropdownAndTheSelectedOnesDetails() {
-        FreightTests.Start();
-        MissionSlot a = FreightTests.Pick(0), b = FreightTests.Pick(0);
+    public void FreightMissionsFillTheDropdownAndTheSelectedOnesDetailsInTheSetUnits() {
+        StartFreight();
+        MissionSlot a = PickFreight(0);
+        PickFreight(0);
         Run("trigger /Tracks/Ashford/Track0 /Train enter");
-        Open();
+        Open("Pause");
         UIPause p = Pause;
-        Assert.False(Resources.Load<TutorialData>("SO/Tutorials/TapJobs").Displayed);
+        Assert.False(TutorialManager.AlreadyDisplayed("TapJobs"));
         Assert.Equal(new[] { "Coal: Ashford - Bexley", "Coal: Ashford - Carlow" }, p.dropdownContent.GetComponentsInChildren<PauseMissionItem>().Select(i => i.label.text));
         Assert.Equal("Carlow", p.destinationUI.text);
         Assert.Equal("Coal", p.cargoUI.text);
@@ -112,15 +79,5 @@ public class PauseTests : GameTest {
         Assert.Equal("33", p.freightDistanceProgressPercent.text);
         Assert.Equal("3 Miles", p.distanceUI.text);
         Assert.Equal(string.Format("{0:00}:{1:00}", a.missionTimeLeft / 60, a.missionTimeLeft % 60), p.timeLeftUI.text);
-
-        int coins = Profile.profileData.coins;
-        Run("click /Canvas/Pause/Cancel");
-        Assert.Equal(a.GetPenalty().ToString(), Find<Text>("/Canvas/ModalWindow/buttonsContainer/PriceButton(Clone)/price").text);
-        Run(PricedYes);
-        Assert.Equal(coins - a.GetPenalty(), Profile.profileData.coins);
-        Assert.Equal("Carlow", p.destinationUI.text);
-        Run("click /Canvas/Pause/Cancel", PricedYes);
-        Assert.True(p.noMissionsContainer.gameObject.activeSelf);
-        Assert.False(p.freightMissionsContainer.gameObject.activeSelf);
     }
 }

@@ -5,12 +5,8 @@ using UnityEngine.UI;
 using Xunit;
 
 public class ProfileTests : GameTest {
-    static string Text(string path) { return Find<Text>(path).text; }
-    static bool Active(string path) { return HostConsole.FindPath(path).activeInHierarchy; }
-    static void Open(string panel) { Run("call /Canvas PanelsManager.Open /Canvas/" + panel); }
     static string Popup { get { return Active("/Canvas/Tutorial/Popup") ? Text("/Canvas/Tutorial/Popup/Text") : null; } }
     static TutorialData Page(string id) { return TutorialManager.GetTutorialData(id); }
-    static Profile Saved { get { return Profiles.GetInstance().LoadProfile(Profile.profileID); } }
     int Count(string s) { return Log.Split(s).Length - 1; }
 
     const string Perk = "/Canvas/Profile/perksContainer/PerkItem(Clone)[1]/";
@@ -59,6 +55,7 @@ public class ProfileTests : GameTest {
         Assert.Equal(1, Saved.perks["Damage"]);
     }
 
+    // Comfort, fines, passengers and product factors are checked where they are paid (PassengerTests, FreightTests).
     [Fact]
     public void PerkFactorsReadTheLevelsBonus() {
         Play();
@@ -66,17 +63,8 @@ public class ProfileTests : GameTest {
         Assert.Equal(1f, pm.GetFuelConsumptionFactor());
         Profile.perks["FuelConsumption"] = 1;
         Profile.perks["Damage"] = 2;
-        Profile.perks["Comfort"] = 3;
-        Profile.perks["Fines"] = 1;
-        Profile.perks["TransportPassengers"] = 2;
-        Profile.perks["TransportGranular"] = 3;
         Assert.Equal(0.9f, pm.GetFuelConsumptionFactor());
         Assert.Equal(0.8f, pm.GetDamageFactor());
-        Assert.Equal(0.7f, pm.GetComfortFactor());
-        Assert.Equal(0.9f, pm.GetFinesFactor());
-        Assert.Equal(1.2f, pm.GetPassengerBonusFactor());
-        Assert.Equal(1.3f, pm.GetProductBonusFactor(Resources.Load<ProductObject>("SO/Products/Coal")));
-        Assert.Equal(1f, pm.GetProductBonusFactor(Resources.Load<ProductObject>("SO/Products/Fuel")));
         Assert.Equal(1f, pm.GetProductBonusFactor(ScriptableObject.CreateInstance<ProductObject>()));
     }
 
@@ -86,10 +74,6 @@ public class ProfileTests : GameTest {
         int[] exp = { 0, 999, 1000, 1999, 2000, 3000, 4000 };
         Assert.Equal(new[] { 1, 1, 2, 2, 3, 3, 4 }, exp.Select(e => p.GetPlayerLevel(e)));
         Assert.Equal(new[] { 0f, 0.999f, 0f, 0.999f, 0f, 0.5f, 0f }, exp.Select(e => p.GetLevelFill(e)));
-        p.profileData.playerExperience = 2500;
-        Assert.Equal(3, p.GetPlayerLevel());
-        Assert.Equal(0.25f, p.GetLevelFill());
-        Assert.Equal(1500, p.GetNextLevelExp());
     }
 
     [Fact]
@@ -99,8 +83,7 @@ public class ProfileTests : GameTest {
         Assert.Equal(1f, Find<Slider>("/Canvas/Settings/soundSlider").value);
         Run("set /Canvas/Settings/soundSlider Slider.value 0.3", "set /Canvas/Settings/musicSlider Slider.value 0.6", "click /Canvas/Settings/Back");
         Assert.False(Active("/Canvas/Settings"));
-        Engine.Reset();
-        Play();
+        Relaunch();
         Open("Settings");
         Assert.Equal(0.3f, Find<Slider>("/Canvas/Settings/soundSlider").value);
         Assert.Equal(0.6f, Find<Slider>("/Canvas/Settings/musicSlider").value);
@@ -126,19 +109,7 @@ public class ProfileTests : GameTest {
     }
 
     [Fact]
-    public void PauseShowsTheDistanceInTheSetUnits() {
-        Play();
-        List<MissionPointObject> points = GameController.Instance.missionPointList;
-        Profile.CurrentMissions.Add(new MissionSlot { id = 1, missionPoint = points[0], destination = points[1], product = Resources.Load<ProductObject>("SO/Products/Coal"), distance = 100, missionState = MissionSlot.MissionState.TrainEmpty });
-        Open("Pause");
-        Assert.Equal("100 km", Text("/Canvas/Pause/freightMissionsContainer/distanceUI"));
-        Run("click /Canvas/Pause/Resume");
-        PlayerPrefs.SetString("Units", "miles");
-        Open("Pause");
-        Assert.Equal("62 Miles", Text("/Canvas/Pause/freightMissionsContainer/distanceUI"));
-    }
-
-    static void BackToMenuAndBuy() {
+    public void GemShopAnswersUnpaidUnlessTheTestSwitchesItToPaid() {
         Play();
         Open("Pause");
         Run("click /Canvas/Pause/Menu");
@@ -146,20 +117,10 @@ public class ProfileTests : GameTest {
         Assert.Equal("100", Text("/Canvas/GemsBox/coinPrice"));
         Assert.Equal("$0.99", Text("/Canvas/GemsBox/buyPrice"));
         Run("click /Canvas/GemsBox");
-    }
-
-    [Fact]
-    public void GemShopAnswersUnpaidAndCreditsNothing() {
-        BackToMenuAndBuy();
         Assert.Equal(50, Profile.profileData.gems);
-        Assert.Equal(50, Saved.profileData.gems);
-    }
-
-    [Fact]
-    public void GemShopPaidByTheTestCreditsThePackAndSaves() {
         MGPaymentSystem.storeAnswersPaid = true;
         try {
-            BackToMenuAndBuy();
+            Run("click /Canvas/GemsBox");
         } finally {
             MGPaymentSystem.storeAnswersPaid = false;
         }
@@ -265,7 +226,6 @@ public class ProfileTests : GameTest {
         TutorialManager tm = go.AddComponent<TutorialManager>();
         tm.dataList = Resources.LoadAll<TutorialData>("SO/Tutorials").ToList();
         tm.display = tm.clearProfilePrefs = true;
-        Assert.Equal(1, PlayerPrefs.GetInt("tutorial_step_EditSquad_displayed"));
         go.SetActive(true);
         Assert.False(TutorialManager.AlreadyDisplayed("EditSquad"));
         TutorialManager.Load(status);

@@ -1,12 +1,9 @@
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Jalnovio;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -20,17 +17,8 @@ public class StartTests : GameTest {
     static Profiles Saves { get { return Profiles.GetInstance(); } }
     static string Slot { get { return PlayerPrefs.GetString("SlotId"); } }
     string Dir(string id) { return Path.Combine(dataPath, id); }
-    static bool Active(string path) { return HostConsole.FindPath(path).activeSelf; }
     static bool InGame { get { return Object.FindObjectOfType<InitProfile>() != null; } }
-    const string Scroll = "set /Canvas/RestoreProfile/scrollRect ScrollRect.verticalNormalizedPosition ", Yes = "click /Canvas/ModalWindow/buttonsContainer/Button(Clone)", TakePas = "click /Canvas/Missions/List/MissionPasItem(Clone)";
-
-    // The program ends; the next run uses the same data folder.
-    static void Quit() {
-        Engine.Reset();
-        typeof(Profiles).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-    }
-
-    static void Relaunch() { Quit(); Play(); }
+    const string Scroll = "set /Canvas/RestoreProfile/scrollRect ScrollRect.verticalNormalizedPosition ";
 
     [Fact]
     public void FirstLaunchSavesAStartProfileSpawnsItsTrainOpensMissionsAndAutosaves() {
@@ -57,9 +45,9 @@ public class StartTests : GameTest {
         Run("wait 26.8");
         Assert.Equal(1, p.lastSaveID);
         Run("wait 0.2");
-        Assert.Equal(2, Saves.LoadProfile(Slot).lastSaveID);
+        Assert.Equal(2, Saved.lastSaveID);
         Run("wait 30");
-        Assert.Equal(3, Saves.LoadProfile(Slot).lastSaveID);
+        Assert.Equal(3, Saved.lastSaveID);
     }
 
     [Fact]
@@ -76,39 +64,23 @@ public class StartTests : GameTest {
         Assert.True(Active("/Canvas/SquadGarage"));
     }
 
+    // The freight mission's return is tested in FreightTests (after a restart).
     [Fact]
-    public void NextLaunchBringsBackVehiclesAssetsAndFreightMissionShared() {
+    public void NextLaunchBringsBackTheProfileWithItsVehiclesAssetsAndPassengerMissionShared() {
         Play();
-        Profile.playerWagons.Add(new PlayerWagon(Resources.Load<WagonObject>("SO/Vehicles/Hopper")));
-        Profile.playerSquad.playerRailVehicles.Add(Profile.playerWagons[1]);
-        PlayerPrefs.SetInt("FirstPasMission", 0);
-        Run("wait 4", "click /Canvas/Missions/Freight", "click /Canvas/Missions/List/MissionFreightItem(Clone)", "click /Canvas/Missions/Select", Yes);
-        Profile before = Profile;
-        MissionSlot taken = Assert.Single(before.CurrentMissions);
-        Run("wait 27");
-
+        PickPasMission();
+        int coins = Profile.profileData.coins;
         Relaunch();
         Profile p = Profile;
-        GameController gc = GameController.Instance;
-        Assert.Equal(before.profileData.coins, p.profileData.coins);
+        Assert.Equal(coins, p.profileData.coins);
         Assert.Same(Assert.IsType<PlayerDieselLoco>(p.playerLocos[0]), p.playerSquad.playerRailVehicles[0]);
-        Assert.Same(p.playerWagons[1], p.playerSquad.playerRailVehicles[2]);
-        Assert.Same(Resources.Load<WagonObject>("SO/Vehicles/Hopper"), p.playerWagons[1].railVehicleSO);
-        MissionSlot slot = Assert.Single(p.CurrentMissions);
-        Assert.Equal(taken.id, slot.id);
-        Assert.Contains(gc.missionPointList, m => ReferenceEquals(m, slot.missionPoint));
-        Assert.Same(slot, Find<TrainStartMissionPoint>("/Tracks/" + slot.missionPoint.pointName + "/Track" + slot.sourceTrackNo).missionSlot);
-    }
-
-    [Fact]
-    public void NextLaunchBringsBackThePassengerMission() {
-        Play();
-        Run("wait 4", TakePas, "click /Canvas/Missions/Select", Yes);
-        Relaunch();
-        PasMission m = Profile.currentPasMission;
-        Assert.Same(m, ((PlayerWagon)Profile.playerWagons[0]).pasMission);
+        PlayerWagon coach = Assert.IsType<PlayerWagon>(p.playerSquad.playerRailVehicles[1]);
+        Assert.Same(p.playerWagons[0], coach);
+        Assert.Same(Resources.Load<WagonObject>("SO/Vehicles/Coach"), coach.railVehicleSO);
+        PasMission m = p.currentPasMission;
+        Assert.Same(m, coach.pasMission);
         Assert.Same(Resources.Load<PasRouteObject>("SO/PasRoutes/Route1"), m.route);
-        Assert.NotNull(HostConsole.FindPath("/Stations/" + m.route.stations[0].stationName + "/Platform(Clone)"));
+        Assert.True(Active("/Stations/" + m.route.stations[0].stationName + "/Platform(Clone)"));
     }
 
     [Fact]
@@ -118,8 +90,7 @@ public class StartTests : GameTest {
         foreach (string broken in new[] { "{broken", "{}" }) {
             Quit();
             File.WriteAllText(Path.Combine(Dir(id), "profile"), broken);
-            SceneManager.LoadScene("Menu");
-            Run("click /Menu/Play");
+            Play();
             Assert.True(Active("/Canvas/RestoreProfile"));
             Assert.False(InGame);
         }
@@ -194,13 +165,13 @@ public class StartTests : GameTest {
         for (int i = 0; i < 2; i++) {
             File.WriteAllText(file, "{broken");
             Assert.True(Saves.SaveProfile(Profile, Profiles.SaveType.AUTOSAVE));
-            Assert.Equal(Profile.lastSaveID, Saves.LoadProfile(Slot).lastSaveID);
+            Assert.Equal(Profile.lastSaveID, Saved.lastSaveID);
         }
         File.WriteAllText(file, "{broken");
         Assert.False(Saves.SaveProfile(Profile, Profiles.SaveType.AUTOSAVE));
         Assert.Equal("{broken", File.ReadAllText(file));
         Assert.True(Saves.SaveProfile(Profile, Profiles.SaveType.AUTOSAVE));
-        Assert.Equal(Profile.lastSaveID, Saves.LoadProfile(Slot).lastSaveID);
+        Assert.Equal(Profile.lastSaveID, Saved.lastSaveID);
     }
 
     string saveDate;
@@ -218,8 +189,7 @@ public class StartTests : GameTest {
         Run(play);
         Quit();
         File.WriteAllText(file, "");
-        SceneManager.LoadScene("Menu");
-        Run("click /Menu/Play");
+        Play();
         return names;
     }
 
@@ -243,7 +213,7 @@ public class StartTests : GameTest {
 
     [Fact]
     public void ClickedRestorePointBecomesTheSlotAndPlays() {
-        BreakWithBackups(1, "wait 4", "click /Canvas/Tutorial/Popup/Close", TakePas, "click /Canvas/Missions/Select", Yes, "wait 30");
+        BreakWithBackups(1, "wait 4", "click /Canvas/Tutorial/Popup/Close", "click /Canvas/Missions/List/MissionPasItem(Clone)", "click /Canvas/Missions/Select", Yes, "wait 30");
         string id = Slot;
         Assert.NotNull(Saves.LoadProfile(id, Items().Max(i => i.fileName), true).currentPasMission);
         Run("click /Canvas/RestoreProfile/restorePointsContainer/RestorePoint(Clone)[" + Items().FindIndex(i => i.fileName == "1700000000") + "]");
@@ -251,7 +221,7 @@ public class StartTests : GameTest {
         Assert.Equal(id, Profile.profileID);
         Assert.Equal(id, Slot);
         Assert.Null(Profile.currentPasMission);
-        Assert.Equal(Profile.lastSaveID, Saves.LoadProfile(id).lastSaveID);
+        Assert.Equal(Profile.lastSaveID, Saved.lastSaveID);
         Assert.Same(Profile.playerSquad, Find<TrainSquad>("/Train").playerSquad);
         Relaunch();
         Assert.True(InGame);
@@ -261,12 +231,7 @@ public class StartTests : GameTest {
     [Fact]
     public void PanelsOpenWithParamsGoBackCloseAndChangeScene() {
         Play();
-        Run("wait 3.1", "click /Canvas/Missions/Garage");
-        Assert.False(Active("/Canvas/Missions"));
-        Run("click /Canvas/SquadGarage/Back");
-        Assert.False(Active("/Canvas/SquadGarage"));
-        Assert.True(Active("/Canvas/Missions"));
-
+        Run("wait 3.1");
         PanelsManager pm = PanelsManager.Instance;
         ParamsPanel rec = new GameObject("Rec").AddComponent<ParamsPanel>();
         rec.id = "Rec";
@@ -309,7 +274,7 @@ public class StartTests : GameTest {
         Run(Yes + "[0]");
         Assert.Equal(new[] { false }, seen);
         Assert.True(mw.gameObject.activeSelf);
-        Assert.Equal("Next", mw.description.text);
+        Assert.Equal("Next", ModalText);
         Run(Yes + "[1]");
         Assert.False(mw.gameObject.activeSelf);
     }

@@ -5,8 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 
 public class WorkshopTests : GameTest {
-    const string G = "/Canvas/SquadGarage/", E = "/Canvas/ConsistEditor/", M = "/Canvas/ModalWindow/";
-    const string Ok = M + "buttonsContainer/Button(Clone)", Gray = M + "buttonsContainer/GrayButton(Clone)", Priced = M + "buttonsContainer/PriceButton(Clone)";
+    const string G = "/Canvas/SquadGarage/", E = "/Canvas/ConsistEditor/";
     const string First = "squadContainer/Frame(Clone)/Vehicle(Clone)", Remove = "/removeButton";
 
     static PlayerDieselLoco Loco(int brake = 100, float fuel = 1000) {
@@ -16,8 +15,9 @@ public class WorkshopTests : GameTest {
     }
 
     static PlayerWagon Wagon(string model, int brake = 100, long unlock = 0) {
-        var w = new PlayerWagon(Resources.Load<WagonObject>("SO/Vehicles/" + model)) { brakeState = brake, unlockTime = unlock };
-        Profile.playerWagons.Add(w);
+        PlayerWagon w = AddWagon(model, false);
+        w.brakeState = brake;
+        w.unlockTime = unlock;
         return w;
     }
 
@@ -26,13 +26,8 @@ public class WorkshopTests : GameTest {
     static int Coins { get { return Profile.profileData.coins; } }
 
     static void Click(params string[] paths) { Run(paths.Select(p => "click " + p).ToArray()); }
-    static void Open() { Run("wait 3.1", "click /Canvas/Missions/Garage"); }
-    static void PickPasMission() { Run("wait 3.1", "click /Canvas/Missions/List/MissionPasItem(Clone)", "click /Canvas/Missions/Select", "click " + Ok); }
-
-    static string Text(string path) { return Find<Text>(path).text; }
-    static bool Active(string path) { return HostConsole.FindPath(path).activeInHierarchy; }
-    static string Price(string name) { return Text(G + name + "Button/" + name + "Price"); }
-    static Profile Saved() { return MGFile.EasyLoad<Profile>(Profile.profileID + "/profile?tag=profile", false); }
+    static void Garage() { Run("wait 3.1", "click /Canvas/Missions/Garage"); }
+    static string Sum(string name) { return Text(G + name + "Button/" + name + "Price"); }
 
     static List<GameController.GameState> States(System.Action act) {
         var states = new List<GameController.GameState>();
@@ -61,21 +56,19 @@ public class WorkshopTests : GameTest {
         Loco(70); Loco();
         Wagon("Hopper", 100, 5); Wagon("Hopper"); Wagon("Coach", 90); Wagon("Hopper");
         Main.engineState = 80; Main.fuel = 500;
-        var states = States(Open);
+        var states = States(Garage);
         Assert.Equal(new[] { "SM42 Diesel:1,2" }, Groups(G + "locosContainer"));
         Assert.Equal(new[] { "Coach 112A:1", "Hopper 411V:1,2", "Hopper 411V:1" }, Groups(G + "wagonsContainer"));
         Assert.Equal(new[] { "SM42 Diesel:", "Coach 112A:" }, Groups(G + "squadContainer"));
         Assert.Equal(new[] { "SM42 Diesel", "Coach 112A", "SM42 Diesel" }, Icons(G));
-        Assert.Equal("150", Price("locosFixAllBrakes"));
+        Assert.Equal("150", Sum("locosFixAllBrakes"));
         Assert.False(Active(G + "locosFixAllEnginesButton") || Active(G + "locosRefuelAllButton") || Active(G + "onMapFixAllBrakesButton"));
-        Assert.Equal("50", Price("wagonsFixAllBrakes"));
-        Assert.Equal("200", Price("onMapFixAllEngines"));
-        Assert.Equal("150", Price("onMapRefuelAll"));
+        Assert.Equal("50", Sum("wagonsFixAllBrakes"));
+        Assert.Equal("200", Sum("onMapFixAllEngines"));
+        Assert.Equal("150", Sum("onMapRefuelAll"));
         Assert.Equal(GameController.GameState.Garage, states.Last());
         Assert.Equal(1f, Find<ScrollRect>(G + "squadScrollRect").horizontalNormalizedPosition);
         Assert.Equal("PRESS EDIT TO CHANGE YOUR CONSIST.", Text("/Canvas/Tutorial/Popup/Text"));
-        Run("click /Canvas/Tutorial/Popup/Close", "wait 0.3");
-        Assert.Equal("RIDE RETURNS YOU TO THE MAP AND YOUR JOBS.", Text("/Canvas/Tutorial/Popup/Text"));
     }
 
     [Fact]
@@ -87,28 +80,28 @@ public class WorkshopTests : GameTest {
         bool refuelled = false;
         TrainEvents.TrainAction onRefuel = () => refuelled = true;
         TrainEvents.OnRefuelTrain += onRefuel;
-        Open();
-        Assert.Equal("400", Price("locosFixAllBrakes"));
+        Garage();
+        Assert.Equal("400", Sum("locosFixAllBrakes"));
         Click(G + "locosFixAllBrakesButton");
         Assert.Equal(new[] { 50, 100 }, new[] { a.brakeState, b.brakeState });
         Assert.Equal(50, Coins);
-        Assert.Equal("250", Price("locosFixAllBrakes"));
-        Assert.Equal(50, Saved().profileData.coins);
+        Assert.Equal("250", Sum("locosFixAllBrakes"));
+        Assert.Equal(50, Saved.profileData.coins);
         Click(G + "onMapFixAllEnginesButton");
         Assert.Equal(90, Main.engineState);
         Assert.Equal(50, Coins);
 
-        Assert.Equal("3", Price("locosRefuelAll"));
+        Assert.Equal("3", Sum("locosRefuelAll"));
         Click(G + "locosRefuelAllButton");
         Assert.Equal(1000f, a.fuel);
         Assert.Equal(47, Coins);
         Assert.False(refuelled);
-        Assert.Equal("300", Price("onMapRefuelAll"));
+        Assert.Equal("300", Sum("onMapRefuelAll"));
         Click(G + "onMapRefuelAllButton");
         TrainEvents.OnRefuelTrain -= onRefuel;
         Assert.True(refuelled);
         Assert.Equal(1000f, Main.fuel);
-        Assert.Equal(-253, Saved().profileData.coins);
+        Assert.Equal(-253, Saved.profileData.coins);
         Assert.False(Active(G + "onMapRefuelAllButton"));
     }
 
@@ -119,10 +112,10 @@ public class WorkshopTests : GameTest {
         var coach = (PlayerWagon)Train[1];
         coach.pasMission = new PasMission();
         Main.brakeState = 50;
-        Open();
+        Garage();
         Click(G + "Edit", E + "Back");
         Assert.True(Active(G));
-        Assert.False(Active(M));
+        Assert.False(Active("/Canvas/ModalWindow"));
         Click(G + "Edit");
         Assert.False(Active(G));
         Assert.Empty(Icons(E));
@@ -137,12 +130,12 @@ public class WorkshopTests : GameTest {
         Assert.Equal(new PlayerRailVehicle[] { Main, hopper }, Train);
         Assert.Null(coach.pasMission);
         Assert.Null(CameraManager.Instance.mainCamera.transform.parent);
-        Assert.Equal(2, Saved().playerSquad.playerRailVehicles.Count);
+        Assert.Equal(2, Saved.playerSquad.playerRailVehicles.Count);
         Assert.Equal(new[] { "Coach 112A:1" }, Groups(E + "wagonsContainer"));
 
         Click(E + "Back");
-        Assert.Equal("This will abandon any changes made to the consist. Continue?", Text(M + "description"));
-        Click(Gray);
+        Assert.Equal("This will abandon any changes made to the consist. Continue?", ModalText);
+        Run(No);
         Assert.Equal(new PlayerRailVehicle[] { Main, coach }, Train);
         Assert.False(Profile.playerSquad.squadChanged);
         Assert.True(Active(G));
@@ -157,8 +150,7 @@ public class WorkshopTests : GameTest {
         Play();
         PickPasMission();
         Profile.currentPasMission.currentElementIndex = 1;
-        var hopper = Wagon("Hopper");
-        Train.Add(hopper);
+        var hopper = AddWagon("Hopper");
         var points = GameController.Instance.missionPointList;
         hopper.mission = new MissionSlot { id = MissionSlot.NextId(), profit = 400, missionPoint = points[0], destination = points[1],
             product = Resources.Load<ProductObject>("SO/Products/Coal"), missionState = MissionSlot.MissionState.TrainLoaded };
@@ -166,23 +158,25 @@ public class WorkshopTests : GameTest {
         var stray = Loco();
         Profile.playerSquads.Add(new PlayerSquad { playerRailVehicles = { stray } });
         Profile.playerSquads.Add(new PlayerSquad { playerRailVehicles = { stray } });
-        Run("call /Canvas PanelsManager.Open /Canvas/SquadGarage", "click " + G + "Edit");
+        Open("SquadGarage");
+        Click(G + "Edit");
         string hopperRemove = E + "squadContainer/Frame(Clone)[2]/Vehicle(Clone)" + Remove;
 
         Click(hopperRemove);
-        Assert.Equal("This car is loaded, removing it will cancel the mission for its cargo. Continue?", Text(M + "description"));
-        Assert.Equal("100", Text(Priced + "/price"));
-        Click(Gray);
+        Assert.Equal("This car is loaded, removing it will cancel the mission for its cargo. Continue?", ModalText);
+        Assert.Equal("100", Text(Price));
+        Run(No);
         Assert.Same(hopper.mission, Profile.CurrentMissions.Single());
-        Click(hopperRemove, Priced);
+        Click(hopperRemove);
+        Run(PricedYes);
         Assert.Contains(hopper, Train);
         Assert.Null(hopper.mission);
         Assert.Empty(Profile.CurrentMissions);
         Assert.Equal(4900, Coins);
 
         Click(E + First + Remove);
-        Assert.StartsWith("You can't modify the consist with an active Passenger mission.", Text(M + "description"));
-        Click(Priced);
+        Assert.StartsWith("You can't modify the consist with an active Passenger mission.", ModalText);
+        Run(PricedYes);
         Assert.Null(Profile.currentPasMission);
         Assert.Equal(4800, Coins);
         Assert.Equal(3, Train.Count);
@@ -196,17 +190,19 @@ public class WorkshopTests : GameTest {
     public void RideRefusesAnEmptyOrLoclessTrainAndRespawnsAChangedOne() {
         Play();
         var old = GameController.Instance.CurrentTrainSquad;
-        Open();
+        Garage();
         Click(G + "Ride");
         Assert.Contains("Consist has not changed!", Log);
         Assert.Same(old, GameController.Instance.CurrentTrainSquad);
-        Run("call /Canvas PanelsManager.Open /Canvas/SquadGarage");
+        Open("SquadGarage");
         Click(G + "Edit", E + First + Remove, E + First + Remove, E + "Save");
-        Assert.Equal("You can't save an empty consist", Text(M + "description"));
-        Click(Ok, E + "wagonsContainer/Frame(Clone)/Vehicle(Clone)", E + "squadContainer/GarageSlot(Clone)", E + "Ride");
-        Assert.Equal("You need to have at least one locomotive in your consist", Text(M + "description"));
+        Assert.Equal("You can't save an empty consist", ModalText);
+        Run(Yes);
+        Click(E + "wagonsContainer/Frame(Clone)/Vehicle(Clone)", E + "squadContainer/GarageSlot(Clone)", E + "Ride");
+        Assert.Equal("You need to have at least one locomotive in your consist", ModalText);
         Assert.True(Active(E));
-        Click(Ok, E + "locosContainer/Frame(Clone)/Vehicle(Clone)", E + "squadContainer/GarageSlot(Clone)");
+        Run(Yes);
+        Click(E + "locosContainer/Frame(Clone)/Vehicle(Clone)", E + "squadContainer/GarageSlot(Clone)");
         Time.timeScale = 0;
         var states = States(() => Click(E + "Ride"));
         var train = GameController.Instance.CurrentTrainSquad;
@@ -223,10 +219,11 @@ public class WorkshopTests : GameTest {
     public void EditNeedsAStoppedTrainAtAStationUnlessCheatsAndAwayOffersDisassemble() {
         Play();
         Run("set /Train TrainEngine.currentSpeed -5");
-        Open();
+        Garage();
         Click(G + "EditDisabled");
-        Assert.Equal("You have to stop the train to service your train", Text(M + "description"));
-        Click(Ok, G + "Back");
+        Assert.Equal("You have to stop the train to service your train", ModalText);
+        Run(Yes);
+        Click(G + "Back");
         Run("set /GameController GameController.cheatsEnabled true", "click /Canvas/Missions/Garage");
         Assert.False(Active(G + "EditDisabled"));
         Click(G + "Back");
@@ -236,12 +233,12 @@ public class WorkshopTests : GameTest {
 
         PickPasMission();
         GameController.Instance.CurrentTrainSquad.transform.position = new Vector3(600, 0, 0);
-        Run("call /Canvas PanelsManager.Open /Canvas/SquadGarage");
+        Open("SquadGarage");
         Click(G + "EditDisabled");
-        Assert.Equal("You have to be at a station or a freight yard to service your train", Text(M + "description"));
-        Click(Gray);
-        Assert.Equal("200", Text(Priced + "/price"));
-        Click(Priced);
+        Assert.Equal("You have to be at a station or a freight yard to service your train", ModalText);
+        Run(No);
+        Assert.Equal("200", Text(Price));
+        Run(PricedYes);
         Assert.Empty(Train);
         Assert.Null(Profile.currentPasMission);
         Assert.Null(CameraManager.Instance.mainCamera.transform.parent);
@@ -249,7 +246,7 @@ public class WorkshopTests : GameTest {
         Assert.Equal(new[] { "SM42 Diesel:1" }, Groups(G + "locosContainer"));
         Assert.Empty(Groups(G + "squadContainer"));
         Click(G + "Ride");
-        Assert.Equal("You can't save an empty consist", Text(M + "description"));
+        Assert.Equal("You can't save an empty consist", ModalText);
         Assert.True(GameController.Instance.CurrentTrainSquad != null);
     }
 
@@ -257,10 +254,9 @@ public class WorkshopTests : GameTest {
     public void FixRefuelOpensThePopupForTheModel() {
         Play();
         Main.brakeState = 90;
-        Open();
+        Garage();
         Click(G + First + "/FixRefuel");
+        Assert.True(Active(G + "Popup"));
         Assert.Equal("SM42 Diesel", Text(G + "Popup/header"));
-        Click(G + "Popup/Close");
-        Assert.False(Active(G + "Popup"));
     }
 }

@@ -53,20 +53,16 @@ public class WorldTests : GameTest {
     [Fact]
     public void CitySelectedCentresTheMapOnItsMarkerOnly() {
         var centred = new List<Transform>();
-        GameEvents.TransformAction record = t => centred.Add(t);
-        GameEvents.OnCenterMapOnTransform += record;
-        try {
-            Play();
-            Run("wait 3");
-            centred.Clear();
-            Run("click /Canvas/Missions/Passengers");
-            Assert.Equal(new[] { Marker("Westbury").transform }, centred);
-            centred.Clear();
-            GameEvents.Instance.CitySelected(null);
-            Assert.Empty(centred);
-        } finally {
-            GameEvents.OnCenterMapOnTransform -= record;
-        }
+        GameEvents.OnCenterMapOnTransform += centred.Add;
+        Play();
+        Run("wait 3");
+        centred.Clear();
+        Run("click /Canvas/Missions/Passengers");
+        Assert.Equal(new[] { Marker("Westbury").transform }, centred);
+        centred.Clear();
+        GameEvents.Instance.CitySelected(null);
+        Assert.Empty(centred);
+        GameEvents.OnCenterMapOnTransform -= centred.Add;
     }
 
     [Fact]
@@ -80,10 +76,9 @@ public class WorldTests : GameTest {
     }
 
     [Fact]
-    public void CargoLoadsByProductReplacesAndUnloads() {
+    public void CargoLoadsByProductReplacesUnloadsAndLogsAShortNameList() {
         Play();
-        WagonObject hopper = Resources.Load<WagonObject>("SO/Vehicles/Hopper");
-        Profile.playerSquad.playerRailVehicles.Add(new PlayerWagon(hopper));
+        AddWagon("Hopper");
         GameController.Instance.SpawnTrain(Profile.playerSquad);
         WagonCargos cargos = Find<WagonCargos>("/Train/Hopper");
         GameObject off = new GameObject("Off"), on = new GameObject("On");
@@ -116,18 +111,11 @@ public class WorldTests : GameTest {
         Assert.Equal(0, parent.childCount);
         Assert.False(off.activeSelf);
         Assert.True(on.activeSelf);
-    }
 
-    [Fact]
-    public void CargoWithoutAPrefabNameLogsAndLoadsNothing() {
-        Play();
-        WagonObject hopper = Resources.Load<WagonObject>("SO/Vehicles/Hopper");
-        hopper.productPrefabsName.RemoveAt(1);
-        Profile.playerSquad.playerRailVehicles.Add(new PlayerWagon(hopper));
-        GameController.Instance.SpawnTrain(Profile.playerSquad);
+        Resources.Load<WagonObject>("SO/Vehicles/Hopper").productPrefabsName.RemoveAt(1);
         Run("call /Train/Hopper WagonCargos.LoadCargo SO/Products/Fuel");
         Assert.Contains("Error: Lista nazw prefabow produktow w SO wagonu za mala", Log);
-        Assert.Equal(0, Find<WagonCargos>("/Train/Hopper").cargoParentGO.transform.childCount);
+        Assert.Equal(0, parent.childCount);
     }
 
     [Fact]

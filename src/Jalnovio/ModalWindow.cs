@@ -16,12 +16,6 @@ namespace Jalnovio {
             gameObject.SetActive(false);
         }
 
-        void OnDestroy() {
-            if (Instance == this) {
-                Instance = null;
-            }
-        }
-
         public void Initialize() {
             description.text = string.Empty;
             UIUtils.ClearContainer(buttonsContainer);
@@ -32,34 +26,24 @@ namespace Jalnovio {
             description.text = text;
         }
 
-        public ModalWindowButton AddButton(RectTransform buttonPrefab, string label, UnityEvent onClick, string id) {
+        public void AddButton(RectTransform buttonPrefab, string label, UnityEvent onClick, string id) {
             RectTransform item = UIUtils.InstantiateItem(buttonPrefab, buttonsContainer);
             ModalWindowButton button = item.GetComponent<ModalWindowButton>();
             button.label.text = label;
             // Hidden first: the listener may open the next dialog in this same window.
             button.button.onClick.AddListener(() => {
-                Hide();
+                gameObject.SetActive(false);
                 onClick?.Invoke();
             });
             buttons[id] = button;
-            return button;
         }
 
         public ModalWindowButton GetButtonById(string id) {
-            ModalWindowButton button;
-            if (!buttons.TryGetValue(id, out button)) {
-                Debug.LogError("ModalWindow: no button with id " + id);
-                return null;
-            }
-            return button;
+            return buttons[id];
         }
 
         public void Show() {
             gameObject.SetActive(true);
-        }
-
-        public void Hide() {
-            gameObject.SetActive(false);
         }
     }
 }

@@ -16,12 +16,6 @@ namespace Jalnovio {
             Instance = this;
         }
 
-        void OnDestroy() {
-            if (Instance == this) {
-                Instance = null;
-            }
-        }
-
         public Panel GetPanelById(string id) {
             foreach (Panel panel in panels) {
                 if (panel.id == id) {
@@ -33,13 +27,13 @@ namespace Jalnovio {
         }
 
         public void Open(Panel panel, Dictionary<string, object> panelParams = null) {
+            // An unknown id (GetPanelById logged it) opens nothing.
             if (panel == null) {
-                Debug.LogError("PanelsManager: can't open a null panel");
                 return;
             }
             // A top panel that hid itself (e.g. UIPause.ResumeGame) left the screen, and with it
             // the paused panels under it.
-            while (stack.Count > 0 && (Top == null || !Top.gameObject.activeSelf)) {
+            while (stack.Count > 0 && !Top.gameObject.activeSelf) {
                 stack.RemoveAt(stack.Count - 1);
             }
             if (Top != panel) {
@@ -58,9 +52,7 @@ namespace Jalnovio {
             }
             Panel top = Top;
             stack.RemoveAt(stack.Count - 1);
-            if (top != null) {
-                top.Close();
-            }
+            top.Close();
             if (Top != null) {
                 Top.Resume();
             }
@@ -70,9 +62,7 @@ namespace Jalnovio {
             List<Panel> open = new List<Panel>(stack);
             stack.Clear();
             for (int i = open.Count - 1; i >= 0; i--) {
-                if (open[i] != null) {
-                    open[i].Close();
-                }
+                open[i].Close();
             }
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for MG's payment system: coin purchases are real arithmetic on the balance passed by ref; the app store (BuyProductID) is not rebuilt and answers unpaid.
+// Stand-in for the payment system (MGPaymentSystem): coin purchases are real arithmetic on the balance passed by ref; the app store (BuyProductID) is not rebuilt and answers unpaid.
 using System;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Component, Behaviour, MonoBehaviour (coroutines, Invoke) and ScriptableObject.
+// Stand-in for the Unity engine: Component, MonoBehaviour (coroutines, Invoke) and ScriptableObject.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -17,9 +17,7 @@ namespace UnityEngine {
         public T GetComponentInParent<T>() { return go.GetComponentInParent<T>(); }
     }
 
-    public class Behaviour : Component { }
-
-    public class MonoBehaviour : Behaviour {
+    public class MonoBehaviour : Component {
         internal readonly List<Coroutine> routines = new List<Coroutine>();
 
         // Runs the routine up to its first yield now; the rest runs in the frames' coroutine pass.

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: the frame driver Engine (not Unity), Time, and the message dispatch of the object life cycle.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -41,11 +40,7 @@ namespace UnityEngine {
         }
 
         public static void Reset() {
-            building = false;
-            for (int round = 0; round < 10 && SceneManager.Roots().Any(); round++) {
-                foreach (GameObject g in SceneManager.Roots()) DestroyNow(g);
-                FlushDestroys();
-            }
+            foreach (GameObject g in SceneManager.Roots()) DestroyNow(g);
             live.Clear();
             doomed.Clear();
             Coroutine.running.Clear();

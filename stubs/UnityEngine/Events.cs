@@ -24,9 +24,6 @@ namespace UnityEngine.Events {
 
 namespace UnityEngine.EventSystems {
     public interface IPointerClickHandler { void OnPointerClick(PointerEventData eventData); }
-    public interface IBeginDragHandler { void OnBeginDrag(PointerEventData eventData); }
-    public interface IDragHandler { void OnDrag(PointerEventData eventData); }
-    public interface IDropHandler { void OnDrop(PointerEventData eventData); }
 
     public class PointerEventData { }
 }

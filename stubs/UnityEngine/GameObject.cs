@@ -76,12 +76,11 @@ namespace UnityEngine {
         }
 
         public T GetComponent<T>() { return Comps<T>().FirstOrDefault(); }
-        public Component GetComponent(Type type) { return Comps<Component>().FirstOrDefault(type.IsInstanceOfType); }
         public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
 
         // Depth first, the object itself first; active objects only.
         public T[] GetComponentsInChildren<T>() {
-            return activeInHierarchy ? Engine.Tree(this).Where(g => g.activeInHierarchy).SelectMany(g => g.Comps<T>()).ToArray() : new T[0];
+            return Engine.Tree(this).Where(g => g.activeInHierarchy).SelectMany(g => g.Comps<T>()).ToArray();
         }
 
         public T GetComponentInParent<T>() {

@@ -47,7 +47,7 @@ namespace UnityEngine {
             // Words, or "quoted" strings with \ escaping the next character.
             List<Token> args = Regex.Matches(line, @"""((?:\\.|[^""\\])*)""?|\S+").Select(m => m.Groups[1].Success
                 ? new Token(Regex.Replace(m.Groups[1].Value, @"\\(.)", "$1"), true) : new Token(m.Value, false)).ToList();
-            if (args.Count == 0 || args[0].text.StartsWith("#")) return;
+            if (args.Count == 0) return;
             string command = args[0].text.ToLowerInvariant();
             args.RemoveAt(0);
             try {
@@ -182,14 +182,12 @@ namespace UnityEngine {
         // An argument as the parameter's type: null, a number, bool, enum or string, a PATH for a
         // GameObject or a component, an asset path for other engine objects; Fail when it is none.
         static object Value(Token token, Type type) {
-            Type inner = Nullable.GetUnderlyingType(type);
-            if (!token.quoted && token.text == "null") return !type.IsValueType || inner != null ? null : Fail;
-            type = inner ?? type;
             string s = token.text;
+            if (!token.quoted && s == "null") return type.IsValueType ? Fail : null;
             try {
-                object v = type == typeof(string) || type == typeof(object) ? s
+                object v = type == typeof(string) ? s
                     : type.IsEnum ? Enum.Parse(type, s, true)
-                    : type.IsPrimitive || type == typeof(decimal) ? (token.quoted ? null : Convert.ChangeType(s, type, CultureInfo.InvariantCulture))
+                    : type.IsPrimitive ? (token.quoted ? null : Convert.ChangeType(s, type, CultureInfo.InvariantCulture))
                     : type == typeof(GameObject) ? FindPath(s)
                     : typeof(Component).IsAssignableFrom(type) ? FindPath(s)?.Comps<Component>().FirstOrDefault(type.IsInstanceOfType)
                     : typeof(Object).IsAssignableFrom(type) ? Resources.Load(s, type) : null;
@@ -204,11 +202,9 @@ namespace UnityEngine {
             string line = new string(' ', depth * 2) + t.name;
             foreach (Component c in t.go.Comps<Component>()) {
                 line += c switch {
-                    Text x => " [Text " + Quote(x.text) + "]",
+                    Text x => " [Text \"" + x.text.Replace("\n", "\\n") + "\"]",
                     Slider x => " [Slider " + Describe(x.value) + "]",
                     Toggle x => " [Toggle " + (x.isOn ? "on" : "off") + "]",
-                    Button => " [Button]",
-                    TextMesh x when !string.IsNullOrEmpty(x.text) => " [TextMesh " + Quote(x.text) + "]",
                     _ => ""
                 };
             }
@@ -216,12 +212,9 @@ namespace UnityEngine {
             foreach (Transform k in t.kids.ToList()) if (k.go.self) Show(k, depth + 1);
         }
 
-        static string Quote(string s) { return "\"" + s.Replace("\n", "\\n") + "\""; }
-
         static string Describe(object o) {
             return o switch {
                 float f => f.ToString("0.###", CultureInfo.InvariantCulture),
-                double d => d.ToString("0.###", CultureInfo.InvariantCulture),
                 bool b => b ? "true" : "false",
                 Object u when u == null => "null",
                 _ => o == null ? "null" : Convert.ToString(o, CultureInfo.InvariantCulture)

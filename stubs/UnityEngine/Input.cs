@@ -19,10 +19,8 @@ namespace UnityEngine {
         }
     }
 
-    public enum KeyCode {
-        None, Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z
-    }
+    // The keys the game reads.
+    public enum KeyCode { O = 111, P }
 
     public enum TextAnchor { MiddleCenter = 4 }
 }

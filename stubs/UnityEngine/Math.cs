@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine: Vector2, Vector3, Vector4, Quaternion, Color and Mathf.
 using System;
-using Newtonsoft.Json;
 
 namespace UnityEngine {
     public struct Vector2 {
@@ -12,7 +11,6 @@ namespace UnityEngine {
         }
     }
 
-    [JsonObject(MemberSerialization.Fields)]
     public struct Vector3 {
         public float x, y, z;
 
@@ -61,7 +59,6 @@ namespace UnityEngine {
         }
     }
 
-    [JsonObject(MemberSerialization.Fields)]
     public struct Quaternion {
         public float x, y, z, w;
 
@@ -147,7 +144,6 @@ namespace UnityEngine {
         public static int Min(int a, int b) { return Math.Min(a, b); }
         public static int Max(int a, int b) { return Math.Max(a, b); }
         public static float Clamp(float value, float min, float max) { return Math.Clamp(value, min, max); }
-        public static int Clamp(int value, int min, int max) { return Math.Clamp(value, min, max); }
         public static float Clamp01(float value) { return Math.Clamp(value, 0f, 1f); }
         public static float InverseLerp(float a, float b, float value) { return a != b ? Clamp01((value - a) / (b - a)) : 0f; }
 

@@ -41,14 +41,15 @@ namespace UnityEngine {
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, null, position, rotation); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Clone(original, parent, position, rotation); }
 
-        // Clones the whole hierarchy with all components; serialized fields are copied and references
-        // into the cloned hierarchy point at the clone. Awake/OnEnable run once it is in place. Without
-        // a position the clone keeps the original's local values under a parent, its world ones otherwise.
+        // Clones the whole hierarchy with all components; serialized fields are copied, lists as new lists,
+        // and references into the cloned hierarchy point at the clone. Awake/OnEnable run once it is in
+        // place. Without a position the clone keeps the original's local values under a parent, its world
+        // ones otherwise.
         static Object Clone(Object original, Transform parent, Vector3? position, Quaternion rotation) {
             GameObject src = original as GameObject ?? ((Component)original).go;
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             GameObject clone = CloneTree(src, map);
-            foreach (KeyValuePair<Object, Object> kv in map) if (kv.Key is Component c && !(c is Transform)) CopyFields(c, kv.Value, map, 0);
+            foreach (KeyValuePair<Object, Object> kv in map) if (kv.Key is Component c && !(c is Transform)) CopyFields(c, kv.Value, map);
             clone.name = src.name + "(Clone)";
             Transform t = clone.tr;
             if (parent != null) {
@@ -87,42 +88,20 @@ namespace UnityEngine {
             return g;
         }
 
-        // Unity's field rules, as the serializer applies them.
-        static JsonObjectContract Contract(Type t) { return (JsonObjectContract)UnitySerializer.Settings().ContractResolver.ResolveContract(t); }
-
-        static void CopyFields(object src, object dst, Dictionary<Object, Object> map, int depth) {
-            foreach (JsonProperty p in Contract(src.GetType()).Properties) {
-                object v = CopyValue(p.ValueProvider.GetValue(src), map, depth, out bool ok);
-                if (ok) p.ValueProvider.SetValue(dst, v);
-            }
-        }
-
-        // Values as Unity serializes them: engine objects by reference (remapped into the clone),
-        // arrays, lists and [Serializable] classes by value, 10 levels deep; anything else is not copied.
-        static object CopyValue(object v, Dictionary<Object, Object> map, int depth, out bool ok) {
-            ok = true;
-            if (v == null || v is string || v.GetType().IsValueType) return v;
-            if (v is Object o) return map.TryGetValue(o, out Object m) ? m : o;
-            Type t = v.GetType();
-            if (!(ok = depth < 10)) return null;
-            if (v is Array a) {
-                Array r = Array.CreateInstance(t.GetElementType(), a.Length);
-                for (int i = 0; i < a.Length; i++) r.SetValue(CopyValue(a.GetValue(i), map, depth + 1, out _), i);
-                return r;
-            }
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) {
-                var r = (IList)Activator.CreateInstance(t);
-                foreach (object e in (IList)v) {
-                    object c = CopyValue(e, map, depth + 1, out bool eok);
-                    if (eok) r.Add(c);
+        // The fields Unity serializes, as the serializer reads them. The cloned components hold no
+        // arrays or nested serializable objects (those of the items are null in the prefabs).
+        static void CopyFields(Component src, Object dst, Dictionary<Object, Object> map) {
+            var contract = (JsonObjectContract)UnitySerializer.Settings().ContractResolver.ResolveContract(src.GetType());
+            foreach (JsonProperty p in contract.Properties) {
+                object v = p.ValueProvider.GetValue(src);
+                if (v is IList list) {
+                    v = Activator.CreateInstance(v.GetType());
+                    foreach (object e in list) ((IList)v).Add(Remap(e, map));
                 }
-                return r;
+                p.ValueProvider.SetValue(dst, Remap(v, map));
             }
-            if (!(ok = t.IsDefined(typeof(SerializableAttribute), false) && !t.Assembly.FullName.StartsWith("System"))) return null;
-            JsonObjectContract contract = Contract(t);
-            object copy = contract.DefaultCreator();
-            CopyFields(v, copy, map, depth + 1);
-            return copy;
         }
+
+        static object Remap(object v, Dictionary<Object, Object> map) { return v is Object o && map.TryGetValue(o, out Object m) ? m : v; }
     }
 }

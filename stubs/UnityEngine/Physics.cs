@@ -10,7 +10,7 @@ namespace UnityEngine {
     public class HingeJoint : Component { }
 
     public class Collision {
-        public GameObject gameObject { get; set; }
+        public GameObject gameObject { get; }
     }
 
     public static class Physics {
@@ -23,7 +23,7 @@ namespace UnityEngine {
         public static implicit operator int(LayerMask m) { return m.mask; }
         public static implicit operator LayerMask(int i) { return new LayerMask { mask = i }; }
 
-        // The game's layers: 18 is the player train, 20 the passengers.
-        public static int NameToLayer(string layerName) { return layerName == "Human" ? 20 : layerName == "Train" ? 18 : -1; }
+        // The passengers' layer (the example's passenger prefab is on it).
+        public static int NameToLayer(string layerName) { return layerName == "Human" ? 20 : -1; }
     }
 }

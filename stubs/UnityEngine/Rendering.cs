@@ -5,10 +5,6 @@ using System.Collections.Generic;
 namespace UnityEngine {
     public class Texture : Object { }
 
-    public class Texture2D : Texture {
-        public Texture2D(int width, int height) { }
-    }
-
     public class Sprite : Object { }
 
     public class Material : Object {
@@ -30,7 +26,6 @@ namespace UnityEngine {
     }
 
     public class TextMesh : Component {
-        public string text = "";
         public Color color = new Color(1f, 1f, 1f, 1f);
     }
 

@@ -22,23 +22,15 @@ namespace UnityEngine {
         }
 
         public static Object Load(string path, Type type) {
-            path = (path ?? "").Replace('\\', '/').Trim('/');
             if (!cache.TryGetValue(path, out Object asset)) {
-                asset = Read(path, type);
-            }
-            if (asset != null && !type.IsInstanceOfType(asset) && asset is GameObject go && typeof(Component).IsAssignableFrom(type)) {
-                return go.GetComponent(type);
+                asset = Read(path);
             }
             return type.IsInstanceOfType(asset) ? asset : null;
         }
 
         public static T[] LoadAll<T>(string path) where T : Object {
-            string dir = Path.Combine(Root, path);
-            if (!Directory.Exists(dir)) {
-                return new T[0];
-            }
-            return Directory.GetFiles(dir, "*.json").Select(Path.GetFileNameWithoutExtension).OrderBy(n => n, StringComparer.Ordinal)
-                .Select(n => Load<T>(path.TrimEnd('/') + "/" + n)).Where(a => a != null).ToArray();
+            return Directory.GetFiles(Path.Combine(Root, path), "*.json").Select(Path.GetFileNameWithoutExtension).OrderBy(n => n, StringComparer.Ordinal)
+                .Select(n => Load<T>(path + "/" + n)).Where(a => a != null).ToArray();
         }
 
         internal static void ClearCache() {
@@ -50,19 +42,15 @@ namespace UnityEngine {
             return asset != null && paths.TryGetValue(asset, out string p) ? p : null;
         }
 
-        static Object Read(string path, Type type) {
+        static Object Read(string path) {
             string file = Path.Combine(Root, path + ".json");
             if (!File.Exists(file)) {
                 return null;
             }
             JObject json = JObject.Parse(File.ReadAllText(file));
-            Type t = TypeOf(json, type);
+            Type t = TypeOf(json);
             if (t == typeof(GameObject)) {
                 return BuildPrefab(json, path);
-            }
-            if (t == null || !typeof(ScriptableObject).IsAssignableFrom(t)) {
-                Debug.LogError("Resources: no asset type for " + path);
-                return null;
             }
             ScriptableObject so = ScriptableObject.CreateInstance(t);
             so.name = Path.GetFileName(path);
@@ -71,13 +59,10 @@ namespace UnityEngine {
             return so;
         }
 
-        static Type TypeOf(JObject json, Type requested) {
-            string name = (string)json["$type"];
+        static Type TypeOf(JObject json) {
+            Type t = UnitySerializer.FindType((string)json["$type"]);
             json.Remove("$type");
-            if (name != null) {
-                return UnitySerializer.FindType(name);
-            }
-            return requested.IsAbstract || requested == typeof(Object) ? null : requested;
+            return t;
         }
 
         static void Register(string path, Object asset) {
@@ -86,41 +71,21 @@ namespace UnityEngine {
         }
 
         static void Populate(JObject json, object target) {
-            json.Remove("name");
             using (JsonReader r = json.CreateReader()) {
                 JsonSerializer.Create(UnitySerializer.Settings()).Populate(r, target);
             }
         }
 
+        // A prefab file lists the root's components; built inactive so that no Awake runs.
         static GameObject BuildPrefab(JObject json, string path) {
-            GameObject root = new GameObject((string)json["name"] ?? Path.GetFileName(path));
+            GameObject root = new GameObject(Path.GetFileName(path));
             root.SetActive(false);
             Register(path, root);
-            Fill(root, json);
+            foreach (JObject c in json["components"]) {
+                Populate(c, root.AddComponent(TypeOf(c)));
+            }
             Prefab.Mark(root);
             return root;
-        }
-
-        // Optional keys: "active" (children only), "layer", "components", "children".
-        static void Fill(GameObject go, JObject json) {
-            if (json["layer"] != null) {
-                go.layer = (int)json["layer"];
-            }
-            foreach (JObject c in json["components"] ?? new JArray()) {
-                Type t = TypeOf(c, typeof(Object));
-                if (t == null || !typeof(Component).IsAssignableFrom(t)) {
-                    Debug.LogError("Resources: unknown component in " + go.name);
-                    continue;
-                }
-                Populate(c, t == typeof(Transform) ? go.transform : go.AddComponent(t));
-            }
-            foreach (JObject c in json["children"] ?? new JArray()) {
-                GameObject child = new GameObject((string)c["name"] ?? "GameObject");
-                child.SetActive(false);
-                child.transform.SetParent(go.transform, false);
-                Fill(child, c);
-                child.SetActive((bool?)c["active"] ?? true);
-            }
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's serializer: Newtonsoft.Json settings that follow Unity's field rules, with assets written as Resources paths.
+// Stand-in for the Unity engine's serializer: Newtonsoft.Json settings that follow its field rules, with assets written as Resources paths.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,48 +21,28 @@ namespace UnityEngine {
                 PreserveReferencesHandling = PreserveReferencesHandling.Objects,
                 TypeNameHandling = TypeNameHandling.Auto,
                 ObjectCreationHandling = ObjectCreationHandling.Replace,
-                ConstructorHandling = ConstructorHandling.AllowNonPublicDefaultConstructor,
-                MissingMemberHandling = MissingMemberHandling.Ignore,
                 Formatting = Formatting.Indented
             };
         }
 
-        // Short type names ("PlayerWagon", "GameObject") resolved across the loaded assemblies, Game and UnityEngine first.
-        internal static Type FindType(string name) {
-            lock (types) {
-                if (types.TryGetValue(name, out Type t)) {
-                    return t;
-                }
-                if (!gameLoaded) {
-                    gameLoaded = true;
-                    try { Assembly.Load("Game"); } catch (Exception) { }
-                }
-                t = AppDomain.CurrentDomain.GetAssemblies()
-                    .OrderBy(a => a.GetName().Name == "Game" ? 0 : a.GetName().Name == "UnityEngine" ? 1 : 2)
-                    .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null).ToArray(); } })
-                    .Where(x => x.FullName == name || x.Name == name)
-                    .OrderBy(x => x.FullName == name ? 0 : 1).FirstOrDefault();
-                if (t != null) {
-                    types[name] = t;
-                }
-                return t;
-            }
-        }
         static readonly Dictionary<string, Type> types = new Dictionary<string, Type>();
-        static bool gameLoaded;
 
-        // Engine-side classes hold no serialized fields of their own.
-        static readonly HashSet<Type> engineBases = new HashSet<Type> {
-            typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(ScriptableObject), typeof(GameObject), typeof(Transform)
-        };
+        // Short type names ("PlayerWagon", "GameObject") of the game's and the engine's classes.
+        internal static Type FindType(string name) {
+            if (!types.TryGetValue(name, out Type t)) {
+                types[name] = t = AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetName().Name is "Game" or "UnityEngine")
+                    .SelectMany(a => a.GetTypes()).FirstOrDefault(x => x.Name == name);
+            }
+            return t;
+        }
 
         class Resolver : DefaultContractResolver {
             protected override List<MemberInfo> GetSerializableMembers(Type type) {
                 var list = new List<MemberInfo>();
                 var names = new HashSet<string>();
-                for (Type t = type; t != null && t != typeof(object) && !engineBases.Contains(t); t = t.BaseType) {
+                for (Type t = type; t != null; t = t.BaseType) {
                     foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-                        if (f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0 || typeof(Delegate).IsAssignableFrom(f.FieldType)
+                        if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)) || typeof(Delegate).IsAssignableFrom(f.FieldType)
                             || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || !names.Add(f.Name)) {
                             continue;
                         }
@@ -95,13 +75,12 @@ namespace UnityEngine {
 
         class Binder : ISerializationBinder {
             public Type BindToType(string assemblyName, string typeName) {
-                Type t = assemblyName != null ? Type.GetType(typeName + ", " + assemblyName) : null;
-                return t ?? FindType(typeName) ?? throw new JsonSerializationException("Unknown type " + typeName);
+                return FindType(typeName);
             }
 
             public void BindToName(Type serializedType, out string assemblyName, out string typeName) {
                 assemblyName = null;
-                typeName = serializedType.IsGenericType || serializedType.IsNested ? serializedType.FullName : serializedType.Name;
+                typeName = serializedType.Name;
             }
         }
 
