@@ -1,7 +1,5 @@
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -243,10 +241,8 @@ public class PassengerTests : GameTest {
     public void SpawnerRangesAndMissingSex() {
         Play();
         NPCSpawner npc = Find<NPCSpawner>("/NPCSpawner");
-        // The stand-in's Material has no GetVector: its values are read directly.
-        FieldInfo values = typeof(Material).GetField("values", BindingFlags.NonPublic | BindingFlags.Instance);
         Vector4[] offsets = Enumerable.Range(0, 200).Select(i => npc.InstantiateNPC(Vector3.zero, Quaternion.identity))
-            .Select(g => (Vector4)((IDictionary)values.GetValue(g.GetComponentInChildren<SkinnedMeshRenderer>().material))["_Offset"]).ToArray();
+            .Select(g => g.GetComponentInChildren<SkinnedMeshRenderer>().material.GetVector("_Offset")).ToArray();
         Assert.Equal(new float[] { 0, 1, 2, 3 }, offsets.Select(v => v.x).Distinct().OrderBy(x => x));
         Assert.Equal(new float[] { 0, 1, 2, 3 }, offsets.Select(v => v.z).Distinct().OrderBy(x => x));
         Assert.All(offsets, v => Assert.Equal(0, v.y + v.w));

@@ -12,6 +12,7 @@ namespace UnityEngine {
 
         public void SetTexture(string name, Texture value) { values[name] = value; }
         public void SetVector(string name, Vector4 value) { values[name] = value; }
+        public Vector4 GetVector(string name) { return (Vector4)values[name]; }
     }
 
     public class SkinnedMeshRenderer : Component {
