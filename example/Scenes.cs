@@ -13,11 +13,6 @@ public static class Scenes {
     public static void Register() {
         SceneManager.RegisterScene("Menu", Menu);
         SceneManager.RegisterScene("Game", Game);
-        SceneManager.sceneLoaded += (scene, mode) => {
-            if (scene.name == "Game") {
-                GameEvents.Instance.GameSceneLoaded();
-            }
-        };
     }
 
     static void Menu() {
@@ -32,15 +27,8 @@ public static class Scenes {
         gems.product = Resources.Load<Inapp>("SO/Inapps/Gems100");
         Fill(gems);
         GameObject menu = Go("Menu");
-        LoadProfile lp = menu.AddComponent<LoadProfile>();
-        // What the menu's missing script does: a usable or new profile plays, a broken one asks for a restore point.
-        Btn(menu.transform, "Play", () => {
-            if (lp.Load()) {
-                SceneManager.LoadScene("Game");
-            } else {
-                pm.Open(rp);
-            }
-        });
+        menu.AddComponent<LoadProfile>();
+        Btn(menu.transform, "Play", menu.AddComponent<MainMenu>().PlayClick);
         Btn(menu.transform, "Settings", () => pm.Open(pm.GetPanelById("Settings")));
     }
 

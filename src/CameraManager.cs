@@ -1,7 +1,15 @@
 using UnityEngine;
 
 public class CameraManager : MonoBehaviour {
-    public static CameraManager Instance { get; private set; }
+    static CameraManager instance;
+    public static CameraManager Instance {
+        get {
+            return instance;
+        }
+        private set {
+            instance = value;
+        }
+    }
     public Camera mainCamera;
 
     void Awake() {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Jalnovio;
 
 public class GameController : Singleton<GameController> {
@@ -18,12 +19,47 @@ public class GameController : Singleton<GameController> {
     public bool cheatsEnabled;
     public List<UIMissionPoint> uiMissionPoints = new List<UIMissionPoint>();
 
-    public Profile currentProfile { get; set; }
-    public TrainPseudoPhysic CurrentTrainPP { get; private set; }
-    public TrainSquad CurrentTrainSquad { get; private set; }
+    Profile m_currentProfile;
+    public Profile currentProfile {
+        get {
+            return m_currentProfile;
+        }
+        set {
+            m_currentProfile = value;
+        }
+    }
+    TrainPseudoPhysic m_currentTrainPP;
+    public TrainPseudoPhysic CurrentTrainPP {
+        get {
+            return m_currentTrainPP;
+        }
+        private set {
+            m_currentTrainPP = value;
+        }
+    }
+    TrainSquad m_currentTrainSquad;
+    public TrainSquad CurrentTrainSquad {
+        get {
+            return m_currentTrainSquad;
+        }
+        private set {
+            m_currentTrainSquad = value;
+        }
+    }
 
     void Awake() {
         DontDestroyOnLoad(gameObject);
+        SceneManager.sceneLoaded += SceneLoaded;
+    }
+
+    void OnDestroy() {
+        SceneManager.sceneLoaded -= SceneLoaded;
+    }
+
+    void SceneLoaded(Scene scene, LoadSceneMode mode) {
+        if (scene.name == "Game") {
+            Singleton<GameEvents>.Instance.GameSceneLoaded();
+        }
     }
 
     public void SetProfile(Profile p) {
@@ -91,7 +127,8 @@ public class GameController : Singleton<GameController> {
     // GameEvents.DisplayFreightMission); an unknown id falls back to the first current mission.
     public MissionSlot GetSelectedFreightMission() {
         List<MissionSlot> missions = currentProfile.CurrentMissions;
-        return missions.Find(m => m.id == currentProfile.selectedFreightMissionID) ?? missions.FirstOrDefault();
+        MissionSlot selected = missions.Find(m => m.id == currentProfile.selectedFreightMissionID);
+        return selected != null ? selected : missions.FirstOrDefault();
     }
 
     // A model stays locked until the player owns a vehicle of it.

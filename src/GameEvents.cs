@@ -31,25 +31,87 @@ public class GameEvents : Singleton<GameEvents> {
     public static event PasMissionAction OnGPSToPasMissionDestination;
     public static event FreightMissionAction OnGPSToFreightMissionDestination;
 
-    public void CancelPasMission(PasMission m) { OnCancelPasMission?.Invoke(m); }
-    public void PasMissionCompleted(PasMission m) { OnPasMissionCompleted?.Invoke(m); }
-    public void LocoTriggerActivated(bool reconfigure) { OnLocoTriggerActivated?.Invoke(reconfigure); }
-    public void GameSceneLoaded() { OnGameSceneLoaded?.Invoke(); }
-    public void MapCameraOrthoSizeChanged(float size) { OnMapCameraOrthoSizeChanged?.Invoke(size); }
-    public void SelectMissionPoints(List<IMissionPointObject> points, bool pasMode) { OnSelectMissionPoints?.Invoke(points, pasMode); }
-    public void CitySelected(IMissionPointObject city) { OnCitySelected?.Invoke(city); }
-    public void NewProfile() { OnNewProfile?.Invoke(); }
-    public void GameSaved() { OnGameSaved?.Invoke(); }
-    public void PasMissionElementChange(PasMission m) { OnPasMissionElementChange?.Invoke(m); }
-    public void DisplayTutorial(TutorialData d) { OnDisplayTutorial?.Invoke(d); }
-    public void GameStateChange(GameController.GameState s) { OnGameStateChange?.Invoke(s); }
-    public void CenterMapOnTransform(Transform t) { OnCenterMapOnTransform?.Invoke(t); }
-    public void GPSToPasMissionDestination(PasMission m) { OnGPSToPasMissionDestination?.Invoke(m); }
-    public void GPSToFreightMissionDestination(MissionSlot m) { OnGPSToFreightMissionDestination?.Invoke(m); }
+    public void CancelPasMission(PasMission m) {
+        if (OnCancelPasMission != null) {
+            OnCancelPasMission(m);
+        }
+    }
+    public void PasMissionCompleted(PasMission m) {
+        if (OnPasMissionCompleted != null) {
+            OnPasMissionCompleted(m);
+        }
+    }
+    public void LocoTriggerActivated(bool reconfigure) {
+        if (OnLocoTriggerActivated != null) {
+            OnLocoTriggerActivated(reconfigure);
+        }
+    }
+    public void GameSceneLoaded() {
+        if (OnGameSceneLoaded != null) {
+            OnGameSceneLoaded();
+        }
+    }
+    public void MapCameraOrthoSizeChanged(float size) {
+        if (OnMapCameraOrthoSizeChanged != null) {
+            OnMapCameraOrthoSizeChanged(size);
+        }
+    }
+    public void SelectMissionPoints(List<IMissionPointObject> points, bool pasMode) {
+        if (OnSelectMissionPoints != null) {
+            OnSelectMissionPoints(points, pasMode);
+        }
+    }
+    public void CitySelected(IMissionPointObject city) {
+        if (OnCitySelected != null) {
+            OnCitySelected(city);
+        }
+    }
+    public void NewProfile() {
+        if (OnNewProfile != null) {
+            OnNewProfile();
+        }
+    }
+    public void GameSaved() {
+        if (OnGameSaved != null) {
+            OnGameSaved();
+        }
+    }
+    public void PasMissionElementChange(PasMission m) {
+        if (OnPasMissionElementChange != null) {
+            OnPasMissionElementChange(m);
+        }
+    }
+    public void DisplayTutorial(TutorialData d) {
+        if (OnDisplayTutorial != null) {
+            OnDisplayTutorial(d);
+        }
+    }
+    public void GameStateChange(GameController.GameState s) {
+        if (OnGameStateChange != null) {
+            OnGameStateChange(s);
+        }
+    }
+    public void CenterMapOnTransform(Transform t) {
+        if (OnCenterMapOnTransform != null) {
+            OnCenterMapOnTransform(t);
+        }
+    }
+    public void GPSToPasMissionDestination(PasMission m) {
+        if (OnGPSToPasMissionDestination != null) {
+            OnGPSToPasMissionDestination(m);
+        }
+    }
+    public void GPSToFreightMissionDestination(MissionSlot m) {
+        if (OnGPSToFreightMissionDestination != null) {
+            OnGPSToFreightMissionDestination(m);
+        }
+    }
 
     // Also makes m the selected freight mission (GameController.GetSelectedFreightMission).
     public void DisplayFreightMission(MissionSlot m) {
         GameController.Instance.currentProfile.selectedFreightMissionID = m != null ? m.id : -1;
-        OnDisplayFreightMission?.Invoke(m);
+        if (OnDisplayFreightMission != null) {
+            OnDisplayFreightMission(m);
+        }
     }
 }

@@ -5,5 +5,9 @@ public class HUDEvents : Singleton<HUDEvents> {
 
     public static event BrakeAction OnBrakeServiceValueChange;
 
-    public void BrakeServiceValueChange(float value) { OnBrakeServiceValueChange?.Invoke(value); }
+    public void BrakeServiceValueChange(float value) {
+        if (OnBrakeServiceValueChange != null) {
+            OnBrakeServiceValueChange(value);
+        }
+    }
 }

@@ -9,9 +9,15 @@ public class HorizontalButtScrollRect : MonoBehaviour {
 
     int direction;
 
-    public void RightButtonDown() { direction = 1; }
-    public void LeftButtonDown() { direction = -1; }
-    public void ButtonUp() { direction = 0; }
+    public void RightButtonDown() {
+        direction = 1;
+    }
+    public void LeftButtonDown() {
+        direction = -1;
+    }
+    public void ButtonUp() {
+        direction = 0;
+    }
 
     void Update() {
         if (direction != 0) {

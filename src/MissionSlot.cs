@@ -23,7 +23,11 @@ public class MissionSlot {
 
     static int lastId;
 
-    static Profile CurrentProfile { get { return Singleton<GameController>.Instance.currentProfile; } }
+    static Profile CurrentProfile {
+        get {
+            return Singleton<GameController>.Instance.currentProfile;
+        }
+    }
 
     // Grows past every id in the current profile, so a loaded save never gets a duplicate.
     public static int NextId() {

@@ -15,6 +15,10 @@ public class PasJobsSingleMission : MonoBehaviour {
         lastStationUI.text = mission.GetLastSationName();
         profitUI.text = mission.GetProfit().ToString();
         distanceUI.text = (int)(mission.GetTotalMissionDistance() / 1000f) + " km";
-        toggle.onValueChanged.AddListener(isOn => { if (isOn) uiPasJobs.DisplaySchedule(mission); });
+        toggle.onValueChanged.AddListener(isOn => {
+            if (isOn) {
+                uiPasJobs.DisplaySchedule(mission);
+            }
+        });
     }
 }

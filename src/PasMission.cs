@@ -21,13 +21,18 @@ public class PasMission {
     [NonSerialized]
     bool departing;
 
-    public PasMission() {}
+    public PasMission() {
+    }
 
     public PasMission(PasRouteObject route) {
         this.route = route;
     }
 
-    PasMissionElement Current { get { return missionElements[currentElementIndex]; } }
+    PasMissionElement Current {
+        get {
+            return missionElements[currentElementIndex];
+        }
+    }
 
     public void Init() {
         missionElements = new List<PasMissionElement>();
@@ -144,6 +149,10 @@ public class PasMission {
         Profile profile = Singleton<GameController>.Instance.currentProfile;
         profile.profileData.coins -= GetPenalty();
         Singleton<GameEvents>.Instance.CancelPasMission(this);
+        // The first mission cancelled, Missions offers the first route again.
+        if (PlayerPrefs.GetInt("FirstPasMission") == 2) {
+            PlayerPrefs.SetInt("FirstPasMission", 1);
+        }
         Release(profile);
     }
 

@@ -9,9 +9,15 @@ public abstract class PlayerRailVehicle {
     public RailVehicleObject railVehicleSO;
     public int brakeState = 100;
 
-    public virtual bool IsLoco() { return false; }
-    public virtual bool IsPasWagon() { return false; }
-    public virtual bool IsFreightWagon() { return false; }
+    public virtual bool IsLoco() {
+        return false;
+    }
+    public virtual bool IsPasWagon() {
+        return false;
+    }
+    public virtual bool IsFreightWagon() {
+        return false;
+    }
 
     public bool IsConnected() {
         return Singleton<GameController>.Instance.currentProfile.playerSquad.playerRailVehicles.Contains(this);
@@ -22,20 +28,41 @@ public abstract class PlayerRailVehicle {
         return Singleton<GameController>.Instance.currentProfile.playerSquads.Any(s => s.playerRailVehicles.Contains(this));
     }
 
-    public int GetFormattedBrakeState() { return brakeState; }
+    public int GetFormattedBrakeState() {
+        return brakeState;
+    }
     // Only locos have an engine; wagons read 100, so they never cost an engine repair.
-    public virtual int GetFormattedEngineState() { return 100; }
+    public virtual int GetFormattedEngineState() {
+        return 100;
+    }
     // Number of 10-gallon units needed to fill the tank; 0 for vehicles without one.
-    public virtual int GetRefuelQuantity() { return 0; }
+    public virtual int GetRefuelQuantity() {
+        return 0;
+    }
 
-    public bool IsBrakeOk() { return brakeState == 100; }
-    public bool IsEngineOk() { return GetFormattedEngineState() == 100; }
-    public bool IsFuelOk() { return GetRefuelQuantity() == 0; }
+    public bool IsBrakeOk() {
+        return brakeState == 100;
+    }
+    public bool IsEngineOk() {
+        return GetFormattedEngineState() == 100;
+    }
+    public bool IsFuelOk() {
+        return GetRefuelQuantity() == 0;
+    }
 
-    public int GetFixBrakePrice(Inapp perPercent) { return (100 - brakeState) * perPercent.coinPrice; }
-    public int GetFixEnginePrice(Inapp perPercent) { return (100 - GetFormattedEngineState()) * perPercent.coinPrice; }
-    public int GetRefuelPrice(Inapp per10Gallons) { return GetRefuelQuantity() * per10Gallons.coinPrice; }
+    public int GetFixBrakePrice(Inapp perPercent) {
+        return (100 - brakeState) * perPercent.coinPrice;
+    }
+    public int GetFixEnginePrice(Inapp perPercent) {
+        return (100 - GetFormattedEngineState()) * perPercent.coinPrice;
+    }
+    public int GetRefuelPrice(Inapp per10Gallons) {
+        return GetRefuelQuantity() * per10Gallons.coinPrice;
+    }
 
-    public void FixBrakes() { brakeState = 100; }
-    public virtual void Refuel() { }
+    public void FixBrakes() {
+        brakeState = 100;
+    }
+    public virtual void Refuel() {
+    }
 }

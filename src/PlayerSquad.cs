@@ -13,12 +13,22 @@ public class PlayerSquad {
     [NonSerialized]
     public bool squadChanged;
 
-    public bool ContainsLoco() { return playerRailVehicles.Any(v => v.IsLoco()); }
+    public bool ContainsLoco() {
+        return playerRailVehicles.Any(v => v.IsLoco());
+    }
     // True for a train of locos only too.
-    public bool OnlyPasWagons() { return GetFreightWagonCount() == 0; }
-    public int GetPasWagonCount() { return playerRailVehicles.Count(v => v.IsPasWagon()); }
-    public int GetFreightWagonCount() { return playerRailVehicles.Count(v => v.IsFreightWagon()); }
-    public bool IsPasSquad() { return GetPasWagonCount() >= 5; }
+    public bool OnlyPasWagons() {
+        return GetFreightWagonCount() == 0;
+    }
+    public int GetPasWagonCount() {
+        return playerRailVehicles.Count(v => v.IsPasWagon());
+    }
+    public int GetFreightWagonCount() {
+        return playerRailVehicles.Count(v => v.IsFreightWagon());
+    }
+    public bool IsPasSquad() {
+        return GetPasWagonCount() >= 5;
+    }
 
     // Comfort (0..100) a mission starts with: the average of the passenger car models' comfort.
     public float GetMaxPasSquadComfort() {
@@ -43,7 +53,9 @@ public class PlayerSquad {
         foreach (MissionSlot slot in profile.CurrentMissions.ToList()) {
             slot.CancelMission();
         }
-        profile.currentPasMission?.CancelMission();
+        if (profile.currentPasMission != null) {
+            profile.currentPasMission.CancelMission();
+        }
         profile.profileData.coins -= cost;
         playerRailVehicles.Clear();
         // As on a disconnect: the camera must not go down with the old train when Ride replaces it.

@@ -6,13 +6,18 @@ public class PlayerWagon : PlayerRailVehicle {
     public PasMission pasMission;
     public long unlockTime;
 
-    public PlayerWagon() { }
+    public PlayerWagon() {
+    }
 
     public PlayerWagon(WagonObject wagonSO) {
         railVehicleSO = wagonSO;
     }
 
-    public override bool IsPasWagon() { return ((WagonObject)railVehicleSO).isPassenger; }
+    public override bool IsPasWagon() {
+        return ((WagonObject)railVehicleSO).isPassenger;
+    }
 
-    public override bool IsFreightWagon() { return !IsPasWagon(); }
+    public override bool IsFreightWagon() {
+        return !IsPasWagon();
+    }
 }

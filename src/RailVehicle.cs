@@ -1,5 +1,9 @@
 using UnityEngine;
 
 public class RailVehicle : MonoBehaviour {
-    public GameObject Body { get { return gameObject; } }
+    public GameObject Body {
+        get {
+            return gameObject;
+        }
+    }
 }

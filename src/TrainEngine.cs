@@ -3,5 +3,9 @@ using UnityEngine;
 public class TrainEngine : MonoBehaviour {
     public float currentSpeed;
     public float damageBrakesEfficiency = 1f;
-    public float DamageBrakesEfficiency { get { return damageBrakesEfficiency; } }
+    public float DamageBrakesEfficiency {
+        get {
+            return damageBrakesEfficiency;
+        }
+    }
 }

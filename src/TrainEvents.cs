@@ -18,15 +18,59 @@ public class TrainEvents : Singleton<TrainEvents> {
     public static event ComfortAction OnComfortChanged;
     public static event TrainAction OnRefuelTrain;
 
-    public void PlayerTrainSpawn(TrainSquad trainSquad) { OnPlayerTrainSpawn?.Invoke(trainSquad); }
-    public void LocoStartMoving() { OnLocoStartMoving?.Invoke(); }
-    public void LocoStopMoving() { OnLocoStopMoving?.Invoke(); }
-    public void LocoEnterStationTrigger() { OnLocoEnterStationTrigger?.Invoke(); }
-    public void LocoExitStationTrigger() { OnLocoExitStationTrigger?.Invoke(); }
-    public void DoorOpen(bool left, bool right) { OnDoorOpen?.Invoke(left, right); }
-    public void DoorClose(bool left, bool right) { OnDoorClose?.Invoke(left, right); }
-    public void StationModeEnable() { OnStationModeEnable?.Invoke(); }
-    public void StationModeDisable() { OnStationModeDisable?.Invoke(); }
-    public void ComfortChanged(float comfort) { OnComfortChanged?.Invoke(comfort); }
-    public void RefuelTrain() { OnRefuelTrain?.Invoke(); }
+    public void PlayerTrainSpawn(TrainSquad trainSquad) {
+        if (OnPlayerTrainSpawn != null) {
+            OnPlayerTrainSpawn(trainSquad);
+        }
+    }
+    public void LocoStartMoving() {
+        if (OnLocoStartMoving != null) {
+            OnLocoStartMoving();
+        }
+    }
+    public void LocoStopMoving() {
+        if (OnLocoStopMoving != null) {
+            OnLocoStopMoving();
+        }
+    }
+    public void LocoEnterStationTrigger() {
+        if (OnLocoEnterStationTrigger != null) {
+            OnLocoEnterStationTrigger();
+        }
+    }
+    public void LocoExitStationTrigger() {
+        if (OnLocoExitStationTrigger != null) {
+            OnLocoExitStationTrigger();
+        }
+    }
+    public void DoorOpen(bool left, bool right) {
+        if (OnDoorOpen != null) {
+            OnDoorOpen(left, right);
+        }
+    }
+    public void DoorClose(bool left, bool right) {
+        if (OnDoorClose != null) {
+            OnDoorClose(left, right);
+        }
+    }
+    public void StationModeEnable() {
+        if (OnStationModeEnable != null) {
+            OnStationModeEnable();
+        }
+    }
+    public void StationModeDisable() {
+        if (OnStationModeDisable != null) {
+            OnStationModeDisable();
+        }
+    }
+    public void ComfortChanged(float comfort) {
+        if (OnComfortChanged != null) {
+            OnComfortChanged(comfort);
+        }
+    }
+    public void RefuelTrain() {
+        if (OnRefuelTrain != null) {
+            OnRefuelTrain();
+        }
+    }
 }

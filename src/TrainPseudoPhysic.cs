@@ -1,5 +1,9 @@
 using UnityEngine;
 
 public class TrainPseudoPhysic : MonoBehaviour {
-    public float Speed { get { return GetComponent<TrainEngine>().currentSpeed; } }
+    public float Speed {
+        get {
+            return GetComponent<TrainEngine>().currentSpeed;
+        }
+    }
 }

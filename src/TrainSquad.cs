@@ -3,5 +3,9 @@ using UnityEngine;
 public class TrainSquad : MonoBehaviour {
     public PlayerSquad playerSquad;
     public RailVehicle mainLoco;
-    public RailVehicle GetMainLoco { get { return mainLoco; } }
+    public RailVehicle GetMainLoco {
+        get {
+            return mainLoco;
+        }
+    }
 }

@@ -471,6 +471,7 @@ public class UIMissions : SimplePanel
         pasMissionMode = false;
         passengerTabs.SetBool("IsFreight", true);
         pasMission = null;
+        freightMission = null;
 
 
         GameEvents.Instance.SelectMissionPoints(null, false);

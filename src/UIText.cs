@@ -1,1 +1,2 @@
-public class UIText : UnityEngine.UI.Text {}
+public class UIText : UnityEngine.UI.Text {
+}

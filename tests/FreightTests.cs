@@ -84,6 +84,18 @@ public class FreightTests : GameTest {
         Assert.Equal(2, Profile.CurrentMissions.Count);
     }
 
+    // A redrawn list, after a pick or on another point, keeps nothing selected.
+    [Fact]
+    public void ARedrawnListLeavesNothingSelected() {
+        StartFreight();
+        PickFreight(0);
+        Run(Select);
+        Assert.Equal("Select a mission from the list.", ModalText);
+        Run(Yes, "click " + Items + "[0]", "click /Canvas/Missions/Next", Select);
+        Assert.Equal("Select a mission from the list.", ModalText);
+        Assert.Single(Profile.CurrentMissions);
+    }
+
     [Fact]
     public void PickIsRefusedWhileAPassengerMissionIsActive() {
         Play();

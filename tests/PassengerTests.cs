@@ -364,4 +364,19 @@ public class PassengerTests : GameTest {
         Assert.Null(Saved.currentPasMission);
         Assert.True(Active("/Canvas/Pause/noMissionsContainer"));
     }
+
+    // Cancelled before it is done, the first mission is offered again, after a relaunch too.
+    [Fact]
+    public void CancellingTheFirstMissionOffersTheFirstRouteAgain() {
+        Play();
+        PickPasMission();
+        Open("Pause");
+        Run("click /Canvas/Pause/Cancel", Yes);
+        Relaunch();
+        Open("Missions");
+        Assert.Equal(new[] { "Westbury", "Thornby", "400", "6 km" }, Items(M + "List"));
+        Run(C + "List/MissionPasItem(Clone)", C + "Select", Yes);
+        Assert.Equal("Route1", Current.route.name);
+        Assert.Equal(2, Flag);
+    }
 }

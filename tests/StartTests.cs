@@ -230,6 +230,9 @@ public class StartTests : GameTest {
 
     [Fact]
     public void PanelsOpenWithParamsGoBackCloseAndChangeScene() {
+        int loaded = 0;
+        GameEvents.GameAction onLoaded = () => loaded++;
+        GameEvents.OnGameSceneLoaded += onLoaded;
         Play();
         Run("wait 3.1");
         PanelsManager pm = PanelsManager.Instance;
@@ -252,6 +255,13 @@ public class StartTests : GameTest {
         Assert.False(Active("/Canvas/Missions"));
         pm.OpenScene("Menu");
         Assert.True(Active("/Menu/Play"));
+        int gems = Profile.profileData.gems;
+        Run("call /Canvas/GemsBox GemsBox.PurchaseSuccessful");
+        Assert.Contains("Error: no method GemsBox.PurchaseSuccessful", Log);
+        Assert.Equal(gems, Profile.profileData.gems);
+        Run("click /Menu/Play");
+        GameEvents.OnGameSceneLoaded -= onLoaded;
+        Assert.Equal(2, loaded);
     }
 
     [Fact]

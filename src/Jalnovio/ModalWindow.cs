@@ -5,7 +5,15 @@ using UnityEngine.UI;
 
 namespace Jalnovio {
     public class ModalWindow : MonoBehaviour {
-        public static ModalWindow Instance { get; private set; }
+        static ModalWindow instance;
+        public static ModalWindow Instance {
+            get {
+                return instance;
+            }
+            private set {
+                instance = value;
+            }
+        }
         public Text description;
         public RectTransform buttonsContainer;
         Dictionary<string, ModalWindowButton> buttons = new Dictionary<string, ModalWindowButton>();
@@ -33,7 +41,9 @@ namespace Jalnovio {
             // Hidden first: the listener may open the next dialog in this same window.
             button.button.onClick.AddListener(() => {
                 gameObject.SetActive(false);
-                onClick?.Invoke();
+                if (onClick != null) {
+                    onClick.Invoke();
+                }
             });
             buttons[id] = button;
         }

@@ -4,12 +4,22 @@ using UnityEngine.SceneManagement;
 
 namespace Jalnovio {
     public class PanelsManager : MonoBehaviour {
-        public static PanelsManager Instance { get; private set; }
+        static PanelsManager instance;
+        public static PanelsManager Instance {
+            get {
+                return instance;
+            }
+            private set {
+                instance = value;
+            }
+        }
         public List<Panel> panels = new List<Panel>();
         List<Panel> stack = new List<Panel>();
 
         Panel Top {
-            get { return stack.Count > 0 ? stack[stack.Count - 1] : null; }
+            get {
+                return stack.Count > 0 ? stack[stack.Count - 1] : null;
+            }
         }
 
         void Awake() {

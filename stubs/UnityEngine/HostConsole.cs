@@ -15,8 +15,8 @@ namespace UnityEngine {
     public static class HostConsole {
         const string Help =
             "click PATH                         press a button, switch a toggle on, or click an object\n" +
-            "call PATH Component.Method [ARG…]  call a method (ARG: number, bool, \"string\", null, a PATH or an asset path)\n" +
-            "set PATH Component.member VALUE    set a field or property\n" +
+            "call PATH Component.Method [ARG…]  call a public method (ARG: number, bool, \"string\", null, a PATH or an asset path)\n" +
+            "set PATH Component.member VALUE    set a public field or property\n" +
             "trigger PATH OTHERPATH enter|exit  OnTriggerEnter/Exit on PATH with OTHERPATH's Collider\n" +
             "key KEYCODE                        a key released this frame\n" +
             "scroll DELTA                       the mouse wheel for one frame\n" +
@@ -26,7 +26,7 @@ namespace UnityEngine {
             "quit                               leave\n" +
             "PATH is /Root/Child/... by names (quote it if it has spaces); Name[N] is the N-th active one.";
 
-        const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.DeclaredOnly;
         static readonly object Fail = new object();
         static bool quit;
 
