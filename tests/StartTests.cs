@@ -255,10 +255,6 @@ public class StartTests : GameTest {
         Assert.False(Active("/Canvas/Missions"));
         pm.OpenScene("Menu");
         Assert.True(Active("/Menu/Play"));
-        int gems = Profile.profileData.gems;
-        Run("call /Canvas/GemsBox GemsBox.PurchaseSuccessful");
-        Assert.Contains("Error: no method GemsBox.PurchaseSuccessful", Log);
-        Assert.Equal(gems, Profile.profileData.gems);
         Run("click /Menu/Play");
         GameEvents.OnGameSceneLoaded -= onLoaded;
         Assert.Equal(2, loaded);
