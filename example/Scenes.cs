@@ -209,7 +209,7 @@ public static class Scenes {
         Fill(w);
         w.squadButtScrollRect.scrollRect = w.squadScrollRect;
         // Each price sits on its button and hides with it; fixing and refuelling are the garage's (view
-        // mode), not the editor's. Only the editor's Back may cancel: the garage keeps no snapshot.
+        // mode), not the editor's.
         bool view = id == "SquadGarage";
         var fixAll = new (Button b, Text price, UnityAction click)[] {
             (w.locosFixAllEnginesButton, w.locosFixAllEnginesPrice, w.LocosFixAllEnginesClick),
@@ -225,7 +225,7 @@ public static class Scenes {
             f.b.gameObject.SetActive(view);
         }
         Btn(w.transform, view ? "Edit" : "Save", view ? w.EditClick : w.SaveClick);
-        Btn(w.transform, "Back", view ? pm.Back : w.CancelOrBackClick);
+        Btn(w.transform, "Back", w.CancelOrBackClick);
         Btn(w.transform, "Ride", w.Ride);
         return w;
     }

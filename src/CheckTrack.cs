@@ -44,7 +44,11 @@ public class CheckTrack : MonoBehaviour
         if (collider.gameObject.layer == 18)
         {
             trainIsHereAfterMission = false;
-            collisionsCount--;
+            // Colliders counted before a respawn reset still exit; the count stays at zero.
+            if (collisionsCount > 0)
+            {
+                collisionsCount--;
+            }
         }
     }
 

@@ -175,7 +175,7 @@ public class HumanUI : MonoBehaviour {
         if (collision.gameObject.layer == 20 && collisions.Contains(col))
         {
             collisions.Remove(col);
-            coll = false;
+            coll = collisions.Count > 0;
         }
     }
 
@@ -346,7 +346,7 @@ public class HumanUI : MonoBehaviour {
                 sign = -1;
                 humanControl.RotateLeft();
             }
-            transform.Rotate(0, transform.rotation.y + 200 * sign * Time.deltaTime, 0);
+            transform.Rotate(0, 200 * sign * Time.deltaTime, 0);
             return true;
         }
         else

@@ -44,9 +44,8 @@ public class PlayerSquad {
     }
 
     // Cancels every mission, charges the cost and sends the vehicles back to the garage. The old
-    // train object stays and squadChanged is left alone: with it set, a Ride refused for the empty
-    // consist would still destroy the train the garage measures from. The slots mark the consist
-    // built next as changed, so Ride respawns it.
+    // train object stays and squadChanged is left alone: the slots mark the consist built next as
+    // changed, so Ride respawns it.
     public void Disassemble() {
         Profile profile = Singleton<GameController>.Instance.currentProfile;
         int cost = GetDisassembleCost();

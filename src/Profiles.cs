@@ -124,11 +124,12 @@ public class Profiles {
             }
             //save probably corrupted, delete and save new one
             MGFile.EasyDelete(profile.profileID + "/profile");
-            SaveProfile(profile, type);
+            return SaveProfile(profile, type);
         } catch (Exception e) {
             if (OnGameSaveError != null) {
                 OnGameSaveError(e.Message);
             }
+            return false;
         }
         return true;
     }

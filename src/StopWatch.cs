@@ -17,7 +17,7 @@ public class StopWatch
 
     public long GetStopWatchMs()
     {
-        return GetTotalMs() - resetTime;
+        return (GetTotalMs() - resetTime) * 10;
     }
 
     public float GetStopWatchSecond()

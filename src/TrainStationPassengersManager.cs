@@ -209,6 +209,7 @@ public class TrainStationPassengersManager : MonoBehaviour
         if (doorOpened)
         {
             Debug.LogError("Doors already opened!!!");
+            return;
         }
 
         doorOpened = true;

@@ -15,6 +15,7 @@ public class UIPasMissionCompleted : SimplePanel
     }
 
     public override void Resume(){
+        base.Open();
         ShowPanel();
     }
 

@@ -84,6 +84,9 @@ public class UIWorkshop : SimplePanel
 	public override void Open(Dictionary<string, object> panelParams = null)
 	{
 		base.Open(panelParams);
+		// The train is snapshotted on each open, in view and in edit mode, so that Cancel can put
+		// it back; Resume keeps the snapshot.
+		HibernetePlayerSquad();
 
 		ShowPanel(panelParams);
 	}
@@ -353,11 +356,6 @@ public class UIWorkshop : SimplePanel
 			editMode = true;
 		}
 
-		// The train is snapshotted before editing so that Cancel can put it back.
-		if (editMode)
-		{
-			HibernetePlayerSquad();
-		}
 		
 		Profiles.GetInstance().SaveProfile(Singleton<GameController>.Instance.currentProfile, Profiles.SaveType.AUTOSAVE);
 
@@ -726,16 +724,14 @@ public class UIWorkshop : SimplePanel
 	
 	public void Ride()
 	{
-		// The old train object is destroyed before the check, so a failed check leaves no train in
-		// the scene until a valid consist is ridden.
-		if(Singleton<GameController>.Instance.CurrentTrainSquad != null && Singleton<GameController>.Instance.currentProfile.playerSquad.squadChanged)
-		{
-			Destroy(Singleton<GameController>.Instance.CurrentTrainSquad.gameObject);
-		}
-		
 		if (!CheckSquad())
 		{
 			return;
+		}
+		
+		if(Singleton<GameController>.Instance.CurrentTrainSquad != null && Singleton<GameController>.Instance.currentProfile.playerSquad.squadChanged)
+		{
+			Destroy(Singleton<GameController>.Instance.CurrentTrainSquad.gameObject);
 		}
 		
 		// A new train is spawned only when the consist changed or no train exists, and the change
@@ -801,8 +797,11 @@ public class UIWorkshop : SimplePanel
 	bool IsTrainOnStationArea()
 	{
 		const float MAX_STATION_THRESHOLD_DISTANCE = 500f;
-		// This reads the current train without a null check, while IsTrainStopped treats a missing
-		// train as stopped.
+		// As in IsTrainStopped, a missing train does not block editing.
+		if (Singleton<GameController>.Instance.CurrentTrainSquad == null)
+		{
+			return true;
+		}
 		Vector3 mainLocoPos = Singleton<GameController>.Instance.CurrentTrainSquad.GetMainLoco.Body.transform.position;
 
 		// passengers

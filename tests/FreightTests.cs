@@ -120,7 +120,9 @@ public class FreightTests : GameTest {
         Run("click " + Items + "[0]", Select);
         Assert.Equal(NoSiding, ModalText);
         new GameObject("Car").AddComponent<Collider>();
-        Run(Yes, "trigger /Tracks/Ashford/Track1 /Train exit", "trigger /Tracks/Ashford/Track1 /Car enter");
+        Run(Yes, "trigger /Tracks/Ashford/Track1 /Train exit", "trigger /Tracks/Ashford/Track1 /Train enter");
+        Assert.False(Track<CheckTrack>("Ashford", 1).CheckIfTrackFree());
+        Run("trigger /Tracks/Ashford/Track1 /Train exit", "trigger /Tracks/Ashford/Track1 /Car enter");
         Assert.Equal(1, PickFreight(0).sourceTrackNo);
         Assert.False(Track<CheckTrack>("Ashford", 0).CheckIfTrackFree());
     }

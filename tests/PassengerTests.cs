@@ -161,7 +161,7 @@ public class PassengerTests : GameTest {
         Assert.Contains("Error: Doors already opened!!!", Log);
         Assert.InRange(e.arrivalTime, t, t + 1);
         Assert.Equal(e.arrivalTime - 1, e.late);
-        Run("wait 19.5");
+        Run("wait 17.5");
         Assert.Equal(3, Tspm.leavingPassengersCounter);
         Run("wait 1");
         Assert.Equal(0, Tspm.leavingPassengersCounter);
@@ -226,6 +226,9 @@ public class PassengerTests : GameTest {
         Assert.Equal(TimeUtils.FormatTime1(elements.Sum(e => e.late)), Text("/Canvas/PasMissionCompleted/LateValueUI"));
         Assert.Equal("6 km", Text("/Canvas/PasMissionCompleted/DistanceValueUI"));
         Assert.Equal("4", Text("/Canvas/PasMissionCompleted/StationsCountValueUI"));
+        Open("Profile");
+        Run("click /Canvas/Profile/Back");
+        Assert.True(Active("/Canvas/PasMissionCompleted"));
         Assert.Null(Current);
         Assert.Null(((PlayerWagon)Profile.playerWagons[0]).pasMission);
         Assert.Equal(0, m.currentElementIndex);

@@ -141,8 +141,10 @@ public class WorkshopTests : GameTest {
         Assert.True(Active(G));
         Assert.False(Active(E));
         Click(G + "Edit", E + "wagonsContainer/Frame(Clone)/Vehicle(Clone)", E + "squadContainer/GarageSlot(Clone)[1]", E + "Save", G + "Back");
+        Assert.Equal("This will abandon any changes made to the consist. Continue?", ModalText);
+        Run(No);
         Assert.True(Active("/Canvas/Missions"));
-        Assert.Equal(new PlayerRailVehicle[] { Main, coach, hopper }, Train);
+        Assert.Equal(new PlayerRailVehicle[] { Main, coach }, Train);
     }
 
     [Fact]
@@ -201,6 +203,7 @@ public class WorkshopTests : GameTest {
         Click(E + "wagonsContainer/Frame(Clone)/Vehicle(Clone)", E + "squadContainer/GarageSlot(Clone)", E + "Ride");
         Assert.Equal("You need to have at least one locomotive in your consist", ModalText);
         Assert.True(Active(E));
+        Assert.True(old != null);
         Run(Yes);
         Click(E + "locosContainer/Frame(Clone)/Vehicle(Clone)", E + "squadContainer/GarageSlot(Clone)");
         Time.timeScale = 0;
