@@ -355,7 +355,6 @@ public class UIWorkshop : SimplePanel
 		{
 			editMode = true;
 		}
-
 		
 		Profiles.GetInstance().SaveProfile(Singleton<GameController>.Instance.currentProfile, Profiles.SaveType.AUTOSAVE);
 
