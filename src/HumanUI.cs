@@ -274,7 +274,7 @@ public class HumanUI : MonoBehaviour {
                 {
                     // The bypass copy is shifted 0–2 along z. It is walked to as a nested Goto,
                     // then destroyed.
-                    GameObject bypassWaypointClone = (GameObject)Instantiate(bypassWaypoint, bypassWaypoint.transform.position + new Vector3(0, 0, UnityEngine.Random.Range(0f, 2f)), Quaternion.identity);
+                    GameObject bypassWaypointClone = Instantiate(bypassWaypoint, bypassWaypoint.transform.position + new Vector3(0, 0, UnityEngine.Random.Range(0f, 2f)), Quaternion.identity);
                     yield return StartCoroutine(Goto(bypassWaypointClone));
                     Destroy(bypassWaypointClone);
                 }

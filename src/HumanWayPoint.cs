@@ -79,7 +79,7 @@ public class HumanWayPoint : MonoBehaviour {
     {
         // The int Range excludes the maximum, so every index is valid, but the list needs at least
         // one entry.
-        return nextWayPoints[(int)UnityEngine.Random.Range(0, nextWayPoints.Count)];
+        return nextWayPoints[UnityEngine.Random.Range(0, nextWayPoints.Count)];
     }
 
     public GameObject GetNearestWayPoint(GameObject from)

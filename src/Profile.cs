@@ -454,7 +454,7 @@ public class RailVehicleData
     /// </summary>
     public Quaternion rotation {
         get {
-            return m_position != null ? (Quaternion)m_rotation : Quaternion.identity;
+            return m_position != null ? m_rotation : Quaternion.identity;
         }
         set {
             m_rotation = value;

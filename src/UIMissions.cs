@@ -99,7 +99,7 @@ public class UIMissions : SimplePanel
 
     private RectTransform InstantiateItem(RectTransform item, RectTransform container)
     {
-        RectTransform instance = (RectTransform)Instantiate(item);
+        RectTransform instance = Instantiate(item);
         instance.SetParent(container);
         instance.GetComponent<RectTransform>().localScale = Vector3.one;
         instance.GetComponent<RectTransform>().localPosition = Vector3.zero;

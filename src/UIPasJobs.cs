@@ -67,7 +67,7 @@ public class UIPasJobs : SimplePanel
         // Every profile passenger mission is listed, with no filter by station, unlike UIMissions.
         foreach (PasMission mission in GameController.Instance.currentProfile.pasMissions)
         {
-            RectTransform missionRT = (RectTransform)Instantiate(pasMissionItemPrefab);
+            RectTransform missionRT = Instantiate(pasMissionItemPrefab);
             missionRT.SetParent(missionsListContainer);
             missionRT.GetComponent<RectTransform>().localScale = Vector3.one;
             missionRT.GetComponent<RectTransform>().localPosition = Vector3.zero;
@@ -99,14 +99,14 @@ public class UIPasJobs : SimplePanel
         }
 
          // One header row, then one row per mission element, in list order.
-         RectTransform rt = (RectTransform)Instantiate(pasMissionScheduleHeaderItemPrefab);
+         RectTransform rt = Instantiate(pasMissionScheduleHeaderItemPrefab);
             rt.SetParent(jobScheludeContainer);
             rt.GetComponent<RectTransform>().localScale = Vector3.one;
             rt.GetComponent<RectTransform>().localPosition = Vector3.zero;
 
         foreach (PasMissionElement element in mission.missionElements)
         {
-            rt = (RectTransform)Instantiate(pasMissionScheduleItemPrefab);
+            rt = Instantiate(pasMissionScheduleItemPrefab);
             rt.SetParent(jobScheludeContainer);
             rt.GetComponent<RectTransform>().localScale = Vector3.one;
             rt.GetComponent<RectTransform>().localPosition = Vector3.zero;

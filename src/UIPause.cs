@@ -256,9 +256,7 @@ public class UIPause : Jalnovio.Panel
             else
             {
                 modal.AddButton(modalButtonWithPricePrefab, "Yes", evt, "YesButton");
-                // The double cast through object is needed because the returned button type has no
-                // direct conversion to the priced button subclass.
-                Jalnovio.ModalWindowButtonWithPrice button = (Jalnovio.ModalWindowButtonWithPrice)(object)modal.GetButtonById("YesButton");
+                Jalnovio.ModalWindowButtonWithPrice button = (Jalnovio.ModalWindowButtonWithPrice)modal.GetButtonById("YesButton");
                 button.price.text = profile.currentPasMission.GetPenalty().ToString();
             }
             modal.Show();
@@ -285,7 +283,7 @@ public class UIPause : Jalnovio.Panel
 
         modalwindow.AddButton(modalCancelButtonPrefab, "No", null, string.Empty);
         modalwindow.AddButton(modalButtonWithPricePrefab, "Yes", evt2, "YesButton");
-        Jalnovio.ModalWindowButtonWithPrice yesButton = (Jalnovio.ModalWindowButtonWithPrice)(object)modalwindow.GetButtonById("YesButton");
+        Jalnovio.ModalWindowButtonWithPrice yesButton = (Jalnovio.ModalWindowButtonWithPrice)modalwindow.GetButtonById("YesButton");
         yesButton.price.text = slot.GetPenalty().ToString();
         modalwindow.Show();
     }
@@ -356,7 +354,7 @@ public class UIPause : Jalnovio.Panel
     }
 
     private RectTransform InstantiateItem(RectTransform item, RectTransform container){
-        RectTransform new_item = Instantiate(item) as RectTransform;
+        RectTransform new_item = Instantiate(item);
         // Resetting scale and position after SetParent undoes the world-space transform kept by
         // SetParent, which would otherwise distort the item under a scaled canvas.
         new_item.SetParent(container);

@@ -93,7 +93,7 @@ public class UIRestoreProfile : Jalnovio.Panel
         // Just to be sure were not going to access an array position that does not exist
         endAt = Mathf.Min(endAt, files.Count);
         for (int i = start; i < endAt; i++) {
-            RectTransform instance_item = Instantiate(restorePointPrefab) as RectTransform;
+            RectTransform instance_item = Instantiate(restorePointPrefab);
             instance_item.SetParent(restorePointsContainer);
             instance_item.GetComponent<RectTransform>().localScale = Vector3.one;
             instance_item.GetComponent<RectTransform>().localPosition = Vector3.zero;
