@@ -98,13 +98,11 @@ public class PerksManager : Singleton<PerksManager>
 
 	/* GLOBAL FACTORS */
 	public float GetFuelConsumptionFactor () {
-		float factor = GetPerkFactor("FuelConsumption");
-		return factor;
+		return GetPerkFactor("FuelConsumption");
 	}
 
 	public float GetDamageFactor () {
-		float factor = GetPerkFactor("Damage");
-		return factor;
+		return GetPerkFactor("Damage");
 	}
 
 	public float GetComfortFactor () {

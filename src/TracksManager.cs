@@ -131,8 +131,7 @@ public class TracksManager : MonoBehaviour
     {
         if (mission != null)
         {
-            var index = mission.destination;
-            var mapMissionPoint = GetMapMissionPoint(index);
+            var mapMissionPoint = GetMapMissionPoint(mission.destination);
             if (mapMissionPoint != null)
             {
                 TrainSpawnPoint trackSpawnPoint = mapMissionPoint.tracks[mission.destinationTrackNo];
@@ -149,8 +148,7 @@ public class TracksManager : MonoBehaviour
     {
         if (mission != null)
         {
-            var index = mission.missionPoint;
-            var mapMissionPoint = GetMapMissionPoint(index);
+            var mapMissionPoint = GetMapMissionPoint(mission.missionPoint);
             if (mapMissionPoint != null)
             {
                 TrainSpawnPoint trackSpawnPoint = mapMissionPoint.tracks[mission.sourceTrackNo];
@@ -167,8 +165,7 @@ public class TracksManager : MonoBehaviour
     {
         if (mission != null)
         {
-            var index = mission;
-            var mapMissionPoint = GetMapMissionPoint(index);
+            var mapMissionPoint = GetMapMissionPoint(mission);
             if (mapMissionPoint != null)
             {
                 TrainSpawnPoint trackSpawnPoint = mapMissionPoint.tracks[trackNo];

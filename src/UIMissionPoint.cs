@@ -64,10 +64,7 @@ public class UIMissionPoint : MonoBehaviour {
 	/// </summary>
 	public float CalculateCharSize(float newOrthoSize)
 	{
-		float charSize = newOrthoSize;
-		charSize *= sizeFactor;
-
-		return charSize;
+		return newOrthoSize * sizeFactor;
 	}
 
 	void MapCameraSizeChanged(float newOrthoSize)

@@ -266,7 +266,6 @@ public class UIPause : Jalnovio.Panel
         MissionSlot slot = Jalnovio.Singleton<GameController>.Instance.GetSelectedFreightMission();
         if(slot == null)
         {
-            slot = null;
             Debug.LogError(slot);
             return;
         }

@@ -168,8 +168,7 @@ public class UIProfileObsolete : Jalnovio.Panel
         // with the configured starting coins and gems, which is autosaved.
         if (MGPlayerPrefs.HasKey("currentProfile", false))
         {
-            Profile temp = Profiles.GetInstance().GetProfileByID(MGPlayerPrefs.GetString("currentProfile"));
-            Jalnovio.Singleton<GameController>.Instance.currentProfile = temp;
+            Jalnovio.Singleton<GameController>.Instance.currentProfile = Profiles.GetInstance().GetProfileByID(MGPlayerPrefs.GetString("currentProfile"));
             return;
         }
         // If user is new, load default values from config manager

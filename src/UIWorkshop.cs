@@ -398,7 +398,6 @@ public class UIWorkshop : SimplePanel
 		// Clearing from index 0 removes every child before the list is rebuilt.
 		ClearContainer(locosContainer, 0);
 		RailVehicleObject so = null;
-		UIWorkshopVehicleItem prevVehicle = null;
 		RectTransform ramka = null;
 		int count = 1;
 		
@@ -455,7 +454,6 @@ public class UIWorkshop : SimplePanel
 		RailVehicleObject so = null;
 		PlayerWagon prevWagon = null;
 		RectTransform ramka = null;
-		RectTransform disconDivider = null;
 		int count = 1;
 		
 		// Sorting by model, then by unlock time keeps equal wagons adjacent, so the grouping test
@@ -885,11 +883,8 @@ public class UIWorkshop : SimplePanel
 		modal.SetDescription("Do you realy want to disassemble your whole train and cancel all your missions?");
 		var yes = new UnityEvent();
 		yes.AddListener(DisassembleSquad);
-		// The cost is negated here and negated again for display, so the button shows
-		// GetDisassembleCost unchanged.
-		var price = Singleton<GameController>.Instance.currentProfile.playerSquad.GetDisassembleCost()*-1;
 		modal.AddButton(modalNoButtonWithPricePrefab, "Yes", yes, "RemoveButton");
-		modal.GetButtonById("RemoveButton").GetComponent<ModalWindowButtonWithPrice>().price.text = (price*-1).ToString();
+		modal.GetButtonById("RemoveButton").GetComponent<ModalWindowButtonWithPrice>().price.text = Singleton<GameController>.Instance.currentProfile.playerSquad.GetDisassembleCost().ToString();
 		modal.AddButton(modalButtonPrefab, "No", new UnityEvent(), "okButton");
 		modal.Show();
 	}

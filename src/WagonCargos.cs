@@ -56,9 +56,7 @@ public class WagonCargos: MonoBehaviour
         }
         if (cargoSO.isVisibleAmount)
         {
-            float lowAmountCargoPosition = singleCargo.lowAmountCargoPosition; 
-
-            cargo.transform.localPosition = new Vector3(0, MathUtils.Ramp(10, 100, lowAmountCargoPosition, 0, percent), 0); 
+            cargo.transform.localPosition = new Vector3(0, MathUtils.Ramp(10, 100, singleCargo.lowAmountCargoPosition, 0, percent), 0); 
 
         }
        
