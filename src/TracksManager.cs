@@ -161,11 +161,11 @@ public class TracksManager : MonoBehaviour
         return null;
     }
     
-    public GameObject GetTrackAtPoint(MissionPointObject mission, int trackNo)
+    public GameObject GetTrackAtPoint(MissionPointObject missionPoint, int trackNo)
     {
-        if (mission != null)
+        if (missionPoint != null)
         {
-            var mapMissionPoint = GetMapMissionPoint(mission);
+            var mapMissionPoint = GetMapMissionPoint(missionPoint);
             if (mapMissionPoint != null)
             {
                 TrainSpawnPoint trackSpawnPoint = mapMissionPoint.tracks[trackNo];

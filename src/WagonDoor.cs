@@ -51,8 +51,8 @@ public class WagonDoor : MonoBehaviour
 	{
 		// The dot product is positive when sonda's forward points toward the coming-passenger
 		// container. That container must already be registered, or this throws.
-		Vector3 WagonTowardRUNns=(TrainStationPassengersManager.Instance.ComingPassengerWayPointsContainer.transform.position-sonda.transform.position).normalized;
-		if(Vector3.Dot(WagonTowardRUNns,sonda.transform.forward)>0)
+		Vector3 towardComingPassengers=(TrainStationPassengersManager.Instance.ComingPassengerWayPointsContainer.transform.position-sonda.transform.position).normalized;
+		if(Vector3.Dot(towardComingPassengers,sonda.transform.forward)>0)
 		{
 			return true;
 		}
