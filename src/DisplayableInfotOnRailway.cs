@@ -20,7 +20,7 @@ public class DisplayableInfotOnRailway
 
     public string GetText()
     {
-        return parent.GetText(); ;
+        return parent.GetText();
     }
 
     public GameObject GetGameObject()
@@ -29,7 +29,7 @@ public class DisplayableInfotOnRailway
     }
 
     /// <summary>
-    /// Reset sets tempDistance to 0, and GetDistance returns the stored value.
+    /// Set resets tempDistance to 0, and GetDistance returns the stored value.
     /// </summary>
     public virtual void Set(DisplayableObjectOnRailway inParent, string inName, RailwayLaneController.TransformInfo inInfo)
     {

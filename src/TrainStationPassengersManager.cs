@@ -120,7 +120,7 @@ public class TrainStationPassengersManager : MonoBehaviour
         // counts as stopped and 0.1 counts as moving. With no current train it counts as stopped.
         if (Jalnovio.Singleton<GameController>.Instance.CurrentTrainPP != null)
         {
-            locoIsMoving = !(-1 / 10f < Jalnovio.Singleton<GameController>.Instance.CurrentTrainPP.Speed && Jalnovio.Singleton<GameController>.Instance.CurrentTrainPP.Speed < 1 / 10f);
+            locoIsMoving = !(-0.1f < Jalnovio.Singleton<GameController>.Instance.CurrentTrainPP.Speed && Jalnovio.Singleton<GameController>.Instance.CurrentTrainPP.Speed < 0.1f);
         }
         else
         {

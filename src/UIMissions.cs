@@ -462,12 +462,12 @@ public class UIMissions : SimplePanel
     }
     private void OnCompleteScroll()
     {
-        missionsScrollRect.verticalNormalizedPosition = 1f;;
+        missionsScrollRect.verticalNormalizedPosition = 1f;
     }
 
     public void DisplayFreightMissions(int freightMissionPointIndexArg)
     {
-        missionsScrollRect.verticalNormalizedPosition = 1f;;
+        missionsScrollRect.verticalNormalizedPosition = 1f;
         pasMissionMode = false;
         passengerTabs.SetBool("IsFreight", true);
         pasMission = null;
